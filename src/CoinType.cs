@@ -1,0 +1,6 @@
+public enum CoinType
+{
+    Soft,
+    Hard,
+    Currency
+}

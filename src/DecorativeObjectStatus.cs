@@ -1,0 +1,5 @@
+public enum DecorativeObjectStatus
+{
+    Normal,
+    Kicked
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public struct EdgeHit
+{
+    public float scalar;
+    public Edge splitA;
+    public Edge splitB;
+}

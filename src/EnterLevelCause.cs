@@ -1,0 +1,6 @@
+public enum EnterLevelCause
+{
+    Succeed,
+    NoEnoughCoin,
+    NoEnoughEnergy
+}

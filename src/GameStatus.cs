@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public enum GameStatus
+{
+    Initializing,
+    Starting,
+    Playing,
+    LevelCompleted,
+    GameOver
+}

@@ -1,0 +1,10 @@
+public enum HardCoinBuyButtonShowState
+{
+       ShowNone,
+        ShowCarriersBtn,
+        ShowChannelBtn,
+        ShowBothCarriersChannelBtn,
+        ShowMainChannelCarriersBtn,
+        ShowIOSPurchaseBtn
+    
+}

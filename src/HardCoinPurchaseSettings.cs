@@ -1,0 +1,22 @@
+using System.Xml;
+
+public class HardCoinPurchaseSettings : CoinPurchaseSettings
+{
+    /// <summary>
+    /// Linear search by id; returns null if no entry matches. Throws if settings is null.
+    /// </summary>
+    public static HardCoinPurchaseSettings GetCoinSettings(HardCoinPurchaseSettings[] settings, string key)
+    {
+        for (int i = 0; i < settings.Length; i++)
+        {
+            if (settings[i].id == key)
+            {
+                return settings[i];
+            }
+        }
+        return null;
+    }
+
+    public HardCoinPurchaseSettings(XmlNode xmlNode) : base(xmlNode)
+    { }
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public enum LoginStatus
+{
+    Unknown,
+    LoggedIn,
+    LoggedOut
+}

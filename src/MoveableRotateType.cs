@@ -1,0 +1,13 @@
+using UnityEngine;
+
+public enum MoveableRotateType
+{
+    DoNotRotate,
+
+    CW,
+    CCW,
+
+    ByPath,
+    PinponOnPath,
+    ReversePinponOnPath
+}

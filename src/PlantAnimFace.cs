@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public enum PlantAnimFace
+{
+    Top,
+    Left,
+    Right
+}

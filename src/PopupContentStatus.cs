@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public enum PopupContentStatus
+{
+    WillEnterScreen,
+    Visible,
+    WillExitScreen,
+    Invisible
+}

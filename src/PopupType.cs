@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public enum PopupType
+{
+    Small,
+    Medium,
+    Big,
+    Transparent
+}

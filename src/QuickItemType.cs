@@ -1,0 +1,9 @@
+public enum QuickItemType
+{
+    Revive,
+    Shield,
+    Bomb,
+    Thunderbolt,
+    DragonBreath,
+    PowerSlash
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public enum ShapeColliderType
+{
+    None,
+    BoxCollider,
+    MeshCollider
+}

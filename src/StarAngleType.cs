@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public enum StarAngleType
+{
+    Random,
+    Range,
+    Particular
+}
