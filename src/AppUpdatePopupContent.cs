@@ -24,7 +24,7 @@ public class AppUpdatePopupContent : PopupContent {
     public void Init(bool isMajorUpdate)
     {
         popup.closeButtonVisible = false;
-        imageRenderer.sprite = DataManager.Instance.currentLevelMode == LevelMode.Master ? spriteMaster : spriteNinja;
+        imageRenderer.sprite = DataManager.Instance.currentLevelMode == LevelMode.Casual ? spriteMaster : spriteNinja;
         if (isMajorUpdate)
         {
             titleLabel.text = LocalizationManager.GetTermTranslation("UPDATE_APP/MAJOR_UPDATE");

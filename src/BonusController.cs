@@ -245,7 +245,7 @@ public class BonusController : MonoBehaviour
 			// be affected by it.
 			foreach (var star in this.stars)
 			{
-				if (star.coreStatus != StarStatus.Normal) continue;
+				if (star.coreStatus != Star.StarStatus.Normal) continue;
 
 				if (star.explodable)
 				{

@@ -292,7 +292,7 @@ public class BoosterController : MonoBehaviour {
     }
 
     private bool BombBoosterButtonPressed() {
-        bool ret = powerUpController.UseBombPowerUp();
+        bool ret = powerUpController.UseBombPowerUp(false);
         if (ret) {
             bombUseCountInLevel++;
         }

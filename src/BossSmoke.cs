@@ -202,7 +202,7 @@ public class BossSmoke : Boss
 
         // Dragon breath achievement
         if (!this.isTutorialModeEnabled)
-            AchievementManager.DragonBreathUsed();
+            AchievementManager.DragonBreathUsed(false);
     }
 
     #endregion

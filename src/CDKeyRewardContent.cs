@@ -136,7 +136,7 @@ public class CDKeyRewardContent : PopupContent {
     {
         for (int i = 0; i < rewardList.Count; i++)
         {
-            if (rewardList[i].boosterType != Booster.None)
+            if (rewardList[i].boosterType != BoosterType.None)
             {
                 InGameItem item = dataManager.GetInGameItem(rewardList[i].boosterType);
                 dataManager.ChangeInGameItemCount(item, item.count + rewardList[i].amount);

@@ -400,7 +400,7 @@ public class CNBoosterBuyPopupContent : PopupContent
                 ((ItemBuyInfoPopupContent)coinBuyInfoPopup.content).AddItem(
                     Booster.GetLocalizedName(boosterType),
                     BoosterSpriteItem.GetSprite(boosterSprites, boosterType),
-                    badgeSettings);
+                    badgeSettings, true);
               
                 coinBuyPopup.ItemPurchaseSuccessfuly();
             }

@@ -188,11 +188,11 @@ public class CNGiftPackBottomPopup : BottomPopup
         IconBadgeSettings badgeSettings = new IconBadgeSettings(IconBadgeType.None, 1);
         popupContent.AddItem(contentData.packageTitle, sprite, badgeSettings, succesfully);
 
-        popup.Show(shouldPushOldPopup: false, shouldHideCompletely: true);
+        popup.Show(true, true);
         
         if (succesfully)
         {
-            Close(callOnClosed:true, destroyAfter:true);
+            Close(true, true);
         }
     }
     
@@ -204,7 +204,7 @@ public class CNGiftPackBottomPopup : BottomPopup
     
     private void OnHardPurchase(GameAPI.HTResult result)
     {
-        if (result.errorMessageType == GameAPI.ErrorMessageType.None)
+        if (result.errorMessageType == 0)
         {
             OnHardPurchaseSucceed();
         }
@@ -330,7 +330,7 @@ public class CNGiftPackBottomPopup : BottomPopup
         Popup coinPopup = PopupManager.CreateHardCoinBuyPopup("BoosterPopup", contentData.packageCost - DataManager.Instance.hardCoin);
         if(coinPopup != null)
         {
-            coinPopup.Show(shouldPushOldPopup: false, shouldHideCompletely: true);
+            coinPopup.Show(true, true);
         }
     }
 

@@ -239,7 +239,7 @@ public class CNHardCoinBuyContent : CoinBuyPopupContent
 			ShowCNErrorPopup();
 			coinScroller.gameObject.SetActive(false);
 
-			LogEvent("PurchaseNotReadyError");
+			LogEvent("PurchaseNotReadyError", null);
 			hardCoinToPurchase = null;
 		}
 	}
@@ -296,7 +296,7 @@ public class CNHardCoinBuyContent : CoinBuyPopupContent
 
 		mInfoPopup = PopupManager.CreateItemBuyInfoPopup();
 		ItemBuyInfoPopupContent content = mInfoPopup.content as ItemBuyInfoPopupContent;
-		IconBadgeSettings badgeSettings = new IconBadgeSettings(succesfully ? IconBadgeType.BuySuccessful : IconBadgeType.BuyError, 1);
+		IconBadgeSettings badgeSettings = new IconBadgeSettings(succesfully ? IconBadgeType.Ok : IconBadgeType.Failed, 1);
 		
 		content.AddItem(string.Format(I2.Loc.LocalizationManager.GetTermTranslation("STORE/X_GOLD_COIN"), hardCoinToPurchase.amount), iconSprite, badgeSettings, succesfully);
 		

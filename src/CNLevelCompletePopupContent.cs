@@ -185,7 +185,7 @@ public class CNLevelCompletePopupContent : PopupContent
 		this.totalEnergyRewards = this.GetRewardEnergyAmount(this.totalStar);
 		this.SetReward(0);
 		this.SetRewardEnergy(0);
-		string name = ((currentLevelMode == LevelMode.Master) ? "Master Success " : "Ninja Success ") + this.totalStar;
+		string name = ((currentLevelMode == LevelMode.Casual) ? "Master Success " : "Ninja Success ") + this.totalStar;
 		this.masterSpriteRenderer.sprite = assetManager.GetSprite(name);
 		// Progress is saved here, before any animation, so leaving early cannot lose the result.
 		this.dataManager.LevelComplete(this.levelSetName, currentLevelMode, this.level, this.totalScore, this.totalStar, this.totalRewards);

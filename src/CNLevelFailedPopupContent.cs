@@ -27,7 +27,7 @@ public class CNLevelFailedPopupContent : PopupContent
 		// The level key always ends in zero stars, since quitting earns none.
 		dicParam.Add("level" , "L_" + controller.level.ToString() + "_S_" + 0);
 		// Any mode other than Panda reports under the Master event names.
-		if((int)controller.levelMode == (int)LevelMode.Panda)
+		if((int)controller.levelMode == (int)LevelMode.Casual)
 		{
 			Yodo1SDK_iOS.EventFinishLevel("Panda_Level_" + controller.level.ToString() + "_starts" + 0);
 			Yodo1SDK.CustomEvent("Panda_Level_Completed" , null , Yodo1JSON.Serialize(dicParam));
@@ -43,7 +43,7 @@ public class CNLevelFailedPopupContent : PopupContent
 		AssetManager assetManager = this.gameController.assetManager;
 		titleLabel.text = LocalizationManager.GetTermTranslation("QUIT_LEVEL/TITLE", false);
 		descLabel.text = LocalizationManager.GetTermTranslation("QUIT_LEVEL/TEXT", false);
-		this.master.sprite = ((instance.currentLevelMode == LevelMode.Master) ? assetManager.GetSprite("Master Quit") : assetManager.GetSprite("Ninja Quit"));
+		this.master.sprite = ((instance.currentLevelMode == LevelMode.Casual) ? assetManager.GetSprite("Master Quit") : assetManager.GetSprite("Ninja Quit"));
 		this.buttonCancel.text = LocalizationManager.GetTermTranslation("BUTTON/GIVE_UP", false);
 		this.buttonOk.text = LocalizationManager.GetTermTranslation("BUTTON/RESTART", false);
 		this.popup.SetTitleText(LocalizationManager.GetTermTranslation("QUIT_LEVEL/TITLE", false));

@@ -237,7 +237,7 @@ public class CNLevelStartPopupContent : PopupContent
         // 先捡到携带的道具，平分机会
         for (int i = 0; i < dataManager.preBoostSettings.Length; i++)
         {
-            if (dataManager.currentLevelMode == LevelMode.Master)
+            if (dataManager.currentLevelMode == LevelMode.Casual)
             {
                 // In Master mode ExtraBamboo is never offered on Boss levels; that skip means
                 // fewer candidates remain and can leave a slot unfilled.
@@ -422,7 +422,7 @@ public class CNLevelStartPopupContent : PopupContent
             InGameItem ingameItem = dataManager.GetInGameItem(InGameItemKeys.GetBoosterKey(type));
             // The soft-coin display is used only when special offers are on and the item's special
             // cost is priced in soft coin.
-            if (useSpecialOfferForPreBoosters && ingameItem.settings.specialCost.coinType == CoinType.SoftCoin)
+            if (useSpecialOfferForPreBoosters && ingameItem.settings.specialCost.coinType == CoinType.Soft)
             {
                 prebtn.UseSoftCoin(true);
             }
@@ -544,7 +544,7 @@ public class CNLevelStartPopupContent : PopupContent
             UReplayKit.Discard();
             InGameItem energyItem = dataManager.energyItem;
             EnterLevelCause _cause = dataManager.IsCouldSufferEnterGameCost();
-            if (_cause == EnterLevelCause.None)
+            if (_cause == EnterLevelCause.Succeed)
             {
                 // Revive ad count is reset only when entering the level actually succeeds.
                 InitRewardRevieveMaxIndex();

@@ -29,7 +29,7 @@ public class CNQuitLevelPopupContent : PopupContent
         descLabel.text = LocalizationManager.GetTermTranslation("QUIT_LEVEL/TEXT");
         // The artwork follows the current level mode: Master mode uses "Master Quit" and any other
         // mode uses "Ninja Quit".
-        master.sprite =(dataManager.currentLevelMode== LevelMode.Master) ? assetManager.GetSprite("Master Quit") : assetManager.GetSprite("Ninja Quit");
+        master.sprite =(dataManager.currentLevelMode== LevelMode.Casual) ? assetManager.GetSprite("Master Quit") : assetManager.GetSprite("Ninja Quit");
         buttonOk.text = LocalizationManager.GetTermTranslation("BUTTON/GIVE_UP");
         buttonCancel.text = LocalizationManager.GetTermTranslation("BUTTON/PLAY_ON");
         popup.SetTitleText(LocalizationManager.GetTermTranslation("QUIT_LEVEL/TITLE"));

@@ -184,7 +184,7 @@ public class CNRoadblockContent : PopupContent
                 IconBadgeSettings badgeSettings = new IconBadgeSettings(IconBadgeType.ItemCount, 1);
                 ((ItemBuyInfoPopupContent)coinBuyInfoPopup.content).AddItem(LocalizationManager.GetTermTranslation("ROADBLOCK/NAME"),
                                                                              roadblockIconSprite,
-                                                                             badgeSettings);
+                                                                             badgeSettings, true);
                 coinBuyPopup.ItemPurchaseSuccessfuly();
             }
             popup.Destroy();
@@ -193,8 +193,8 @@ public class CNRoadblockContent : PopupContent
         dataManager.userData.RoadblockUnlocked(levelMode, roadblockId);
         LogEvent("PurchaseComplete");
         AnalyticsManager.ResourceCurrency coin = roadBlockSettings.coinType == CoinType.Hard
-                                                 ? AnalyticsManager.ResourceCurrency.HardCurrency
-                                                 : AnalyticsManager.ResourceCurrency.SoftCurrency;
+                                                 ? AnalyticsManager.ResourceCurrency.HardCoin
+                                                 : AnalyticsManager.ResourceCurrency.SoftCoin;
         AnalyticsManager.LoseResource(coin, roadBlockSettings.cost,
                                       AnalyticsManager.ResourceItemType.RoadblockUnlock,
                                       roadblockId);
@@ -277,7 +277,7 @@ public class CNRoadblockContent : PopupContent
     void ShowErrorPopup()
     {
         Popup errorPopup = PopupManager.CreateError();
-        errorPopup.Show(forceShow: true, animated: true);
+        errorPopup.Show(true, true);
     }
 
     void On_ButtonUp(Button button)
@@ -296,7 +296,7 @@ public class CNRoadblockContent : PopupContent
         {
             AnalyzeManager.SendAnalyzeWithLimitTimes("Tutorial_FreePass", -1);
             dataManager.RoadblockUnlocked(levelMode, roadblockId, "PASS");
-            popup.Close(forced: true, animated: true);
+            popup.Close(true, true);
         }
     }
 
@@ -304,7 +304,7 @@ public class CNRoadblockContent : PopupContent
     {
         popup.ChangeButtonStatus(false);
         yield return StartCoroutine(Utils.WaitForSecondsIgnoreTimeScale(delay));
-        popup.Close(forced: true, animated: true);
+        popup.Close(true, true);
     }
 
     void LogEvent(string eventName)

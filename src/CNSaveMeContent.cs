@@ -55,7 +55,7 @@ public class CNSaveMeContent : GameHelperContent
 
     public void Init(GameController gameCtrl, SaveMe.SaveMeOfferReason anOfferReason)
     {
-        iconSaveMe.sprite = (dataManager.currentLevelMode == LevelMode.Panda) ? pandaSaveMe : masterSaveMe;
+        iconSaveMe.sprite = (dataManager.currentLevelMode == LevelMode.Casual) ? pandaSaveMe : masterSaveMe;
         this.gameController = gameCtrl;
 
         AnalyzeManager.SendAnalyzeWithLimitTimes("Tutorial_Faild_ReviveCoin20");

@@ -229,7 +229,7 @@ public class CNShopSubContentCoin : CNShopSubContent
         infoPopup = PopupManager.CreateItemBuyInfoPopup();
         ItemBuyInfoPopupContent content = (ItemBuyInfoPopupContent) infoPopup.content;
 
-        IconBadgeSettings icon = new IconBadgeSettings(succesfully ? IconBadgeType.BuyComplete : IconBadgeType.BuyFailed, 1);
+        IconBadgeSettings icon = new IconBadgeSettings(succesfully ? IconBadgeType.Ok : IconBadgeType.Failed, 1);
         string name = string.Format(I2.Loc.LocalizationManager.GetTermTranslation("STORE/X_GOLD_COIN"), this.hardCoinToPurchase.amount);
         string price = string.Empty; // Don't display price
         content.AddItem(name, sprite, icon, succesfully, price);

@@ -66,7 +66,7 @@ public class CNStarterPackButton : MonoBehaviour
         SubContentPackageItemVO targetPackage = CNShopDataManager.Instance.GetPackageItemWithName (PackName.StartPack);
 
         // An over-limit cost is only logged; the popup still opens.
-        if (targetPackage.packageCoinType == CoinType.Currency && CNUIShowHelper.IsPurchaseItemShow (targetPackage.packageCost, false) == false)
+        if (targetPackage.packageCoinType == CoinType.Currency && CNUIShowHelper.IsPurchaseItemShow (targetPackage.packageCost) == false)
         {
            Debug.LogError ("ERROR!!!!!!!! THE PACKAGE COST IS MORE THEN 30 YUAN!!!!!!!!");
         }

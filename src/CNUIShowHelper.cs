@@ -91,7 +91,7 @@ public class CNUIShowHelper
     }
 
     /// <summary>
-    /// A negative cost is always hidden. Main channels, TianXiaOnly, and a disabled channel pay all
+    /// A negative cost is always hidden. Main channels, Carrier, and a disabled channel pay all
     /// cap the price at androidMainChannelPayLimit; the other cases have no upper limit.
     /// </summary>
     public static bool IsPurchaseItemShow(float cost)
@@ -107,7 +107,7 @@ public class CNUIShowHelper
                 return MainChannelItemShow(cost);
 
             // if form sub-channel and sub-channel pay mode is TIANXIA ONLY (選單)
-            if (androidPayMode == AndroidPayMode.TianXiaOnly)
+            if (androidPayMode == AndroidPayMode.Carrier)
                 return MainChannelItemShow(cost);
 
             // if form sub-channel and sub-channel pay mode is QuickPay ONLY (01哪吒)
@@ -139,7 +139,7 @@ public class CNUIShowHelper
                 return MainChannelStyleButtonState;
 
             // if form sub-channel and sub-channel pay mode is TIANXIA ONLY (選單)
-            if (androidPayMode == AndroidPayMode.TianXiaOnly)
+            if (androidPayMode == AndroidPayMode.Carrier)
                 return MainChannelStyleButtonState;
 
             // if form sub-channel and sub-channel pay mode is QuickPay ONLY (01哪吒)
@@ -150,7 +150,7 @@ public class CNUIShowHelper
             if (OnlineParams.IsChannelPayEnabled == false)
                 return MainChannelStyleButtonState;
 
-            // Reached only off the main channels, with pay mode neither TianXiaOnly nor QuickPay,
+            // Reached only off the main channels, with pay mode neither Carrier nor QuickPay,
             // and channel pay enabled. A cost of 30 shows both carrier and channel buttons; 31
             // shows the channel button only.
             if (cost <= androidMainChannelPayLimit)

@@ -71,7 +71,7 @@ public class CoinBuyPopupContent : PopupContent {
         }
         infoPopup = PopupManager.CreateItemBuyInfoPopup();
         ItemBuyInfoPopupContent content = (ItemBuyInfoPopupContent)infoPopup.content;
-        content.AddItem(coinPopupTitle, coinPurchaseSprite, new IconBadgeSettings(succesfully ? IconBadgeType.OK : IconBadgeType.Fail, 1), succesfully);
+        content.AddItem(coinPopupTitle, coinPurchaseSprite, new IconBadgeSettings(succesfully ? IconBadgeType.Ok : IconBadgeType.Failed, 1), succesfully);
 
         if (succesfully) {
             RaisePurchaseCompletedEvent(infoPopup);

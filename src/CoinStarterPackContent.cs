@@ -55,7 +55,7 @@ public class CoinStarterPackContent : PopupContent {
     private void PurchaseCompleted(bool succesfully) {
         Popup infoPopup = PopupManager.CreateItemBuyInfoPopup();
         ItemBuyInfoPopupContent content = (ItemBuyInfoPopupContent)infoPopup.content;
-        content.AddItem(LocalizationManager.GetTermTranslation("STARTERPACK/COIN_PACK/TITLE"), spriteStaterPackSprite, new IconBadgeSettings(succesfully ? IconBadgeType.OK : IconBadgeType.Fail, 1), succesfully);
+        content.AddItem(LocalizationManager.GetTermTranslation("STARTERPACK/COIN_PACK/TITLE"), spriteStaterPackSprite, new IconBadgeSettings(succesfully ? IconBadgeType.Ok : IconBadgeType.Failed, 1), succesfully);
 
         // On failure the info popup returns to this pack popup so the player can retry.
         if (!succesfully) {

@@ -23,7 +23,7 @@ public class Decal : MonoBehaviour
 	public virtual void Kick(Vector3 force, Vector3 torque)
 	{
 		// A decal is kicked only once; a later kick would add a second Remover.
-		if(_status != DecalStatus.None)
+		if(_status != DecalStatus.Normal)
 			return;
 
 		_status = DecalStatus.Kicked;

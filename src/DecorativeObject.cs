@@ -92,7 +92,7 @@ public class DecorativeObject : ObjectOnShape
 	
 	public virtual void Kick(Vector3 force, Vector3 torque)
 	{
-		if(_status != DecorativeObjectStatus.None)
+		if(_status != DecorativeObjectStatus.Normal)
 			return;
 		
 		_status = DecorativeObjectStatus.Kicked;

@@ -450,7 +450,7 @@ public class EnergyBuyBasePopupContent : PopupContent
 
         IconBadgeSettings badgeSettings = new IconBadgeSettings(IconBadgeType.ItemCount, 1);
 		
-        ((ItemBuyInfoPopupContent)infoPopup.content).AddItem(LocalizationManager.GetTermTranslation("ENERGY/NAME"), energyIconSprite, badgeSettings);
+        ((ItemBuyInfoPopupContent)infoPopup.content).AddItem(LocalizationManager.GetTermTranslation("ENERGY/NAME"), energyIconSprite, badgeSettings, true);
     }
 
 
@@ -639,7 +639,7 @@ public class EnergyBuyBasePopupContent : PopupContent
         if (item.settings.key == InGameItemKeys.GetEnergyKey()) {
             // Energy changes update the content at once when it is hidden or visible, or when
             // background updates are on; otherwise the update waits for OnEnterScreen.
-            if (_status == PopupContentStatus.Hidden || _status == PopupContentStatus.Visible || updateInBackground) {
+            if (_status == PopupContentStatus.Invisible || _status == PopupContentStatus.Visible || updateInBackground) {
                 UpdateAll();
             } else {
                 willContentUpdateAfterEnterScreen = true;

@@ -67,7 +67,7 @@ public class EventMap : Map {
 	/// <param name="specialEventData">Special event data.</param>
 	bool InitLevelPoints (SpecialEventData specialEventData) {
 		foreach (SpecialEventData.MapPoint point in specialEventData.mapPoints) {
-			if (point.type == MapPointType.Map_Point) {
+			if (point.type == SpecialEventData.MapPointType.Level) {
 				MapPoint spot = Instantiate(mapPointPrefab).GetComponent<MapPoint>();
 				spot.transform.parent = pointContainer;
 				spot.transform.localPosition = point.position;

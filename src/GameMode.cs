@@ -3,5 +3,7 @@ using UnityEngine;
 public enum GameMode
 {
    Standard,
+   Normal = Standard,
+   Ballistics = Standard,
    Boss
 }

@@ -50,7 +50,7 @@ public class ItemBuyPopupIcon: MonoBehaviour
     public void SetBadge(IconBadgeSettings settings)
     {
         IconBadgeType type = settings.type;
-        if (type == IconBadgeType.Empty)
+        if (type == IconBadgeType.None)
         {
             badge.SetActive(false);
             coinCountLabel.gameObject.SetActive(false);

@@ -145,7 +145,7 @@ public class LevelCompletePopupContent : PopupContent {
 		// Lays out the reward row at 0 so the label and icon start centred before the count-up.
 		SetReward(0);
 		
-		string starSprite = (levelMode == LevelMode.Master) ? ("Master Success " + totalStar) : ("Ninja Success " + totalStar);
+		string starSprite = (levelMode == LevelMode.Casual) ? ("Master Success " + totalStar) : ("Ninja Success " + totalStar);
 		masterSpriteRenderer.sprite = assetManager.GetSprite(starSprite);
 		
 		// Progress is saved here in Init, before any animation plays, so leaving early never loses

@@ -35,9 +35,9 @@ public class LevelData {
 
 		shape = new LevelShapeData();
 
-		// A new level gets every bonus type except Unknown, each enabled with a value of 0.25.
+		// A new level gets every bonus type except None, each enabled with a value of 0.25.
 		foreach (BonusType bonusType in Enum.GetValues(typeof(BonusType))) {
-			if (bonusType != BonusType.Unknown) {
+			if (bonusType != BonusType.None) {
 				bonuses.Add(new LevelBonusData(bonusType, 0.25f, true));
 			}
 		}
@@ -280,10 +280,10 @@ public class LevelData {
 	}
 
 	public List<LevelStarData> GetStars(LevelMode levelMode) {
-		if (levelMode == LevelMode.Standard) {
+		if (levelMode == LevelMode.Casual) {
  			return stars[0];
 		} else {
-			// Any mode other than Standard falls back to the Standard stars when its own list is
+			// Any mode other than Casual falls back to the Casual stars when its own list is
 			// null or empty.
 			return stars[1] == null || stars[1].Count == 0 ? stars[0] : stars[1];
 		}
@@ -420,10 +420,10 @@ public class LevelSettings {
 	}
 
 	public float GetTargetPercent(LevelMode levelMode) {
-		if (levelMode == LevelMode.Standard) {
+		if (levelMode == LevelMode.Casual) {
 			return targetPercents[0];
 		} else {
-			// Modes other than Standard fall back to the first percent when the second is zero or
+			// Modes other than Casual fall back to the first percent when the second is zero or
 			// below.
 			return targetPercents[1] > 0 ? targetPercents[1] : targetPercents[0];
 		}
@@ -907,12 +907,12 @@ public class LevelStarData : LevelObjectData {
 
 	/// <summary>
 	/// Compares type, exact float position and angle type. The angle is compared only for
-	/// Particular, and angleStart only for Range. Default ignores both.
+	/// Particular, and angleStart only for Range. Random ignores both.
 	/// </summary>
 	public bool IsEqual(LevelStarData starData) {
 		return starData.type == type &&
 			starData.position.x == position.x && starData.position.y == position.y &&
-			starData.angleType == angleType && (angleType == StarAngleType.Default || (angleType == StarAngleType.Particular && starData.angle == angle) || (angleType == StarAngleType.Range && starData.angle == angle && starData.angleStart == angleStart));
+			starData.angleType == angleType && (angleType == StarAngleType.Random || (angleType == StarAngleType.Particular && starData.angle == angle) || (angleType == StarAngleType.Range && starData.angle == angle && starData.angleStart == angleStart));
 	}
 }
 

@@ -29,7 +29,7 @@ public class Loader : MonoBehaviour
         isLoadingEndStart = true;
         Resources.UnloadUnusedAssets();
         loaderLabel.text = I2.Loc.LocalizationManager.GetTermTranslation("GENERAL/LOADING");
-        imageRenderer.sprite = DataManager.Instance.currentLevelMode == LevelMode.Master ? spriteMaster : spriteNinja;
+        imageRenderer.sprite = DataManager.Instance.currentLevelMode == LevelMode.Casual ? spriteMaster : spriteNinja;
         loaderAnimation.Show ();
         GameAPI.Instance.OnLoadingScene();
 

@@ -8,7 +8,7 @@ using Random = UnityEngine.Random;
 
 using Holoville.HOTween;
 
-using KTPlay;
+using static KTPlay;
 
 [AddComponentMenu("Scripts/Map/MapMenu")]
 

@@ -3,6 +3,7 @@ using UnityEngine;
 public enum PlantAnimFace
 {
     Top,
+    Center = Top,
     Left,
     Right
 }

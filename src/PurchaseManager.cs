@@ -329,7 +329,7 @@ public class PurchaseManager : MonoBehaviour {
 	private void StartSDKPurchase()
 	{
 		print ("StartSDKPurchase" + curAction.payType);
-		if (AndroidChannelSettings.GetPayChannel() == AndroidPayChannel.Yodo1 && curAction.payType == PayType.channel) {
+		if (AndroidChannelSettings.GetPayChannel() == AndroidPayChannel.Channel && curAction.payType == PayType.channel) {
 		 	Popup pop = PopupManager.CreateCNMixturePurchasePopupContent(OnMixturePurchase);
 			Debug.LogWarning("1q84 StartSDKPurchase!!!!!!!!!");
 			EventManager.ShopSubContentCoinChannelBuy(false);

@@ -25,7 +25,7 @@ public class QuitLevelPopupContent : PopupContent
 		this.titleLabel.text = LocalizationManager.GetTermTranslation("QUIT_LEVEL/TITLE", false, 0);
 		this.descLabel.text = LocalizationManager.GetTermTranslation("QUIT_LEVEL/TEXT", false, 0);
 		// Master level mode shows the master sprite. Every other mode shows the ninja sprite.
-		this.master.sprite = ((DataManager.LevelMode.Master != instance.currentLevelMode) ? assetManager.GetSprite("Ninja Quit") : assetManager.GetSprite("Master Quit"));
+		this.master.sprite = ((LevelMode.Casual != instance.currentLevelMode) ? assetManager.GetSprite("Ninja Quit") : assetManager.GetSprite("Master Quit"));
 		this.buttonOk.text = LocalizationManager.GetTermTranslation("BUTTON/GIVE_UP", false, 0);
 		this.buttonCancel.text = LocalizationManager.GetTermTranslation("BUTTON/PLAY_ON", false, 0);
 		base.popup.SetTitleText(LocalizationManager.GetTermTranslation("QUIT_LEVEL/TITLE", false, 0));

@@ -401,7 +401,7 @@ public class RoadblockContent : PopupContent
 
         LogEvent("PurchaseComplete");
 
-        var currency = (itemCost.coinType == CoinType.Hard) ? AnalyticsManager.ResourceCurrency.HardCurrency : AnalyticsManager.ResourceCurrency.SoftCurrency;
+        var currency = (itemCost.coinType == CoinType.Hard) ? AnalyticsManager.ResourceCurrency.HardCoin : AnalyticsManager.ResourceCurrency.SoftCoin;
         AnalyticsManager.LoseResource(currency, itemCost.cost, AnalyticsManager.ResourceItemType.RoadblockUnlock, roadblockId);
     }
 

@@ -121,7 +121,7 @@ public class SaveMeContent : GameHelperContent
         hasEnoughCoin = (saveMeCost.coinType == CoinType.Hard) && (dataManager.hardCoin >= hardCoinCost);
 
         // Init
-        Init(gameCtrl, message, name, skip, InGameItemKeys.GetSaveMeKey(), purchaseCoin: CoinType.Currency);
+        Init(gameCtrl, message, name, skip, InGameItemKeys.GetSaveMeKey(), argCoinType: CoinType.Currency);
 
         // Add discount
         if (dataManager.saveMeFirstBuyCount == 0)

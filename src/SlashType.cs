@@ -1,6 +1,7 @@
 public enum SlashType
 {
 	Normal,
+	NormalSlash = Normal,
 	PowerSlash,
 	BossMid,
 	BossHi

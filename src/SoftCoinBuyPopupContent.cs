@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
+using I2.Loc;
 
 /// <summary>
 /// Store popup that trades hard coins for soft coins and, when there are too few hard coins, hands

@@ -685,8 +685,8 @@ public class TutorialManager : MonoBehaviour {
 			return;
 		}
 		BonusType type = ((TutorialBonusAction)_currentAction).bonusType;
-		// BonusType.Any matches every thrown bonus.
-		if(type != BonusType.Any && type != bonus.type){
+		// BonusType.None matches every thrown bonus.
+		if(type != BonusType.None && type != bonus.type){
 			return;
 		}
 

@@ -1323,7 +1323,7 @@ public class UserData
         {
             // Element names that Booster.GetType does not recognise are dropped on load.
             var type = Booster.GetType(childNode.Name);
-            if (type != BoosterType.Null)
+            if (type != BoosterType.None)
             {
                 _unlockedBoosters.Add(type);
             }
@@ -1332,8 +1332,8 @@ public class UserData
 
     public bool BoosterUnlocked(BoosterType type, bool save = true)
     {
-        if (type == BoosterType.Null) return false;
-        // Returns false both for Null and for a type that is already unlocked, so true always
+        if (type == BoosterType.None) return false;
+        // Returns false both for None and for a type that is already unlocked, so true always
         // means newly added.
         if (_unlockedBoosters.Contains(type)) return false;
 
@@ -1357,7 +1357,7 @@ public class UserData
         foreach (XmlNode childNode in node.ChildNodes)
         {
             var type = Booster.GetType(childNode.Name);
-            if (type != BoosterType.Null)
+            if (type != BoosterType.None)
             {
                 _unlockedPreBoosters.Add(type);
             }
@@ -1366,7 +1366,7 @@ public class UserData
 
     public bool PreBoosterUnlocked(BoosterType type, bool save = true)
     {
-        if (type == BoosterType.Null) return false;
+        if (type == BoosterType.None) return false;
         if (_unlockedPreBoosters.Contains(type)) return false;
 
         _unlockedPreBoosters.Add(type);
@@ -1389,7 +1389,7 @@ public class UserData
         foreach (XmlNode childNode in node.ChildNodes)
         {
             var type = Bonus.GetType(childNode.Name);
-            if (type != BonusType.Null)
+            if (type != BonusType.None)
             {
                 _unlockedBonuses.Add(type);
             }
@@ -1398,7 +1398,7 @@ public class UserData
 
     public bool BonusUnlocked(BonusType type, bool save = true)
     {
-        if (type == BonusType.Null) return false;
+        if (type == BonusType.None) return false;
         if (_unlockedBonuses.Contains(type)) return false;
 
         _unlockedBonuses.Add(type);
@@ -2317,7 +2317,7 @@ public class UserData
                 foreach (XmlNode bonusUserCountNode in childNode.ChildNodes)
                 {
                     var bonusType = Bonus.GetType(bonusUserCountNode.Name);
-                    if (bonusType != BonusType.Null)
+                    if (bonusType != BonusType.None)
                     {
                         // Add throws if the same type appears twice under this node.
                         _bonusUseCounts.Add(bonusType, int.Parse(bonusUserCountNode.InnerText));
@@ -2331,7 +2331,7 @@ public class UserData
                 foreach (XmlNode boosterUserCountNode in childNode.ChildNodes)
                 {
                     var boosterType = Booster.GetType(boosterUserCountNode.Name);
-                    if (boosterType != BoosterType.Null)
+                    if (boosterType != BoosterType.None)
                     {
                         _boosterUseCounts.Add(boosterType, int.Parse(boosterUserCountNode.InnerText));
                     }

@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using Yodo1JSON;
+using static Yodo1JSON;
 /// <summary>
 /// Holds one product id and converts it to and from JSON under the key product_id, the same key
 /// both ways.
