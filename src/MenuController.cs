@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Collections;
+using CNMainMenu = MainMenu;
 
 /// <summary>
 /// Menu scene root: picks the main menu or the map from scene arguments, and handles update

@@ -1,7 +1,7 @@
 using System.Xml;
 
 /// <summary>
-/// When a tutorial plays, read from a tutorialData node of the level data: name, level (0 for
+/// When a tutorial plays, read from a tutorialData node of the level data: name, levelNumber (0 for
 /// any), levelSet, casual and ninja (1 for the modes it plays in), alwaysShow (1 to repeat it after
 /// completion) and asset (the asset shown with it).
 /// </summary>
@@ -24,7 +24,7 @@ public class TutorialData
 				case "name":
 					name = node.InnerText;
 					break;
-				case "level":
+				case "levelNumber":
 					level = int.Parse(node.InnerText);
 					break;
 				case "levelSet":

@@ -3,8 +3,8 @@ using UnityEngine;
 public static class UserDataIO
 {
     /// <summary>
-    /// The main file and its backup share one checksum key, so a backup is only accepted if it
-    /// matches the checksum last stored for the main file.
+    /// The main file and its backup each keep their own checksum key, the one SaveFile stores
+    /// for the file it writes.
     /// </summary>
     const string backupSubFix = "_Bakup";
     const string backupTempFix = "_Tmp";
@@ -49,7 +49,7 @@ public static class UserDataIO
         //backup if main save is not valid
         if (ret == null && Ixtefen.FileUtils.IsFileExists (backupFilename)) {
 			Debug.LogError ("Main Save is Failed: "+filename+ "   --> Using backup: "+ backupFilename);
-            ret = ReadFileRawString (backupFilename, checksumName, true);
+            ret = ReadFileRawString (backupFilename, backupFilename + checksumSubFix, true);
         }
         return ret;
     }
