@@ -1,9 +1,10 @@
+using System.Collections.Generic;
 using System.Xml;
 
 /// <summary>
 /// When a tutorial plays, read from a tutorialData node of the level data: name, levelNumber (0 for
 /// any), levelSet, casual and ninja (1 for the modes it plays in), alwaysShow (1 to repeat it after
-/// completion) and asset (the asset shown with it).
+/// completion), asset (the asset shown with it) and its steps, one action node each.
 /// </summary>
 public class TutorialData
 {
@@ -14,9 +15,11 @@ public class TutorialData
 	public bool forNinjaMode;
 	public bool alwaysShow;
 	public string assetName;
+	public TutorialAction[] actions;
 
 	public TutorialData(XmlNode xmlNode)
 	{
+		List<TutorialAction> actionList = new List<TutorialAction>();
 		foreach (XmlNode node in xmlNode.ChildNodes)
 		{
 			switch (node.Name)
@@ -42,7 +45,11 @@ public class TutorialData
 				case "asset":
 					assetName = node.InnerText;
 					break;
+				case "action":
+					actionList.Add(TutorialAction.Create(node));
+					break;
 			}
 		}
+		actions = actionList.ToArray();
 	}
 }

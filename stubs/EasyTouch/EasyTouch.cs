@@ -6,6 +6,7 @@ using UnityEngine;
 public class Gesture
 {
 	public int fingerIndex;
+	public Vector2 position;	// the finger's screen position in pixels
 	public Vector2 deltaPosition;	// screen pixels moved since the finger's previous feed
 
 	public GameObject GetCurrentPickedObject() { return EasyTouch.GetCurrentPickedObject(fingerIndex); }
@@ -48,7 +49,7 @@ public class EasyTouch
 	}
 
 	static void Raise(Action<Gesture> handler, int finger, Vector2 delta) {
-		if (handler != null) handler(new Gesture { fingerIndex = finger, deltaPosition = delta });
+		if (handler != null) handler(new Gesture { fingerIndex = finger, position = fingers[finger].pos, deltaPosition = delta });
 	}
 
 	public static GameObject GetCurrentPickedObject(int fingerIndex) {

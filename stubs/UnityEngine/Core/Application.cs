@@ -36,6 +36,11 @@ namespace UnityEngine
 		public static void Quit() => Debug.Log("Application.Quit");
 	}
 
+	public static class SystemInfo
+	{
+		public static string operatingSystem = "Android OS 9 / API-28";
+	}
+
 	// UNITY_SCREEN_WIDTH x UNITY_SCREEN_HEIGHT, else 1080x1920.
 	public static class Screen
 	{
