@@ -678,15 +678,18 @@ public class GameController : MonoBehaviour
         shapePercent = boundaryShape.areaPercentage;
 
         RemoveObjectsOnPiece(removed, cut1, cut2, slicePlanes, force, torque);
-        slashSoundHelper.OnShapeSliced(Vector2.Distance(cut1, cut2));
+        EventManager.ShapeSliced(slicePercent);
+        EndSlash(1, slicePercent);
 
+        slashSoundHelper.OnShapeSliced(Vector2.Distance(cut1, cut2));
         if (gameMode == GameMode.Normal)
         {
             bambooBar.SetPercentage(shapePercent, slicePercent);
         }
-        EventManager.ShapeSliced(slicePercent);
-        bonusController.ThrowBonus(slicePercent, intersection1, intersection2, force);
-        EndSlash(1, slicePercent);
+        if (status == GameStatus.Playing)
+        {
+            bonusController.ThrowBonus(slicePercent, intersection1, intersection2, force);
+        }
     }
 
     /// <summary>
@@ -820,15 +823,17 @@ public class GameController : MonoBehaviour
     private void OnStarHit(Star star)
     {
         levelStats.CollidedWithObject("Star", 1);
-        EventManager.PlayerCollided();
 
         // A shield takes the hit instead.
         if (powerUpContoller.shieldCount > 0)
         {
             powerUpContoller.UseShieldPowerUp();
+            EventManager.PlayerCollided();
             EndSlash(0, 0f);
             return;
         }
+
+        EventManager.PlayerCollided();
 
         soundManager.PlaySlashWrong();
         Shake(0.1f, 0.25f);
@@ -946,6 +951,9 @@ public class GameController : MonoBehaviour
         EventManager.LevelComplete();
         EventManager.LevelEnd();
 
+        LevelCompleteAnimation animation = (Instantiate(assetManager.GetGameObject("Level Complete Animation")) as GameObject).GetComponent<LevelCompleteAnimation>();
+        animation.Play(0.5f, this);
+
         // The energy reward goes by the level's stars, reckoned as the level complete popup does.
         int slashScore, timeScore, percentScore, comboScore;
         Math.CalculateScore(levelStats.slashCount, levelStats.levelTime, levelStats.shapePercentage, levelStats.maxCombo, levelData.settings, levelMode, out slashScore, out timeScore, out percentScore, out comboScore);
@@ -956,9 +964,6 @@ public class GameController : MonoBehaviour
         {
             dataManager.AddEnergy(energyRewards);
         }
-
-        LevelCompleteAnimation animation = (Instantiate(assetManager.GetGameObject("Level Complete Animation")) as GameObject).GetComponent<LevelCompleteAnimation>();
-        animation.Play(0.5f, this);
     }
 
     private void OnLevelCompleteAnimationDidFinish()
