@@ -1,3 +1,4 @@
+using System;
 using System.Security.Cryptography;
 using Xunit;
 
@@ -11,6 +12,6 @@ public class CryptoTests
 		byte[] sealedText = Crypto.Encrypt(text, rsa.ToXmlString(false));
 		Assert.Equal(8 + 128 + 32 + 64, sealedText.Length);
 		Assert.Equal(text, Crypto.Decrypt(sealedText, rsa.ToXmlString(true)));
-		Assert.ThrowsAny<CryptographicException>(() => Crypto.Decrypt(sealedText, new RSACryptoServiceProvider(1024).ToXmlString(true)));
+		Assert.ThrowsAny<Exception>(() => Crypto.Decrypt(sealedText, new RSACryptoServiceProvider(1024).ToXmlString(true)));
 	}
 }

@@ -38,6 +38,7 @@ static class TestSetup
 		Host.Reset();
 		Set(typeof(DataManager), "_instance", null);
 		Set(typeof(OnlineParams), "instance", null);
+		((System.Collections.IDictionary)Get(typeof(AchievementManager), "achievementDataByPlayerId")).Clear();
 		foreach (Type events in new[] { typeof(EventManager), typeof(GSEventManager) })
 			foreach (FieldInfo f in events.GetFields(Hidden))
 				if (typeof(Delegate).IsAssignableFrom(f.FieldType)) f.SetValue(null, null);
@@ -47,24 +48,10 @@ static class TestSetup
 		return DataManager.Instance;
 	}
 
-	/// <summary>
-	/// Sets a field the game's scene or its own code would set (static when target is a Type).
-	/// </summary>
-	public static void Set(object target, string field, object value)
-	{
-		Type type = target as Type ?? target.GetType();
-		type.GetField(field, Hidden).SetValue(target is Type ? null : target, value);
-	}
-
-	public static object Call(object target, string method, params object[] args)
-	{
-		Type type = target as Type ?? target.GetType();
-		return type.GetMethod(method, Hidden).Invoke(target is Type ? null : target, args);
-	}
-
-	public static object Get(object target, string field)
-	{
-		Type type = target as Type ?? target.GetType();
-		return type.GetField(field, Hidden).GetValue(target is Type ? null : target);
-	}
+	// Fields and methods the game's scenes or its own code set and call (static ones when target is a Type).
+	public static void Set(object target, string field, object value) { TypeOf(target).GetField(field, Hidden).SetValue(Instance(target), value); }
+	public static object Get(object target, string field) { return TypeOf(target).GetField(field, Hidden).GetValue(Instance(target)); }
+	public static object Call(object target, string method, params object[] args) { return TypeOf(target).GetMethod(method, Hidden).Invoke(Instance(target), args); }
+	static Type TypeOf(object target) { return target as Type ?? target.GetType(); }
+	static object Instance(object target) { return target is Type ? null : target; }
 }
