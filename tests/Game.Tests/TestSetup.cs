@@ -35,6 +35,25 @@ static class TestSetup
 	/// </summary>
 	public static DataManager StartGame()
 	{
+		Forget();
+		GameObject main = new GameObject("Main");
+		main.AddComponent<MainTimer>();
+		main.AddComponent<MainController>();
+		return DataManager.Instance;
+	}
+
+	/// <summary>
+	/// The game started anew on the same device as the player starts it: the start's own first scene, run for a second.
+	/// </summary>
+	public static void StartPlayer()
+	{
+		Forget();
+		Scenes.Start();
+		Program.Run(1f);
+	}
+
+	static void Forget()
+	{
 		Host.Reset();
 		Set(typeof(DataManager), "_instance", null);
 		Set(typeof(OnlineParams), "instance", null);
@@ -42,10 +61,6 @@ static class TestSetup
 		foreach (Type events in new[] { typeof(EventManager), typeof(GSEventManager) })
 			foreach (FieldInfo f in events.GetFields(Hidden))
 				if (typeof(Delegate).IsAssignableFrom(f.FieldType)) f.SetValue(null, null);
-		GameObject main = new GameObject("Main");
-		main.AddComponent<MainTimer>();
-		main.AddComponent<MainController>();
-		return DataManager.Instance;
 	}
 
 	// Fields and methods the game's scenes or its own code set and call (static ones when target is a Type).
