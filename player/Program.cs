@@ -6,7 +6,8 @@ using UnityEngine;
 /// <summary>
 /// The player: builds the first scene (or the one named by the first argument), runs the engine's
 /// frames and plays the device's screen and touch from commands on standard input, one a line:
-/// wait SECONDS | tap NAME | swipe X1 Y1 X2 Y2 (screen pixels) | show | quit. The game logs to the console.
+/// wait SECONDS | tap NAME | swipe X1 Y1 X2 Y2 (screen pixels) | press LABEL (an OnGUI button) | gizmos (the level
+/// editor's scene view) | show | quit. The game logs to the console. A second argument picks the level editor's level.
 /// With --encrypt-data it only remakes the encrypted game data (see DataTool).
 /// </summary>
 public static class Program
@@ -20,6 +21,7 @@ public static class Program
 			DataTool.EncryptGameData(Environment.CurrentDirectory);
 			return;
 		}
+		Scenes.editorLevel = args.Length > 1 ? int.Parse(args[1]) : 1;
 		Scenes.Start(args.Length > 0 ? args[0] : Scenes.First);
 		Run(1f);
 		for (string line; (line = Console.ReadLine()) != null && line.Trim() != "quit"; )
@@ -34,8 +36,10 @@ public static class Program
 			if (words[0] == "wait" && n.Length == 1) Run(n[0]);
 			else if (words[0] == "tap" && rest != "") Tap(rest);
 			else if (words[0] == "swipe" && n.Length == 4) Touch(new Vector2(n[0], n[1]), new Vector2(n[2], n[3]), 10);
+			else if (words[0] == "press" && rest != "") Press(rest);
+			else if (words[0] == "gizmos") Scenes.EditorView();
 			else if (words[0] == "show") Show();
-			else if (words[0] != "") Console.WriteLine("Commands: wait SECONDS | tap NAME | swipe X1 Y1 X2 Y2 | show | quit");
+			else if (words[0] != "") Console.WriteLine("Commands: wait SECONDS | tap NAME | swipe X1 Y1 X2 Y2 | press LABEL | gizmos | show | quit");
 		}
 		// As the engine does when the application quits.
 		PlayerPrefs.Save();
@@ -105,7 +109,23 @@ public static class Program
 	}
 
 	/// <summary>
-	/// Lists the root objects and, under them, the active objects that display a text or can be tapped.
+	/// A click on the OnGUI button of that label in the next frame; lists the labels OnGUI shows then.
+	/// </summary>
+	static void Press(string label)
+	{
+		GUI.pressedLabel = label;
+		Host.Frame(FrameTime);
+		if (GUI.pressedLabel != null)
+		{
+			GUI.pressedLabel = null;
+			Console.WriteLine("No button \"" + label + "\"");
+			return;
+		}
+		ShowGUI(false);
+	}
+
+	/// <summary>
+	/// Lists the root objects and, under them, the active objects that display a text or can be tapped; then OnGUI.
 	/// </summary>
 	static void Show()
 	{
@@ -114,6 +134,24 @@ public static class Program
 			if (t.parent == null)
 			{
 				Show(t, 0);
+			}
+		}
+		ShowGUI(true);
+	}
+
+	/// <summary>
+	/// What OnGUI drew in the last frame: labels, and buttons (`[press]`) when asked.
+	/// </summary>
+	static void ShowGUI(bool buttons)
+	{
+		string header = "OnGUI\n";
+		foreach (string item in GUI.drawn)
+		{
+			bool button = item.StartsWith("[") && item.EndsWith("]");
+			if (buttons || !button)
+			{
+				Console.WriteLine(header + (button ? "  \"" + item.Substring(1, item.Length - 2) + "\" [press]" : "  \"" + item + "\""));
+				header = "";
 			}
 		}
 	}

@@ -36,6 +36,10 @@ public static partial class Scenes
 		{ "CNLevelStartPopupContent.stars", 3 },
 		{ "CNLevelStartPopupContent.starContainers", 3 },
 		{ "Tip.tipSprite", 6 },
+		{ "CNLevelCompletePopupContent.stars", 3 },
+		{ "CNLevelCompletePopupContent.starBgs", 3 },
+		{ "CNLevelCompletePopupContent.starParticles", 3 },
+		{ "CNLevelCompletePopupContent.soundStars", 3 },
 	};
 
 	/// <summary>
@@ -110,6 +114,9 @@ public static partial class Scenes
 			case First: Splash(); break;
 			case "Loader": Loader(); break;
 			case "Menu": Menu(); break;
+			case "LevelEditor": LevelEditorScene(); break;
+			case "SDKDemoMain": Root<SDKDemoMain>("SDK Demo"); break;
+			case "Yodo1Test": Root<Yodo1Test>("Yodo1 Test"); break;
 			default: Debug.LogError("No such scene: " + sceneName); return;
 		}
 		Activate();

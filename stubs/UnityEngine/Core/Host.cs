@@ -26,7 +26,8 @@ namespace UnityEngine
 		static float fixedLag;
 
 		// Runs one frame: Start of new scripts, FixedUpdate steps, Update, coroutines, due Invokes, LateUpdate,
-		// due destroys, then a requested scene load. Time advances by deltaTime (scaled by Time.timeScale) first.
+		// OnGUI (one pass, GUI.drawn anew), due destroys, then a requested scene load. Time advances by deltaTime
+		// (scaled by Time.timeScale) first.
 		public static void Frame(float deltaTime)
 		{
 			Time.Advance(deltaTime);
@@ -46,6 +47,8 @@ namespace UnityEngine
 					if (mi != null) Run(mi, i.owner, null); else Debug.LogError("Trying to Invoke method: " + i.owner.GetType().Name + "." + i.name + " couldn't be called.");
 				}
 			Each("LateUpdate");
+			GUI.drawn.Clear();
+			Each("OnGUI");
 			for (List<KeyValuePair<Object, float>> due; (due = destroys.FindAll(d => d.Value <= Time.time)).Count > 0; )
 				foreach (var d in due) { destroys.Remove(d); if (d.Key) d.Key.Kill(); }
 			if (pendingScene != null) LoadScene();

@@ -6,14 +6,19 @@ namespace UnityEngine
 	public static class GUI
 	{
 		// Host hook: set to a button's text to have that button (GUI or GUILayout) report one click.
+		// (Labels are compared without their outer spaces.)
 		public static string pressedLabel;
 
+		// Host hook: what OnGUI drew in the frame, in order: labels as their text, buttons as "[text]".
+		public static readonly List<string> drawn = new List<string>();
+
 		public static bool Button(Rect position, string text) => Pressed(text);
-		public static void Label(Rect position, string text, GUIStyle style) { }
+		public static void Label(Rect position, string text, GUIStyle style) => drawn.Add(text);
 
 		internal static bool Pressed(string text)
 		{
-			if (pressedLabel == null || pressedLabel != text) return false;
+			drawn.Add("[" + text + "]");
+			if (pressedLabel == null || pressedLabel.Trim() != text.Trim()) return false;
 			pressedLabel = null;
 			return true;
 		}
@@ -26,7 +31,7 @@ namespace UnityEngine
 		public static GUILayoutOption Width(float width) => new GUILayoutOption();
 		public static GUILayoutOption Height(float height) => new GUILayoutOption();
 		public static bool Button(string text, params GUILayoutOption[] options) => GUI.Pressed(text);
-		public static void Label(string text, params GUILayoutOption[] options) { }
+		public static void Label(string text, params GUILayoutOption[] options) => GUI.drawn.Add(text);
 		public static void Space(float pixels) { }
 		public static void FlexibleSpace() { }
 		public static void BeginHorizontal(string style, params GUILayoutOption[] options) { }
