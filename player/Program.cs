@@ -6,8 +6,9 @@ using UnityEngine;
 /// <summary>
 /// The player: builds the first scene (or the one named by the first argument), runs the engine's
 /// frames and plays the device's screen and touch from commands on standard input, one a line:
-/// wait SECONDS | tap NAME | swipe X1 Y1 X2 Y2 (screen pixels) | press LABEL (an OnGUI button) | gizmos (the level
-/// editor's scene view) | show | quit. The game logs to the console. A second argument picks the level editor's level.
+/// wait SECONDS | tap NAME | swipe X1 Y1 X2 Y2 (screen pixels) | press LABEL (an OnGUI button) | type TEXT (into the
+/// text fields on screen) | gizmos (the level editor's scene view) | show | quit. The game logs to the console. A second
+/// argument picks the level editor's level.
 /// With --encrypt-data it only remakes the encrypted game data (see DataTool).
 /// </summary>
 public static class Program
@@ -37,9 +38,10 @@ public static class Program
 			else if (words[0] == "tap" && rest != "") Tap(rest);
 			else if (words[0] == "swipe" && n.Length == 4) Touch(new Vector2(n[0], n[1]), new Vector2(n[2], n[3]), 10);
 			else if (words[0] == "press" && rest != "") Press(rest);
+			else if (words[0] == "type") Array.ForEach(UnityEngine.Object.FindObjectsOfType<UnityEngine.UI.InputField>(), field => field.text = rest);
 			else if (words[0] == "gizmos") Scenes.EditorView();
 			else if (words[0] == "show") Show();
-			else if (words[0] != "") Console.WriteLine("Commands: wait SECONDS | tap NAME | swipe X1 Y1 X2 Y2 | press LABEL | gizmos | show | quit");
+			else if (words[0] != "") Console.WriteLine("Commands: wait SECONDS | tap NAME | swipe X1 Y1 X2 Y2 | press LABEL | type TEXT | gizmos | show | quit");
 		}
 		// As the engine does when the application quits.
 		PlayerPrefs.Save();

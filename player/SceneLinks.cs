@@ -140,7 +140,7 @@ public static partial class Scenes
 
 	/// <summary>
 	/// Runs the script's setup, then fills its unset links (public or [SerializeField] fields of a
-	/// Component type, GameObject or Sprite, and arrays and lists of them). A script held by an ancestor or
+	/// Component type, GameObject, Sprite or Material, and arrays and lists of them). A script held by an ancestor or
 	/// by a root object of the scene is linked to (a prefab links only its own objects); anything else gets
 	/// a fresh child holding it. Null arrays and lists get their size from `counts` (else none). Buttons
 	/// made here send to the linking script and are named after their field.
@@ -209,14 +209,14 @@ public static partial class Scenes
 
 	static bool Linkable(Type t)
 	{
-		return t == typeof(GameObject) || t == typeof(Sprite) || (typeof(Component).IsAssignableFrom(t) && !t.IsAbstract);
+		return t == typeof(GameObject) || t == typeof(Sprite) || t == typeof(Material) || (typeof(Component).IsAssignableFrom(t) && !t.IsAbstract);
 	}
 
 	static object Resolve(Component owner, string field, Type type, int depth, ref int buttons)
 	{
-		if (type == typeof(Sprite))
+		if (type == typeof(Sprite) || type == typeof(Material))
 		{
-			return blank;
+			return type == typeof(Sprite) ? (object)blank : new Material { name = field };
 		}
 		bool script = typeof(MonoBehaviour).IsAssignableFrom(type) && type.Namespace == null;
 		GameObject top = owner.gameObject;

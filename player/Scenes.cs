@@ -26,6 +26,13 @@ public static partial class Scenes
 		{ "SettingsPopupContent.buttonBatterySaveMode", "BatterySave" },
 		{ "CNLevelStartPopupContent.btnPlay", "PlayCostEnergy" },
 		{ "DashboardCell.button", "Plus" },
+		{ "CNPausePopupContent.btnEndGame", "End Game" },
+		{ "CNSaveMeContent.rewardVideoButton", "PlayRewardedVideo" },
+		{ "BossBoosterHelperPopupContent.buttonBooster_1", "BoosterPurchase1" },
+		{ "BossBoosterHelperPopupContent.buttonBooster_2", "BoosterPurchase2" },
+		{ "BossBoosterPopupContent.boosterButton1", "BoosterPurchase0" },
+		{ "BossBoosterPopupContent.boosterButton2", "BoosterPurchase1" },
+		{ "BossBoosterPopupContent.boosterButton3", "BoosterPurchase2" },
 	};
 
 	/// <summary>
@@ -53,6 +60,13 @@ public static partial class Scenes
 		{ typeof(CNMiscSpriteLib), c => ((CNMiscSpriteLib)c).mainMenuSpritesList = new List<MiscSpriteVO>(
 			Array.ConvertAll("Logo CN,Logo CN TW,Logo EN".Split(','), name => new MiscSpriteVO { name = name, sprite = blank })) },
 		{ typeof(Tip), c => ((Tip)c).labelModle = Add<TMPro.TextMeshPro>(Make("labelModle", c.transform)).gameObject },
+		{ typeof(TargetPercentShowcase), c =>
+			{
+				var bar = (TargetPercentShowcase)c;
+				bar.targetBar = Add<MeshFilter>(Make("targetBar", c.transform)).gameObject;
+				bar.glowBar = Add<MeshFilter>(Make("glowBar", c.transform)).gameObject;
+			}
+		},
 		{ typeof(TutorialMapFirstLevel), c =>
 			{
 				var tutorial = (TutorialMapFirstLevel)c;
@@ -114,6 +128,7 @@ public static partial class Scenes
 			case First: Splash(); break;
 			case "Loader": Loader(); break;
 			case "Menu": Menu(); break;
+			case "Game": Game(); break;
 			case "LevelEditor": LevelEditorScene(); break;
 			case "SDKDemoMain": Root<SDKDemoMain>("SDK Demo"); break;
 			case "Yodo1Test": Root<Yodo1Test>("Yodo1 Test"); break;
@@ -233,6 +248,7 @@ public static partial class Scenes
 	/// </summary>
 	static PopupController Popups()
 	{
+		PopupLinks();
 		PopupController controller = Root<PopupController>("Popup Controller");
 		controller.smallPopupPrefab = PopupPrefab(PopupType.Small);
 		controller.midPopupPrefab = PopupPrefab(PopupType.Medium);

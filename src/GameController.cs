@@ -345,6 +345,7 @@ public class GameController : MonoBehaviour
         isPaused = false;
         isLevelEnded = false;
         ApplySpeed();
+        bonusController.SetInteractionEnabled(true);
         EventManager.GameStart();
 
         if (!arePreBoostersUsed)
@@ -561,7 +562,7 @@ public class GameController : MonoBehaviour
         intersections.Clear();
         boundaryShape.GetSegmentIntersectionPoints(lastTouchPoint, point, ref intersections);
 
-        if (isTouchInShape && intersections.Count > 0)
+        if (isTouchInShape && intersections.Count > 0 && !boundaryShape.PointIsInside(point))
         {
             isTouchInShape = false;
             slashSoundHelper.OnShapeIntersectionEnd();

@@ -57,6 +57,7 @@ static class TestSetup
 		Host.Reset();
 		Set(typeof(DataManager), "_instance", null);
 		Set(typeof(OnlineParams), "instance", null);
+		Set(typeof(SceneManager), "sceneArguments", null);
 		((System.Collections.IDictionary)Get(typeof(AchievementManager), "achievementDataByPlayerId")).Clear();
 		foreach (Type events in new[] { typeof(EventManager), typeof(GSEventManager) })
 			foreach (FieldInfo f in events.GetFields(Hidden))
