@@ -17,7 +17,7 @@ public static partial class Scenes
 	const string GameObjects = "Iron Edge=IronEdge+ObstacleShape,Electric Pod=ElectricPod,Level Complete Animation=LevelCompleteAnimation+Animator,"
 		+ "Dragon Breath Wind=DragonBreathWind+ParticleSystem,Slash Count Warning=SlashCountWarning,Ice Block=PowerUpIceBlock+GameSoundPlayer+AudioSource,"
 		+ "Star Explosion=StarExplosionHelper,Doom Star Explosion,Thunderbolt Anim,Obstacle Smoke=ObstacleSmoke+ParticleSystem,"
-		+ "Obstalce Electricity=ObstacleElectricity+ParticleSystem+ParticleDestroyer,Shield Use Animation,Obstacle Select Point=ObstacleSelectPoint,"
+		+ "Obstalce Electricity=ObstacleElectricity+ParticleSystem+ParticleDestroyer,Shield Use Animation=PowerUpShieldUseAnimation,Obstacle Select Point=ObstacleSelectPoint,"
 		+ "Shield Counter Info=ShieldCounterInfo,Power Slash Info=PowerSlashInfo,Bonus Reminder Hand=Animator,Bonus Select Animation,Bamboo Bonus Anim";
 
 	const string StarPrefabs = "Standard=Star,Fast=FastStar,Big=BigStar,Saw=SawStar,Bamboo=BambooStar";
@@ -27,10 +27,18 @@ public static partial class Scenes
 	static void Game()
 	{
 		counts["LevelCompleteAnimation.flags"] = 3;
+		counts["PowerUpShieldUseAnimation.pieces"] = 4;
 		setups[typeof(BossAnimator)] = c => Add<Animator>(c.gameObject);
 		setups[typeof(ObstacleShape)] = c => ((ObstacleShape)c).meshSettings = new MeshCreatorSettings { baseHeight = 0.1f, bevelHeight = 0.05f, upperHeight = 0.1f, upperInset = 0f, cornerBevel = 0.02f };
 		setups[typeof(BossSmoke)] = c => ((BossSmoke)c).attackPrefab = SmokeAttack();
 		setups[typeof(BossGeneral)] = c => ((BossGeneral)c).smokeAttackPrefab = SmokeAttack();
+		setups[typeof(TutorialWrongSlashAsset)] = c =>
+		{
+			var hint = (TutorialWrongSlashAsset)c;
+			hint.labelContainer = Make("Labels", c.transform);
+			(hint.label1 = Add<TMPro.TextMeshPro>(Make("label1", hint.labelContainer.transform))).text = "Wrong slash";
+			(hint.label2 = Add<TMPro.TextMeshPro>(Make("label2", hint.labelContainer.transform, new Vector3(0f, -0.4f, 0f)))).text = "Not through the star";
+		};
 		setups[typeof(ElectricPod)] = c =>
 		{
 			((ElectricPod)c).electricityPrefab = Prefab<PodElectricity>("Pod Electricity").gameObject;
@@ -63,7 +71,7 @@ public static partial class Scenes
 		game.bossLifeBar = Bar<SliceBar>("Boss Life Bar");
 		GameBoard board = Root<GameBoard>("Game Board");
 		board.transform.position = new Vector3(0f, -4.6f, 0f);
-		BoosterConfirmPopup confirm = Prefab<BoosterConfirmPopup>("Booster Confirm Popup");
+		BoosterConfirmPopup confirm = Prefab<BoosterConfirmPopup>("Booster Confirm Popup", ConfirmPopup);
 		board.confirmPopupPrefab = confirm.gameObject;
 		// Its buttons, labelled in its Awake before their own, show no icon.
 		foreach (StandardButton button in new[] { confirm.buttonOk, confirm.buttonCancel })
@@ -89,13 +97,14 @@ public static partial class Scenes
 				button.sprites.Add(new BoosterButtonSprite { boosterType = any, activeSprite = blank, passiveSprite = blank });
 			}
 			board.boosterButtons.Add(button);
+			Add<BoosterName>(button.gameObject);
 		}
 		PowerUpController powerUps = Root<PowerUpController>("Power Up Controller");
 		powerUps.timerPrefab = Prefab<PowerUpHudTimer>("Power Up Timer", t => Add<Animator>(t.gameObject)).gameObject;
 		powerUps.counterPrefab = Prefab<PowerUpHudCounter>("Power Up Counter", t => Add<Animator>(t.gameObject)).gameObject;
 		// The animation shown for each booster used.
 		powerUps.powerupShowPrefab = Prefab<PowerUpShowController>("Power Up Show", show => SetHidden(show, typeof(PowerUpShowController), "prefabs",
-			new List<BoosterType>(GameBoard.boosterDisplayOrder).ConvertAll(type => new PowerUpShowItem(type, Prefab("Power Up Show " + type,
+			new List<BoosterType>(GameBoard.boosterDisplayOrder) { BoosterType.ExtraSlash, BoosterType.ExtraBamboo }.ConvertAll(type => new PowerUpShowItem(type, Prefab("Power Up Show " + type,
 				type == BoosterType.Shield ? typeof(PowerUpShieldShowAnimation) : typeof(PowerUpShowAnimation)).gameObject, Vector3.zero, false, false)))).gameObject;
 		Root<BoosterController>("Booster Controller");
 		Root<BonusController>("Bonus Controller");
@@ -120,6 +129,35 @@ public static partial class Scenes
 		}
 		Assets(assets, "bonuses", bonuses);
 		Materials(assets);
+	}
+
+	/// <summary>
+	/// The popup's background, icon and buttons slide and show with its `popup` object.
+	/// </summary>
+	static void ConfirmPopup(BoosterConfirmPopup confirm)
+	{
+		confirm.popup = Make("Popup", confirm.transform);
+		confirm.bg = Make("Bg", confirm.popup.transform);
+		confirm.icon = Make("Icon", confirm.popup.transform).GetComponent<SpriteRenderer>();
+		confirm.buttonCancel = Add<StandardButton>(Make("Cancel", confirm.popup.transform, new Vector3(-1.5f, 0f, -0.1f)));
+		confirm.buttonOk = Add<StandardButton>(Make("Ok", confirm.popup.transform, new Vector3(1.5f, 0f, -0.1f)));
+		Send(confirm.buttonCancel, "Cancel", confirm.gameObject);
+		Send(confirm.buttonOk, "Ok", confirm.gameObject);
+	}
+
+	/// <summary>
+	/// What tells a booster button apart on the screen (its icon): it is named after the booster it holds.
+	/// </summary>
+	class BoosterName : MonoBehaviour
+	{
+		void Update()
+		{
+			BoosterType type = GetComponent<BoosterButton>().boosterType;
+			if (type != BoosterType.None)
+			{
+				name = "Booster " + type;
+			}
+		}
 	}
 
 	static T Bar<T>(string name) where T : SliceBar

@@ -377,6 +377,9 @@ public class GameController : MonoBehaviour
                     case PreBoosterType.Bomb:
                         powerUpContoller.UseBombPowerUp(false);
                         break;
+                    case PreBoosterType.PowerSlash:
+                        powerUpContoller.UsePowerSlashPowerUp();
+                        break;
                     case PreBoosterType.Thunderbolt:
                         if (ironEdges.Count > 0)
                         {
