@@ -1,0 +1,186 @@
+using System;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+using Object = UnityEngine.Object;
+
+/// <summary>
+/// Boosters in a level, played as a user from the start's own scenes: the booster buttons on the board, their
+/// confirm popup and the popups that sell them.
+/// </summary>
+public class BoosterTests
+{
+	/// <summary>
+	/// A player (the data's tutorials done) who finished the levels before this one and holds these boosters
+	/// ("type, count" pairs), in its game.
+	/// </summary>
+	static GameController Play(int level, LevelMode mode, int hardCoins, params object[] boosters)
+	{
+		TestSetup.NewDevice();
+		DataManager data = TestSetup.StartGame();
+		foreach (TutorialData tutorial in data.tutorialsData)
+			data.TutorialCompleted(tutorial.name);
+		for (int done = 1; done < (mode == LevelMode.Ninja ? 11 : level); done++)
+			data.LevelComplete(Level.mainLevelSetName, LevelMode.Casual, done, 10000, 3, 0);
+		for (int done = 1; done < level && mode == LevelMode.Ninja; done++)
+			data.LevelComplete(Level.mainLevelSetName, LevelMode.Ninja, done, 10000, 3, 0);
+		data.isNinjaLevelsTutorialShowed = true;
+		data.hardCoin = hardCoins;
+		for (int i = 0; i < boosters.Length; i += 2)
+		{
+			data.BoosterUnlocked((BoosterType)boosters[i]);
+			data.ChangeInGameItemCount(Item((BoosterType)boosters[i]), (int)boosters[i + 1]);
+		}
+		PlayerPrefs.Save();
+		TestSetup.StartPlayer();
+		Tap("Play");
+		if (mode == LevelMode.Ninja)
+		{
+			Tap("Ninja");
+			Program.Run(1f);
+		}
+		Tap("Level - " + level, "PlayCostEnergy");
+		if (Opened("Booster Unlock"))
+		{
+			Tap("Collect");
+			Program.Run(0.5f);
+		}
+		return Object.FindObjectOfType<GameController>();
+	}
+
+	static InGameItem Item(BoosterType type)
+	{
+		return DataManager.Instance.GetInGameItem(InGameItemKeys.GetBoosterKey(type));
+	}
+
+	static void Tap(params string[] names)
+	{
+		foreach (string name in names)
+		{
+			Assert.True(Program.Tap(name), name);
+			Program.Run(1f);
+		}
+	}
+
+	static bool Opened(string popup)
+	{
+		return GameObject.Find("Popup - " + popup) != null;
+	}
+
+	/// <summary>
+	/// A finger across the whole shape along the line x = at (vertical) or y = at, in the shape's plane.
+	/// </summary>
+	static void Swipe(GameController game, bool vertical, float at)
+	{
+		Func<float, Vector2> screen = s => GameController.cameraPerspective.WorldToScreenPoint(
+			new Vector3(vertical ? at : s, vertical ? s : at, game.boundaryShape.frontZ));
+		Program.Touch(screen(-3.5f), screen(3.5f), 4);
+		Program.Run(0.3f);
+	}
+
+	/// <summary>
+	/// A thin slice off the shape's side with the most room from the (moving) stars, once they are clear of it.
+	/// </summary>
+	static void SliceOffEdge(GameController game)
+	{
+		for (int i = 0; i < 100; i++)
+		{
+			var points = game.boundaryShape.shapePoints;
+			float[] at = { points.Max(p => p.x) - 0.2f, points.Min(p => p.x) + 0.2f, points.Max(p => p.y) - 0.2f, points.Min(p => p.y) + 0.2f };
+			float[] room = { at[0] - game.stars.Max(s => s.position.x), game.stars.Min(s => s.position.x) - at[1],
+				at[2] - game.stars.Max(s => s.position.y), game.stars.Min(s => s.position.y) - at[3] };
+			int side = Array.IndexOf(room, room.Max());
+			if (room[side] > 1f)
+			{
+				Swipe(game, side < 2, at[side]);
+				return;
+			}
+			Program.Run(0.03f);
+		}
+	}
+
+	[Fact]
+	public void ABoosterUsedTakesOneAndActsOnTheLevelThenWithNoneLeftItsPurchaseEndsUnpaid()
+	{
+		GameController game = Play(4, LevelMode.Casual, 100, BoosterType.Bomb, 1, BoosterType.Shield, 1);
+		Assert.Equal(2, game.stars.Count);
+
+		// A bomb blows up one of the two stars.
+		Tap("Booster Bomb");
+		Assert.Equal(0, Item(BoosterType.Bomb).count);
+		Assert.Single(game.stars);
+
+		// A shield takes the hit of a slash through the star, and the level goes on.
+		Tap("Booster Shield");
+		Assert.Equal(0, Item(BoosterType.Shield).count);
+		Assert.Equal(1, game.powerUpContoller.shieldCount);
+		Program.Run(0.5f);
+		Swipe(game, false, game.stars[0].position.y);
+		Assert.Equal(0, game.powerUpContoller.shieldCount);
+		Assert.False(Opened("Save Me") || Opened("Level Failed"));
+
+		// None left: the buy popup sells it for money, which the billing leaves unpaid.
+		Tap("Booster Shield");
+		Assert.True(Opened("Booster Buy"));
+		Tap("Carriers Button");
+		Assert.True(Opened("Error"));
+		Assert.Equal(0, Item(BoosterType.Shield).count);
+	}
+
+	[Fact]
+	public void AThunderboltRemovesTheObstacleChosenOnConfirm()
+	{
+		GameController game = Play(9, LevelMode.Casual, 100, BoosterType.Thunderbolt, 1);
+		Assert.Single(game.obstacles);
+
+		Tap("Booster Thunderbolt");
+		Assert.Single(game.obstacles);
+		Tap("Ok");
+		Assert.Empty(game.obstacles);
+		Assert.Equal(0, Item(BoosterType.Thunderbolt).count);
+	}
+
+	[Fact]
+	public void ABonusThrownByABigCutAndTappedGivesItsPower()
+	{
+		GameController game = Play(6, LevelMode.Casual, 100);
+		Assert.Equal(2, game.stars.Count);
+
+		// The top or the bottom of the shape (over a quarter of it) cut off clear of the stars throws the level's bomb bonus.
+		for (int i = 0; i < 300 && game.stars.Max(s => s.position.y) > -0.05f && game.stars.Min(s => s.position.y) < 0.05f; i++)
+			Program.Run(0.03f);
+		Swipe(game, false, game.stars.Max(s => s.position.y) < 0f ? 0.6f : -0.6f);
+		Program.Run(1.5f);
+		Tap("Bonus - Bomb");
+		Assert.Single(game.stars);
+	}
+
+	[Fact]
+	public void AnExtraSlashBoughtWithCoinsAddsSlashesWhileShortOfCoinsNothingChanges()
+	{
+		GameController game = Play(2, LevelMode.Ninja, 3);
+		for (int i = 0; i < 8 && (int)TestSetup.Get(game, "slashesLeft") > 0; i++)
+			SliceOffEdge(game);
+		Program.Run(1f);
+		Assert.True(Opened("Extra Slash Buy"));
+		Assert.Equal(0, TestSetup.Get(game, "slashesLeft"));
+
+		// Short of coins: the coin shop opens and nothing is spent or added.
+		Tap("Purchase");
+		Assert.True(Opened("Hard Coin Buy"));
+		Assert.Equal(3, DataManager.Instance.hardCoin);
+		Assert.Equal(0, TestSetup.Get(game, "slashesLeft"));
+
+		// With the coins: the slashes are added, the coins taken and the game goes on.
+		Tap("Close");
+		Assert.False(Opened("Hard Coin Buy"));
+		Assert.True(Opened("Extra Slash Buy"));
+		DataManager.Instance.hardCoin = 100;
+		Tap("Purchase");
+		Assert.False(Opened("Extra Slash Buy"));
+		Assert.Equal(BoosterController.extraSlashCount, TestSetup.Get(game, "slashesLeft"));
+		Assert.InRange(DataManager.Instance.hardCoin, 94, 95);
+		SliceOffEdge(game);
+		Assert.Equal(BoosterController.extraSlashCount - 1, TestSetup.Get(game, "slashesLeft"));
+	}
+}
