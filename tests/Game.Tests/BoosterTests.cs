@@ -3,6 +3,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
+using static TestSetup;
 
 /// <summary>
 /// Boosters in a level, played as a user from the start's own scenes: the booster buttons on the board, their
@@ -53,31 +54,6 @@ public class BoosterTests
 		return DataManager.Instance.GetInGameItem(InGameItemKeys.GetBoosterKey(type));
 	}
 
-	static void Tap(params string[] names)
-	{
-		foreach (string name in names)
-		{
-			Assert.True(Program.Tap(name), name);
-			Program.Run(1f);
-		}
-	}
-
-	static bool Opened(string popup)
-	{
-		return GameObject.Find("Popup - " + popup) != null;
-	}
-
-	/// <summary>
-	/// A finger across the whole shape along the line x = at (vertical) or y = at, in the shape's plane.
-	/// </summary>
-	static void Swipe(GameController game, bool vertical, float at)
-	{
-		Func<float, Vector2> screen = s => GameController.cameraPerspective.WorldToScreenPoint(
-			new Vector3(vertical ? at : s, vertical ? s : at, game.boundaryShape.frontZ));
-		Program.Touch(screen(-3.5f), screen(3.5f), 4);
-		Program.Run(0.3f);
-	}
-
 	/// <summary>
 	/// A thin slice off the shape's side with the most room from the (moving) stars, once they are clear of it.
 	/// </summary>
@@ -92,7 +68,7 @@ public class BoosterTests
 			int side = Array.IndexOf(room, room.Max());
 			if (room[side] > 1f)
 			{
-				Swipe(game, side < 2, at[side]);
+				Swipe(side >= 2, at[side], 4);
 				return;
 			}
 			Program.Run(0.03f);
@@ -115,7 +91,7 @@ public class BoosterTests
 		Assert.Equal(0, Item(BoosterType.Shield).count);
 		Assert.Equal(1, game.powerUpContoller.shieldCount);
 		Program.Run(0.5f);
-		Swipe(game, false, game.stars[0].position.y);
+		Swipe(true, game.stars[0].position.y, 4);
 		Assert.Equal(0, game.powerUpContoller.shieldCount);
 		Assert.False(Opened("Save Me") || Opened("Level Failed"));
 
@@ -149,7 +125,7 @@ public class BoosterTests
 		// The top or the bottom of the shape (over a quarter of it) cut off clear of the stars throws the level's bomb bonus.
 		for (int i = 0; i < 300 && game.stars.Max(s => s.position.y) > -0.05f && game.stars.Min(s => s.position.y) < 0.05f; i++)
 			Program.Run(0.03f);
-		Swipe(game, false, game.stars.Max(s => s.position.y) < 0f ? 0.6f : -0.6f);
+		Swipe(true, game.stars.Max(s => s.position.y) < 0f ? 0.6f : -0.6f, 4);
 		Program.Run(1.5f);
 		Tap("Bonus - Bomb");
 		Assert.Single(game.stars);

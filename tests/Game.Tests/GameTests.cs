@@ -3,6 +3,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
+using static TestSetup;
 
 /// <summary>
 /// Levels played as a user from the start's own scenes: Play on the menu, the level's point on the map, the
@@ -31,31 +32,6 @@ public class GameTests
 		return Object.FindObjectOfType<GameController>();
 	}
 
-	static void Tap(params string[] names)
-	{
-		foreach (string name in names)
-		{
-			Assert.True(Program.Tap(name), name);
-			Program.Run(1.5f);
-		}
-	}
-
-	static bool Opened(string popup)
-	{
-		return GameObject.Find("Popup - " + popup) != null;
-	}
-
-	/// <summary>
-	/// A finger across the shape along the line through `at` (horizontal or vertical), from off the shape to off it.
-	/// </summary>
-	static void Swipe(GameController game, bool horizontal, float at)
-	{
-		Func<float, Vector2> screen = s => GameController.cameraPerspective.WorldToScreenPoint(
-			new Vector3(horizontal ? s : at, horizontal ? at : s, game.boundaryShape.frontZ));
-		Program.Touch(screen(-3.5f), screen(3.5f), 10);
-		Program.Run(0.3f);
-	}
-
 	/// <summary>
 	/// A cut clear of the (moving) star, on its side with the most shape.
 	/// </summary>
@@ -65,7 +41,7 @@ public class GameTests
 		var points = game.boundaryShape.shapePoints;
 		float[] room = { points.Max(p => p.y) - star.y, star.y - points.Min(p => p.y), points.Max(p => p.x) - star.x, star.x - points.Min(p => p.x) };
 		int side = Array.IndexOf(room, room.Max());
-		Swipe(game, side < 2, (side < 2 ? star.y : star.x) + (side % 2 == 0 ? 1.1f : -1.1f));
+		Swipe(side < 2, (side < 2 ? star.y : star.x) + (side % 2 == 0 ? 1.1f : -1.1f));
 	}
 
 	[Fact]
@@ -93,7 +69,7 @@ public class GameTests
 	public void ASlashThroughAStarLosesTheLevel()
 	{
 		GameController game = Play(1);
-		Swipe(game, true, game.stars[0].position.y);
+		Swipe(true, game.stars[0].position.y);
 		Assert.Equal(1, game.levelStats.levelFailByCollideCount);
 		Assert.True(Opened("Save Me") || Opened("Level Failed"));
 	}

@@ -1,6 +1,7 @@
 using System;
 using UnityEngine;
 using Xunit;
+using static TestSetup;
 
 /// <summary>
 /// The map's and the menu's popups, played as a user from the start's own scenes.
@@ -27,20 +28,6 @@ public class PopupTests
 		Assert.True(Program.Tap("Play"));
 		Program.Run(2f);
 		return DataManager.Instance;
-	}
-
-	static bool Opened(string popup)
-	{
-		return GameObject.Find("Popup - " + popup) != null;
-	}
-
-	static void Tap(params string[] names)
-	{
-		foreach (string name in names)
-		{
-			Assert.True(Program.Tap(name), name);
-			Program.Run(1f);
-		}
 	}
 
 	[Fact]

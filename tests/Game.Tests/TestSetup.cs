@@ -64,6 +64,34 @@ static class TestSetup
 				if (typeof(Delegate).IsAssignableFrom(f.FieldType)) f.SetValue(null, null);
 	}
 
+	/// <summary>
+	/// Taps each named object in turn, as a user would, a second apart.
+	/// </summary>
+	public static void Tap(params string[] names)
+	{
+		foreach (string name in names)
+		{
+			Assert.True(Program.Tap(name), name);
+			Program.Run(1f);
+		}
+	}
+
+	public static bool Opened(string popup)
+	{
+		return GameObject.Find("Popup - " + popup) != null;
+	}
+
+	/// <summary>
+	/// A finger across the shape in play along the line at `at` (horizontal or vertical), from off the shape to off it.
+	/// </summary>
+	public static void Swipe(bool horizontal, float at, int frames = 10)
+	{
+		float z = UnityEngine.Object.FindObjectOfType<GameController>().boundaryShape.frontZ;
+		Func<float, Vector2> screen = s => GameController.cameraPerspective.WorldToScreenPoint(new Vector3(horizontal ? s : at, horizontal ? at : s, z));
+		Program.Touch(screen(-3.5f), screen(3.5f), frames);
+		Program.Run(0.3f);
+	}
+
 	// Fields and methods the game's scenes or its own code set and call (static ones when target is a Type).
 	public static void Set(object target, string field, object value) { TypeOf(target).GetField(field, Hidden).SetValue(Instance(target), value); }
 	public static object Get(object target, string field) { return TypeOf(target).GetField(field, Hidden).GetValue(Instance(target)); }

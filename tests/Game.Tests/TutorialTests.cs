@@ -1,5 +1,6 @@
 using UnityEngine;
 using Xunit;
+using static TestSetup;
 
 /// <summary>
 /// The first level's tutorial, played as a new player from the start's own scenes: Play, the level's point on
@@ -11,23 +12,8 @@ public class TutorialTests
 	{
 		TestSetup.NewDevice();
 		TestSetup.StartPlayer();
-		foreach (string name in new[] { "Play", "Level - 1", "PlayCostEnergy" })
-		{
-			Assert.True(Program.Tap(name), name);
-			Program.Run(1f);
-		}
+		Tap("Play", "Level - 1", "PlayCostEnergy");
 		return Object.FindObjectOfType<GameController>().tutorialManager;
-	}
-
-	/// <summary>
-	/// A finger across the shape along the horizontal line at y, from off the shape to off it.
-	/// </summary>
-	static void Swipe(float y)
-	{
-		float z = Object.FindObjectOfType<GameController>().boundaryShape.frontZ;
-		Program.Touch(GameController.cameraPerspective.WorldToScreenPoint(new Vector3(-3.5f, y, z)),
-			GameController.cameraPerspective.WorldToScreenPoint(new Vector3(3.5f, y, z)), 10);
-		Program.Run(0.3f);
 	}
 
 	[Fact]
@@ -42,7 +28,7 @@ public class TutorialTests
 		// The star bounces about the shape (at a random angle); the slash is made while it is clear of the line.
 		Star star = Object.FindObjectOfType<GameController>().stars[0];
 		TestSetup.Set(star, "_position", new Vector3(0f, slash.point1.y - 2f, star.position.z));
-		Swipe(slash.point1.y);
+		Swipe(true, slash.point1.y);
 		Assert.False(tutorial.hasActiveTutorial);
 		Assert.Null(Object.FindObjectOfType<CNTutorialLable>());
 		Assert.True(DataManager.Instance.IsTutorialCompleted("Slash"));
@@ -59,7 +45,7 @@ public class TutorialTests
 		TutorialAction slash = tutorial.currentAction;
 		Assert.NotNull(Object.FindObjectOfType<TutorialWrongSlashAsset>());
 
-		Swipe(-1f);
+		Swipe(true, -1f);
 		Assert.Same(slash, tutorial.currentAction);
 		Assert.NotNull(Object.FindObjectOfType<TutorialWrongSlashAsset>());
 		Assert.False(DataManager.Instance.IsTutorialCompleted("Slash"));
