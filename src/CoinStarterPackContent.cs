@@ -49,7 +49,13 @@ public class CoinStarterPackContent : PopupContent {
     /// The result says whether the store can take the purchase now; false shows an error popup.
     /// </summary>
     private bool PurchaseStarterPack() {
-      return true;
+        if (purchaseStatus == PurchaseStatus.Done || !GameAPI.Instance.CanMakeIAP) {
+            return false;
+        }
+
+        // Trying is set first: the receipt and validation callbacks below act only in that state.
+        purchaseStatus = PurchaseStatus.Trying;
+        return GameAPI.Instance.BuyGiftPack(DataManager.Instance.coinStaterPackSettings.realPriceIAPKey, PayType.carriers);
     }
 
     private void PurchaseCompleted(bool succesfully) {
@@ -109,6 +115,15 @@ public class CoinStarterPackContent : PopupContent {
     }
 
     private void OnIAPPurchaseSucceed(DLPurchase purchase) {
+        if (purchaseStatus != PurchaseStatus.Trying || purchaseReceipt == null || purchase.receipt != purchaseReceipt) {
+            return;
+        }
+
+        purchaseStatus = PurchaseStatus.Done;
+        PurchaseCompleted(true);
+        purchaseReceipt = null;
+
+        LogEvent("PurchaseComplete");
     }
 
     private void OnIAPPurchaseFailed(DLPurchase purchase) {

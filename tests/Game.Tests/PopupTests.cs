@@ -78,6 +78,18 @@ public class PopupTests
 	}
 
 	[Fact]
+	public void CoinStarterPackBoughtFromItsPopupEndsUnpaidWithNothingGranted()
+	{
+		DataManager data = OnMap(6);
+
+		Tap("CoinStarterPack", "Purchase");
+		Program.Run(1f);
+		Assert.True(Opened("Item Buy Info"));
+		Assert.Equal(100, data.hardCoin);
+		Assert.Equal(1000, data.softCoin);
+	}
+
+	[Fact]
 	public void RoadblockIsPassedByCoinsAndOpensTheNextLevel()
 	{
 		DataManager data = OnMap(12, 25, 1, d => d.isNinjaLevelsTutorialShowed = true);
