@@ -254,7 +254,8 @@ public static partial class Scenes
 		controller.midPopupPrefab = PopupPrefab(PopupType.Medium);
 		controller.bigPopupPrefab = PopupPrefab(PopupType.Big);
 		controller.transparentPopupPrefab = PopupPrefab(PopupType.Transparent);
-		controller.giftPackBottomPopupPrefab = Prefab<CNGiftPackBottomPopup>("Gift Pack Bottom Popup").gameObject;
+		controller.giftPackBottomPopupPrefab = Prefab<CNGiftPackBottomPopup>("Gift Pack Bottom Popup",
+			pack => Send(Add<Button>(Make("Purchase", pack.transform, new Vector3(1.5f, 0f, -0.1f))), "Purchase", pack.gameObject)).gameObject;
 		controller.popups = new List<PopupControllerItem>();
 		foreach (string entry in PopupContents.Split(','))
 		{
