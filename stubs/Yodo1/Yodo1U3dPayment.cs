@@ -21,17 +21,18 @@ public static class Yodo1U3dPayment
 
 	public static List<Yodo1U3dConstants.PayType> getPayTypeList() { return new List<Yodo1U3dConstants.PayType>(); }
 
-	public static void getProductData(string productId) { AnswerNoProducts(Yodo1U3dSDK.requestProductsInfoDelegate); }
+	public static void getProductData(string productId) { AnswerNoProducts("product data \"" + productId + "\"", Yodo1U3dSDK.requestProductsInfoDelegate); }
 
-	public static void restorePurchases() { AnswerNoProducts(Yodo1U3dSDK.restorePurchasesDelegate); }
+	public static void restorePurchases() { AnswerNoProducts("restore purchases", Yodo1U3dSDK.restorePurchasesDelegate); }
 
-	public static void QueryLossOrder() { AnswerNoProducts(Yodo1U3dSDK.lossOrderIdPurchasesDelegate); }
+	public static void QueryLossOrder() { AnswerNoProducts("lost orders", Yodo1U3dSDK.lossOrderIdPurchasesDelegate); }
 
 	public static void sendGoods(string orderId) { Debug.Log("Yodo1U3dPayment sendGoods " + orderId); }
 
 	// Result code 0: the store was not reached, so there are no products.
-	static void AnswerNoProducts(System.Action<int, List<Yodo1U3dProductData>> d)
+	static void AnswerNoProducts(string asked, System.Action<int, List<Yodo1U3dProductData>> d)
 	{
+		Debug.Log("Yodo1U3dPayment " + asked + ": result 0, no products");
 		Yodo1U3dSDK.Answer(() => { if (d != null) d(0, new List<Yodo1U3dProductData>()); });
 	}
 }

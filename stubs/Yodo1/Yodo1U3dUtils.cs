@@ -19,6 +19,7 @@ public static class Yodo1U3dUtils
 
 	public static void Share(Yodo1U3dShareInfo info)
 	{
+		Debug.Log("Yodo1U3dUtils share \"" + info.Status + "\" " + info.Url + ": no share service, not shared");
 		Yodo1U3dSDK.Answer(() => { if (Yodo1U3dSDK.shareDelegate != null) Yodo1U3dSDK.shareDelegate(false, ShareType.ShareTypeNone); });
 	}
 
