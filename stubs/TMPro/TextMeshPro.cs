@@ -6,7 +6,7 @@ namespace TMPro
 {
 	public enum TextAlignmentOptions { Left, Center, Midline }
 	public enum TextContainerAnchors { Left, Middle }
-	public struct Extents { public Vector2 min, max; }
+	public struct Extents { }
 
 	public class TextContainer : Component
 	{
@@ -48,13 +48,6 @@ namespace TMPro
 				return longest * (fontSize * EmPerFontSize * 0.5f + characterSpacing * 0.01f * fontSize * EmPerFontSize);
 			}
 		}
-
-		public float preferredHeight {
-			get { int n = Lines().Length; return (n + (n - 1) * lineSpacing * 0.01f) * fontSize * EmPerFontSize; }
-		}
-
-		// Local bounds of the text mesh, centred on the pivot (scale them by the transform for world size).
-		public Bounds bounds { get { return new Bounds(Vector3.zero, new Vector3(preferredWidth, preferredHeight, 0f)); } }
 
 		public void FitTextToWidth(float width) {
 			float w = preferredWidth;
