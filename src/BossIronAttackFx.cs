@@ -7,9 +7,9 @@ using Holoville.HOTween;
 /// </summary>
 public class BossIronAttackFx : MonoBehaviour
 {
-    private bool isPlaying = false;
+    protected bool isPlaying = false;
 
-    private Sequence bgSeq;
+    protected Sequence bgSeq;
 
     #region Events
     
@@ -35,14 +35,21 @@ public class BossIronAttackFx : MonoBehaviour
 
     #endregion
 
-    private Color bgColor = new Color(0.149f, 0.972f, 1f, 0);
+    #region Fx Settings
+
+    // The smoke and time fxs set their own
+    protected Color bgColor = new Color(0.149f, 0.972f, 1f, 0);
+    protected float fadeTime = 0.5f;
+    protected float holdTime = 1;
+
+    #endregion
 
     #region Fx Methods
 
     /// <summary>
     /// Plays the fx (tween) animation
     /// </summary>
-    public void Play()
+    public virtual void Play()
     {
         // A second Play during a running sequence is ignored, so the appear callback fires once
         // per attack.
@@ -64,12 +71,12 @@ public class BossIronAttackFx : MonoBehaviour
         this.bgColor.a = 0.6f;
 
         // Animate
-        Tweener bgTweenHide = HOTween.To(this.bg, 0.5f, new TweenParms().Prop("color", bgColor)
+        Tweener bgTweenHide = HOTween.To(this.bg, this.fadeTime, new TweenParms().Prop("color", bgColor)
             .OnComplete(this.OnAnimAppear));
 
         this.bgColor.a = 0;
 
-        Tweener bgTweenDisappear = HOTween.To (this.bg, 0.5f, new TweenParms ().Prop ("color", this.bgColor));
+        Tweener bgTweenDisappear = HOTween.To (this.bg, this.fadeTime, new TweenParms ().Prop ("color", this.bgColor));
 
         // Create sequence
         this.bgSeq = new Sequence(new SequenceParms().OnComplete(this.OnAnimDidFinish));
@@ -77,7 +84,7 @@ public class BossIronAttackFx : MonoBehaviour
         // Timeline: 0.5 seconds fade in to alpha 0.6, where the appear callback fires, then a 1
         // second hold and a 0.5 second fade out. That is 2 seconds in total.
         this.bgSeq.Append(bgTweenHide);
-        this.bgSeq.AppendInterval(1);
+        this.bgSeq.AppendInterval(this.holdTime);
         this.bgSeq.Append(bgTweenDisappear);
 
         this.bgSeq.Play();
@@ -90,13 +97,13 @@ public class BossIronAttackFx : MonoBehaviour
             this.onAnimAppearRecevier.SendMessage(this.onAnimAppearMethod);
     }
 
-    private void OnAnimDidFinish()
+    protected void OnAnimDidFinish()
     {
         this.isPlaying = false;
         this.gameObject.SetActive(false);
     }
 
-    private void KillTweens()
+    protected void KillTweens()
     {
         if (this.bgSeq != null)
         {
@@ -105,7 +112,7 @@ public class BossIronAttackFx : MonoBehaviour
         }
     }
 
-    public void Reset()
+    public virtual void Reset()
     {
         // Reset is a no-op unless playing, so the particles are stopped only for a running effect.
         if (!this.isPlaying)

@@ -1,93 +1,21 @@
 using UnityEngine;
-using Holoville.HOTween;
 
 /// <summary>
-/// Background flash plus particles for the smoke attack: the flash comes up in 0.5 seconds, when
-/// the attack appears (reported to the boss by SendMessage), holds for a second and goes in 0.5.
+/// Background flash plus particles for the smoke attack: the iron attack's fx in grey. The flash
+/// comes up in 0.5 seconds, when the attack appears (reported to the boss by SendMessage), holds
+/// for a second and goes in 0.5.
 /// </summary>
-public class BossSmokeAttackFx : MonoBehaviour
+public class BossSmokeAttackFx : BossIronAttackFx
 {
-    private bool isPlaying = false;
-
-    private Sequence bgSeq;
+    #region Constructors
 
     /// <summary>
-    /// The object that has method to invoke eg. Boss.
+    /// Initializes a new instance of the <see cref="BossSmokeAttackFx"/> class.
     /// </summary>
-    [System.NonSerialized]
-    public GameObject onAnimAppearRecevier;
-
-    /// <summary>
-    /// Method to invoke when the attack appears.
-    /// </summary>
-    [System.NonSerialized]
-    public string onAnimAppearMethod;
-
-    [Header("Linked Objects")]
-    public ParticleSystem particle;
-    public SpriteRenderer bg;
-
-    private Color bgColor = new Color(0.35f, 0.35f, 0.35f, 0);
-
-    public void Play()
+    public BossSmokeAttackFx()
     {
-        // A Play during a running flash is ignored, so the attack appears once.
-        if (this.isPlaying)
-            return;
-
-        this.isPlaying = true;
-        this.gameObject.SetActive(true);
-        this.particle.Play();
-
-        this.bgColor.a = 0;
-        this.bg.color = this.bgColor;
-
-        this.bgColor.a = 0.6f;
-        Tweener bgTweenShow = HOTween.To(this.bg, 0.5f, new TweenParms().Prop("color", this.bgColor).OnComplete(this.OnAnimAppear));
-        this.bgColor.a = 0;
-        Tweener bgTweenHide = HOTween.To(this.bg, 0.5f, new TweenParms().Prop("color", this.bgColor));
-
-        this.bgSeq = new Sequence(new SequenceParms().OnComplete(this.OnAnimDidFinish));
-        this.bgSeq.Append(bgTweenShow);
-        this.bgSeq.AppendInterval(1);
-        this.bgSeq.Append(bgTweenHide);
-        this.bgSeq.Play();
+        this.bgColor = new Color(0.35f, 0.35f, 0.35f, 0);
     }
 
-    private void OnAnimAppear()
-    {
-        if (this.onAnimAppearRecevier != null && this.onAnimAppearMethod != null)
-            this.onAnimAppearRecevier.SendMessage(this.onAnimAppearMethod);
-    }
-
-    private void OnAnimDidFinish()
-    {
-        this.isPlaying = false;
-        this.gameObject.SetActive(false);
-    }
-
-    private void KillTweens()
-    {
-        if (this.bgSeq != null)
-        {
-            HOTween.Kill(this.bgSeq);
-            this.bgSeq = null;
-        }
-    }
-
-    public void Reset()
-    {
-        if (!this.isPlaying)
-            return;
-
-        this.isPlaying = false;
-        this.particle.Stop();
-        this.KillTweens();
-        this.gameObject.SetActive(false);
-    }
-
-    private void OnDisable()
-    {
-        this.KillTweens();
-    }
+    #endregion
 }

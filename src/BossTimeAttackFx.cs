@@ -2,50 +2,45 @@ using UnityEngine;
 using Holoville.HOTween;
 
 /// <summary>
-/// Background tint plus particles held for the whole time attack: the tint comes up in 0.5
-/// seconds, when the attack appears (reported to the boss by SendMessage), and stays until Stop.
+/// Background tint plus particles held for the whole time attack: the iron attack's fx in purple,
+/// held until Stop. The tint comes up in 0.5 seconds, when the attack appears (reported to the
+/// boss by SendMessage), and goes in 0.5 after the delay given to Stop.
 /// </summary>
-public class BossTimeAttackFx : MonoBehaviour
+public class BossTimeAttackFx : BossIronAttackFx
 {
-    private bool isPlaying = false;
+    #region Constructors
 
     /// <summary>
-    /// The object that has method to invoke eg. Boss.
+    /// Initializes a new instance of the <see cref="BossTimeAttackFx"/> class.
     /// </summary>
-    [System.NonSerialized]
-    public GameObject onAnimAppearRecevier;
-
-    /// <summary>
-    /// Method to invoke when the attack appears.
-    /// </summary>
-    [System.NonSerialized]
-    public string onAnimAppearMethod;
-
-    [Header("Linked Objects")]
-    public ParticleSystem particle;
-    public SpriteRenderer bg;
-
-    private Color bgColor = new Color(0.6f, 0.4f, 1f, 0);
-
-    public void Play()
+    public BossTimeAttackFx()
     {
-        if (this.isPlaying)
-            return;
+        this.bgColor = new Color(0.6f, 0.4f, 1f, 0);
 
-        this.isPlaying = true;
-        this.gameObject.SetActive(true);
-        this.particle.Play();
+        // Held until Stop
+        this.holdTime = float.MaxValue;
+    }
 
-        HOTween.Kill(this.bg);
-        this.bgColor.a = 0;
-        this.bg.color = this.bgColor;
-        this.bgColor.a = 0.6f;
-        HOTween.To(this.bg, 0.5f, new TweenParms().Prop("color", this.bgColor).OnComplete(this.OnAnimAppear));
+    #endregion
+
+    #region Fx Methods
+
+    /// <summary>
+    /// Plays the fx (tween) animation
+    /// </summary>
+    public override void Play()
+    {
+        // A tint still going after Stop is cut off
+        if (!this.isPlaying)
+            HOTween.Kill(this.bg);
+
+        base.Play();
     }
 
     /// <summary>
     /// The tint goes in 0.5 seconds after the delay.
     /// </summary>
+    /// <param name="delay">Seconds the tint stays before it goes.</param>
     public void Stop(float delay)
     {
         if (!this.isPlaying)
@@ -54,27 +49,24 @@ public class BossTimeAttackFx : MonoBehaviour
         this.isPlaying = false;
         this.particle.Stop();
 
-        HOTween.Kill(this.bg);
+        // The held tint goes after the delay
+        this.KillTweens();
         this.bgColor.a = 0;
-        HOTween.To(this.bg, 0.5f, new TweenParms().Delay(delay).Prop("color", this.bgColor).OnComplete(this.OnAnimDidFinish));
+        HOTween.To(this.bg, this.fadeTime, new TweenParms().Delay(delay).Prop("color", this.bgColor).OnComplete(this.OnAnimDidFinish));
     }
 
-    private void OnAnimAppear()
+    /// <summary>
+    /// Unlike the iron fx, this one is put away also when not playing (its tint may still be going
+    /// after Stop).
+    /// </summary>
+    public override void Reset()
     {
-        if (this.onAnimAppearRecevier != null && this.onAnimAppearMethod != null)
-            this.onAnimAppearRecevier.SendMessage(this.onAnimAppearMethod);
-    }
-
-    private void OnAnimDidFinish()
-    {
-        this.gameObject.SetActive(false);
-    }
-
-    public void Reset()
-    {
-        this.isPlaying = false;
-        this.particle.Stop();
         HOTween.Kill(this.bg);
-        this.gameObject.SetActive(false);
+
+        // Past the iron fx's check
+        this.isPlaying = true;
+        base.Reset();
     }
+
+    #endregion
 }
