@@ -12,6 +12,8 @@ public class Boss : MonoBehaviour
 {
     private const int stateCount = 4;
 
+    #region Linked Objects
+
     [System.NonSerialized]
     public GameController gameController;
     [System.NonSerialized]
@@ -19,10 +21,18 @@ public class Boss : MonoBehaviour
     [System.NonSerialized]
     public BossAnimator bossAnimator;
 
+    #endregion
+
+    #region Action Variables
+
     protected bool isActionEnabled;
     protected float actionTime;
     protected int actionCount;
     protected int _bossState;
+
+    #endregion
+
+    #region Variables
 
     private BossType type;
     private SliceBar lifeBar;
@@ -31,96 +41,143 @@ public class Boss : MonoBehaviour
     private float _hitPoint;
     private bool isGameRunning;
 
+    #endregion
+
+    #region Properties
+
     public int bossState
     {
-        get { return _bossState; }
+        get { return this._bossState; }
     }
 
     public float hitPoint
     {
-        get { return _hitPoint; }
+        get { return this._hitPoint; }
     }
 
     public float hitPointPercentage
     {
-        get { return _hitPoint / maxHitPoint; }
+        get { return this._hitPoint / this.maxHitPoint; }
     }
+
+    #endregion
+
+    #region Monobehaviour Methods
 
     protected virtual void Awake()
     {
-        bossAnimator = gameObject.GetComponentInChildren<BossAnimator>();
-    }
-
-    /// <summary>
-    /// Boss levels ("l") count from 1; a level beyond the boss's settings uses the last ones.
-    /// </summary>
-    public virtual void Init(LevelBossData levelBossData, GameController controller, SliceBar bossLifebar)
-    {
-        gameController = controller;
-        soundManager = controller.soundManager;
-        lifeBar = bossLifebar;
-        type = levelBossData.type;
-        maxHitPoint = _hitPoint = levelBossData.GetBossHp(controller.levelMode);
-
-        BossData.BossSettings[] settings = DataManager.Instance.GetBoss(type).settings;
-        SetSettings(levelBossData, settings[Mathf.Max(1, Mathf.Min(levelBossData.level, settings.Length)) - 1]);
-
-        RegisterEvents();
-    }
-
-    protected virtual void SetSettings(LevelBossData levelBossData, BossData.BossSettings settings)
-    {
-        settingsActionTime = settings.actionTime;
-    }
-
-    protected virtual float GetActionTime()
-    {
-        return settingsActionTime;
+        this.bossAnimator = this.gameObject.GetComponentInChildren<BossAnimator>();
     }
 
     private void Update()
     {
-        if (!isGameRunning || !isActionEnabled)
+        if (!this.isGameRunning || !this.isActionEnabled)
         {
             return;
         }
 
-        actionTime -= Time.deltaTime;
-        if (actionTime <= 0)
+        // Act when the action time runs out
+        this.actionTime -= Time.deltaTime;
+        if (this.actionTime <= 0)
         {
-            DoAction();
+            this.DoAction();
         }
     }
 
+    private void OnDestroy()
+    {
+        this.UnregisterEvents();
+    }
+
+    #endregion
+
+    #region Init Methods
+
+    /// <summary>
+    /// Boss levels ("l") count from 1; a level beyond the boss's settings uses the last ones.
+    /// </summary>
+    /// <param name="levelBossData">The level's boss.</param>
+    /// <param name="controller">Game controller which stores shape in it.</param>
+    /// <param name="bossLifebar">Bar that shows the hit points.</param>
+    public virtual void Init(LevelBossData levelBossData, GameController controller, SliceBar bossLifebar)
+    {
+        this.gameController = controller;
+        this.soundManager = controller.soundManager;
+        this.lifeBar = bossLifebar;
+        this.type = levelBossData.type;
+        this.maxHitPoint = this._hitPoint = levelBossData.GetBossHp(controller.levelMode);
+
+        // Set settings
+        BossData.BossSettings[] settings = DataManager.Instance.GetBoss(this.type).settings;
+        this.SetSettings(levelBossData, settings[Mathf.Max(1, Mathf.Min(levelBossData.level, settings.Length)) - 1]);
+
+        this.RegisterEvents();
+    }
+
+    /// <summary>
+    /// Sets the main settings.
+    /// </summary>
+    /// <param name="levelBossData">The level's boss.</param>
+    /// <param name="settings">Settings.</param>
+    protected virtual void SetSettings(LevelBossData levelBossData, BossData.BossSettings settings)
+    {
+        this.settingsActionTime = settings.actionTime;
+    }
+
+    #endregion
+
+    #region Boss Methods
+
+    protected virtual float GetActionTime()
+    {
+        return this.settingsActionTime;
+    }
+
+    /// <summary>
+    /// Start a boss action
+    /// </summary>
     protected virtual void DoAction()
     {
     }
 
     protected virtual void StartAttack()
     {
-        gameController.levelStats.BossAttacked(type);
+        this.gameController.levelStats.BossAttacked(this.type);
     }
 
+    /// <summary>
+    /// Gives hit points back.
+    /// </summary>
+    /// <param name="amount">Hit points given back.</param>
     public void Heal(float amount)
     {
-        ChangeHitPoint(amount);
+        this.ChangeHitPoint(amount);
     }
 
+    /// <summary>
+    /// Changes the hit points, the life bar and the boss state.
+    /// </summary>
+    /// <param name="change">Hit points added (negative: lost).</param>
     private void ChangeHitPoint(float change)
     {
-        _hitPoint = Mathf.Clamp(_hitPoint + change, 0f, maxHitPoint);
-        lifeBar.SetPercentage(hitPointPercentage, Mathf.Abs(change) / maxHitPoint);
+        this._hitPoint = Mathf.Clamp(this._hitPoint + change, 0f, this.maxHitPoint);
+        this.lifeBar.SetPercentage(this.hitPointPercentage, Mathf.Abs(change) / this.maxHitPoint);
 
-        OnChangeBossHitPoint(change);
+        this.OnChangeBossHitPoint(change);
 
-        int state = Mathf.Min(stateCount - 1, (int)((1f - hitPointPercentage) * stateCount));
-        if (state != _bossState)
+        // A new state each quarter of the hit points lost
+        int state = Mathf.Min(stateCount - 1, (int)((1f - this.hitPointPercentage) * stateCount));
+        if (state != this._bossState)
         {
-            _bossState = state;
-            OnChangeBossState();
+            this._bossState = state;
+            this.OnChangeBossState();
         }
     }
 
+    /// <summary>
+    /// Called when the hit points change
+    /// </summary>
+    /// <param name="change">Hit points added (negative: lost).</param>
     protected virtual void OnChangeBossHitPoint(float change)
     {
     }
@@ -130,83 +187,114 @@ public class Boss : MonoBehaviour
     /// </summary>
     protected virtual void OnChangeBossState()
     {
-        actionTime = 0f;
+        this.actionTime = 0f;
     }
+
+    #endregion
 
     #region Event Listeners
 
     protected virtual void OnGameStart()
     {
-        isGameRunning = true;
+        this.isGameRunning = true;
     }
 
+    /// <summary>
+    /// Called when boss should get it back to start game situation
+    /// </summary>
     protected virtual void Reset()
     {
-        isGameRunning = false;
-        isActionEnabled = false;
-        actionCount = 0;
-        _bossState = 0;
-        _hitPoint = maxHitPoint;
-        lifeBar.SetPercentage(1f, 0f);
-        bossAnimator.StopAttackMode();
+        this.isGameRunning = false;
+        this.isActionEnabled = false;
+        this.actionCount = 0;
+        this._bossState = 0;
+        this._hitPoint = this.maxHitPoint;
+        this.lifeBar.SetPercentage(1f, 0f);
+        this.bossAnimator.StopAttackMode();
     }
 
+    /// <summary>
+    /// Called when user slices the shape
+    /// </summary>
+    /// <param name="slicePercentage">Slice percentage.</param>
     protected virtual void OnShapeSliced(float slicePercentage)
     {
     }
 
+    /// <summary>
+    /// Hits the boss by the slice
+    /// </summary>
+    /// <param name="slicePercentage">Slice percentage.</param>
     private void OnSliced(float slicePercentage)
     {
-        ChangeHitPoint(-slicePercentage * 100f * gameController.bossBoosterPower);
-        OnShapeSliced(slicePercentage);
+        // Hit the boss, then let the subclass answer
+        this.ChangeHitPoint(-slicePercentage * 100f * this.gameController.bossBoosterPower);
+        this.OnShapeSliced(slicePercentage);
     }
 
     private void OnGameStop()
     {
-        isGameRunning = false;
+        this.isGameRunning = false;
     }
 
     private void OnGameResume()
     {
-        isGameRunning = true;
-    }
-
-    protected virtual void RegisterEvents()
-    {
-        EventManager.OnGameStart += OnGameStart;
-        EventManager.OnGameReset += Reset;
-        EventManager.OnShapeSliced += OnSliced;
-        EventManager.OnGamePause += OnGameStop;
-        EventManager.OnGameResume += OnGameResume;
-        EventManager.OnLevelComplete += OnGameStop;
-        EventManager.OnGameOver += OnGameStop;
-    }
-
-    protected virtual void UnregisterEvents()
-    {
-        EventManager.OnGameStart -= OnGameStart;
-        EventManager.OnGameReset -= Reset;
-        EventManager.OnShapeSliced -= OnSliced;
-        EventManager.OnGamePause -= OnGameStop;
-        EventManager.OnGameResume -= OnGameResume;
-        EventManager.OnLevelComplete -= OnGameStop;
-        EventManager.OnGameOver -= OnGameStop;
-    }
-
-    private void OnDestroy()
-    {
-        UnregisterEvents();
+        this.isGameRunning = true;
     }
 
     #endregion
 
+    #region Base Methods
+
+    /// <summary>
+    /// Register events in this method
+    /// </summary>
+    protected virtual void RegisterEvents()
+    {
+        EventManager.OnGameStart += this.OnGameStart;
+        EventManager.OnGameReset += this.Reset;
+        EventManager.OnShapeSliced += this.OnSliced;
+        EventManager.OnGamePause += this.OnGameStop;
+        EventManager.OnGameResume += this.OnGameResume;
+        EventManager.OnLevelComplete += this.OnGameStop;
+        EventManager.OnGameOver += this.OnGameStop;
+    }
+
+    /// <summary>
+    /// Unregister events in this method
+    /// </summary>
+    protected virtual void UnregisterEvents()
+    {
+        EventManager.OnGameStart -= this.OnGameStart;
+        EventManager.OnGameReset -= this.Reset;
+        EventManager.OnShapeSliced -= this.OnSliced;
+        EventManager.OnGamePause -= this.OnGameStop;
+        EventManager.OnGameResume -= this.OnGameResume;
+        EventManager.OnLevelComplete -= this.OnGameStop;
+        EventManager.OnGameOver -= this.OnGameStop;
+    }
+
+    #endregion
+
+    #region Localization Methods
+
+    /// <summary>
+    /// The boss's name in the current language
+    /// </summary>
+    /// <param name="type">Boss type.</param>
     public static string GetLocalizedName(BossType type)
     {
         return LocalizationManager.GetTermTranslation("BOSS/NAME_" + type.ToString().ToUpper());
     }
 
+    /// <summary>
+    /// The boss's info in the current language
+    /// </summary>
+    /// <param name="type">Boss type.</param>
     public static string GetLocalizedInfo(BossType type)
     {
         return LocalizationManager.GetTermTranslation("BOSS/INFO_" + type.ToString().ToUpper());
     }
+
+    #endregion
 }

@@ -11,6 +11,8 @@ public class BossSmokeBomb : MonoBehaviour
 {
     public delegate void AnimActionMethod();
 
+    #region Variables
+
     private const float clearTime = 0.5f;
     private const float blowTime = 1f;
     private const float blowDistance = 8f;
@@ -18,62 +20,86 @@ public class BossSmokeBomb : MonoBehaviour
     private AnimActionMethod onAnimFinish;
     private bool isClearing;
 
+    #endregion
+
+    #region Init Methods
+
+    /// <summary>
+    /// Covers the shape with the smoke, which clears after the duration.
+    /// </summary>
+    /// <param name="controller">Game controller.</param>
+    /// <param name="duration">Seconds the smoke stays.</param>
+    /// <param name="scale">Size of the smoke.</param>
+    /// <param name="onAnimFinishMethod">Called once the smoke is gone.</param>
     public void Init(GameController controller, float duration, float scale, AnimActionMethod onAnimFinishMethod)
     {
-        onAnimFinish = onAnimFinishMethod;
-        transform.localScale = Vector3.one * scale;
+        this.onAnimFinish = onAnimFinishMethod;
+        this.transform.localScale = Vector3.one * scale;
 
-        Invoke("Clear", duration);
+        this.Invoke("Clear", duration);
         EventManager.BossSmokeStart();
     }
+
+    #endregion
+
+    #region Smoke Methods
 
     /// <summary>
     /// The wind from the left side blows the smoke to the right, and the other way round.
     /// </summary>
+    /// <param name="windDirection">Side the wind comes from.</param>
     public void Dissipate(Direction windDirection)
     {
-        if (isClearing)
+        if (this.isClearing)
         {
             return;
         }
-        isClearing = true;
-        CancelInvoke("Clear");
+        this.isClearing = true;
+        this.CancelInvoke("Clear");
 
-        Vector3 position = transform.position;
+        // Blow it off the board
+        Vector3 position = this.transform.position;
         position.x += windDirection == Direction.LeftSide ? blowDistance : -blowDistance;
-        HOTween.To(transform, blowTime, new TweenParms().IntId(Config.tweenIdGame).Prop("position", position).Ease(EaseType.EaseInSine).OnComplete(OnSmokeDidClear));
+        HOTween.To(this.transform, blowTime, new TweenParms().IntId(Config.tweenIdGame).Prop("position", position).Ease(EaseType.EaseInSine).OnComplete(this.OnSmokeDidClear));
     }
 
     private void Clear()
     {
-        isClearing = true;
-        HOTween.To(transform, clearTime, new TweenParms().IntId(Config.tweenIdGame).Prop("localScale", Vector3.zero).OnComplete(OnSmokeDidClear));
+        // Shrink it away
+        this.isClearing = true;
+        HOTween.To(this.transform, clearTime, new TweenParms().IntId(Config.tweenIdGame).Prop("localScale", Vector3.zero).OnComplete(this.OnSmokeDidClear));
     }
 
     private void OnSmokeDidClear()
     {
         EventManager.BossSmokeEnd();
-        if (onAnimFinish != null)
+        if (this.onAnimFinish != null)
         {
-            onAnimFinish();
+            this.onAnimFinish();
         }
-        Destroy(gameObject);
+        Destroy(this.gameObject);
     }
+
+    #endregion
+
+    #region Event Listeners
 
     private void OnGameReset()
     {
-        Destroy(gameObject);
+        Destroy(this.gameObject);
     }
 
     private void OnEnable()
     {
-        EventManager.OnDragonBreathPowerUpUsed += Dissipate;
-        EventManager.OnGameReset += OnGameReset;
+        EventManager.OnDragonBreathPowerUpUsed += this.Dissipate;
+        EventManager.OnGameReset += this.OnGameReset;
     }
 
     private void OnDisable()
     {
-        EventManager.OnDragonBreathPowerUpUsed -= Dissipate;
-        EventManager.OnGameReset -= OnGameReset;
+        EventManager.OnDragonBreathPowerUpUsed -= this.Dissipate;
+        EventManager.OnGameReset -= this.OnGameReset;
     }
+
+    #endregion
 }
