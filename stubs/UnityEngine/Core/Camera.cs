@@ -1,5 +1,6 @@
-// Stand-in for the Unity engine's runtime: cameras (which one is main, screen/world conversions for orthographic and perspective views).
+// Stand-in for the Unity engine's runtime: cameras (which one is main, screen/world conversions for orthographic and perspective views, what each sees).
 using System;
+using System.Collections.Generic;
 
 namespace UnityEngine
 {
@@ -15,15 +16,29 @@ namespace UnityEngine
 		{
 			get {
 				Camera first = null;
-				foreach (GameObject go in Host.objects)
-					if (go.activeInHierarchy)
-						foreach (Component c in go.components)
-							if (c is Camera cam && cam.enabled) {
-								if (go.tag == "MainCamera") return cam;
-								if (first == null) first = cam;
-							}
+				foreach (Camera cam in Enabled()) {
+					if (cam.gameObject.tag == "MainCamera") return cam;
+					if (first == null) first = cam;
+				}
 				return first;
 			}
+		}
+
+		// The enabled cameras on active objects.
+		internal static IEnumerable<Camera> Enabled()
+		{
+			foreach (GameObject go in Host.objects)
+				if (go.activeInHierarchy)
+					foreach (Component c in go.components)
+						if (c is Camera cam && cam.enabled) yield return cam;
+		}
+
+		// Whether some of the world box lies in front of the camera within its screen.
+		internal bool Sees(Bounds box)
+		{
+			Bounds seen = WorldBounds.Of(WorldToScreenPoint, box.center, box.size);
+			return seen.center.z + seen.size.z / 2 > 0 && Mathf.Abs(seen.center.x - pixelWidth / 2f) <= (seen.size.x + pixelWidth) / 2
+				&& Mathf.Abs(seen.center.y - pixelHeight / 2f) <= (seen.size.y + pixelHeight) / 2;
 		}
 
 		public int pixelWidth => targetTexture != null ? targetTexture.width : Screen.width;

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine's runtime: the frame loop (script lifecycle, coroutines, delayed calls, destroys, scene loads) and Time.
+// Stand-in for the Unity engine's runtime: the frame loop (script lifecycle, coroutines, delayed calls, culling, destroys, scene loads) and Time.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -21,16 +21,19 @@ namespace UnityEngine
 		internal static readonly List<KeyValuePair<Object, float>> destroys = new List<KeyValuePair<Object, float>>();
 		static readonly List<Coroutine> coroutines = new List<Coroutine>();
 		static readonly Dictionary<string, MethodInfo> methods = new Dictionary<string, MethodInfo>();
+		static readonly Dictionary<Type, bool> culled = new Dictionary<Type, bool>();
 		static string pendingScene;
 		static AsyncOperation sceneLoad;
 		static float fixedLag;
+		static bool inFrame;
 
-		// Runs one frame: Start of new scripts, FixedUpdate steps, Update, coroutines, due Invokes, LateUpdate,
-		// OnGUI (one pass, GUI.drawn anew), due destroys, then a requested scene load. Time advances by deltaTime
-		// (scaled by Time.timeScale) first.
+		// Runs one frame: Start of new scripts, FixedUpdate steps, Update, coroutines, due Invokes, LateUpdate, culling
+		// (OnBecameVisible/OnBecameInvisible), OnGUI (one pass, GUI.drawn anew), due destroys, then a requested scene
+		// load. Time advances by deltaTime (scaled by Time.timeScale) first.
 		public static void Frame(float deltaTime)
 		{
 			Time.Advance(deltaTime);
+			inFrame = true;
 			foreach (MonoBehaviour b in behaviours.ToArray())
 				if (b.live && !b.started) {
 					b.started = true;
@@ -47,11 +50,13 @@ namespace UnityEngine
 					if (mi != null) Run(mi, i.owner, null); else Debug.LogError("Trying to Invoke method: " + i.owner.GetType().Name + "." + i.name + " couldn't be called.");
 				}
 			Each("LateUpdate");
+			Cull();
 			GUI.drawn.Clear();
 			Each("OnGUI");
 			for (List<KeyValuePair<Object, float>> due; (due = destroys.FindAll(d => d.Value <= Time.time)).Count > 0; )
 				foreach (var d in due) { destroys.Remove(d); if (d.Key) d.Key.Kill(); }
 			if (pendingScene != null) LoadScene();
+			inFrame = false;
 		}
 
 		// Destroys every object, even those kept across scene loads, and starts time anew (a fresh start of the game).
@@ -79,6 +84,28 @@ namespace UnityEngine
 			foreach (GameObject go in objects.ToArray()) if (!go.destroyed && go.transform.parent == null && !go.keep) go.Kill();
 			SceneLoader?.Invoke(name);
 			op.isDone = true;
+		}
+
+		// A renderer whose bounds came into some enabled camera's view sends OnBecameVisible to the scripts of its
+		// object; once out of every view (or its object inactive), OnBecameInvisible. Nothing is drawn, so only the
+		// renderers of scripts taking these messages are culled.
+		static void Cull()
+		{
+			var cameras = new List<Camera>(Camera.Enabled());
+			foreach (MonoBehaviour b in behaviours.ToArray())
+				if (b.awoken && Culled(b.GetType()))
+					foreach (Component c in b.gameObject.components.ToArray())
+						if (c is Renderer r && r.visible != (b.gameObject.activeInHierarchy && cameras.Exists(cam => cam.Sees(r.bounds)))) {
+							r.visible = !r.visible;
+							foreach (Component s in b.gameObject.components.ToArray()) if (s is MonoBehaviour m) Call(m, r.visible ? "OnBecameVisible" : "OnBecameInvisible");
+						}
+		}
+
+		static bool Culled(Type type)
+		{
+			if (!culled.TryGetValue(type, out bool found))
+				culled[type] = found = FindMethod(type, "OnBecameVisible", 0) != null || FindMethod(type, "OnBecameInvisible", 0) != null;
+			return found;
 		}
 
 		static void Each(string message)
@@ -163,9 +190,11 @@ namespace UnityEngine
 			return true;   // null, or anything else: the next frame
 		}
 
+		// What the host runs between frames (touches fed, a test's calls) belongs to the coming frame, as the engine
+		// handles input within a frame: a coroutine started then steps again in the frame after that one.
 		static void Step(Coroutine co)
 		{
-			co.frame = Time.frameCount;
+			co.frame = inFrame ? Time.frameCount : Time.frameCount + 1;
 			bool more;
 			try { more = co.routine.MoveNext(); }
 			catch (Exception e) { Debug.LogException(e); more = false; }

@@ -28,6 +28,8 @@ namespace UnityEngine
 		// World-space box around what this renderer shows.
 		public Bounds bounds => WorldBounds.Of(transform, localBounds);
 		protected virtual Bounds localBounds => default(Bounds);
+		// In some enabled camera's view at the last culling (Host.Cull).
+		internal bool visible;
 
 		void SetFirst(Material m)
 		{
@@ -161,18 +163,18 @@ namespace UnityEngine
 		public GradientColorKey[] colorKeys { get => (GradientColorKey[])_colorKeys.Clone(); set => _colorKeys = (GradientColorKey[])value.Clone(); }
 	}
 
-	// World-space axis-aligned box around a local box seen through a transform.
+	// World-space axis-aligned box around a local box seen through a transform (or any other mapping of its corners).
 	static class WorldBounds
 	{
 		internal static Bounds Of(Transform t, Bounds local) => Of(t, local.center, local.size);
+		internal static Bounds Of(Transform t, Vector3 center, Vector3 size) => Of(t.localToWorldMatrix.MultiplyPoint, center, size);
 
-		internal static Bounds Of(Transform t, Vector3 center, Vector3 size)
+		internal static Bounds Of(System.Func<Vector3, Vector3> map, Vector3 center, Vector3 size)
 		{
-			Matrix4x4 m = t.localToWorldMatrix;
 			Vector3 min = new Vector3(float.MaxValue, float.MaxValue, float.MaxValue), max = new Vector3(float.MinValue, float.MinValue, float.MinValue);
 			for (int i = 0; i < 8; i++)
 			{
-				var p = m.MultiplyPoint(center + new Vector3(((i & 1) - 0.5f) * size.x, (((i >> 1) & 1) - 0.5f) * size.y, (((i >> 2) & 1) - 0.5f) * size.z));
+				var p = map(center + new Vector3(((i & 1) - 0.5f) * size.x, (((i >> 1) & 1) - 0.5f) * size.y, (((i >> 2) & 1) - 0.5f) * size.z));
 				min = new Vector3(Mathf.Min(min.x, p.x), Mathf.Min(min.y, p.y), Mathf.Min(min.z, p.z));
 				max = new Vector3(Mathf.Max(max.x, p.x), Mathf.Max(max.y, p.y), Mathf.Max(max.z, p.z));
 			}
