@@ -92,6 +92,8 @@ public static partial class Scenes
 				levelStart.tagPrefab = Prefab<Tip>("Pre Booster Tag").gameObject;
 			}
 		},
+		// The showcase's shape starts inactive: its Init shows and inits it for ballistics levels only.
+		{ typeof(LevelStartShowcase), c => (((LevelStartShowcase)c).shape = Add<BoundaryShape>(Make("shape", c.transform))).gameObject.SetActive(false) },
 	};
 
 	/// <summary>
