@@ -1,14 +1,16 @@
 using System;
+using System.Collections.Generic;
 using System.Globalization;
+using System.Linq;
 using TMPro;
 using UnityEngine;
 
 /// <summary>
 /// The player: builds the first scene (or the one named by the first argument), runs the engine's
 /// frames and plays the device's screen and touch from commands on standard input, one a line:
-/// wait SECONDS | tap NAME | swipe X1 Y1 X2 Y2 (screen pixels) | press LABEL (an OnGUI button) | type TEXT (into the
-/// text fields on screen) | gizmos (the level editor's scene view) | show | quit. The game logs to the console. A second
-/// argument picks the level editor's level.
+/// wait SECONDS | tap NAME [#N] | swipe X1 Y1 X2 Y2 (screen pixels) | press LABEL (an OnGUI button) | type TEXT (into the
+/// text fields on screen) | gizmos (the level editor's scene view) | show | quit. The game logs to the console and ends
+/// the run with Application.Quit. A second argument picks the level editor's level.
 /// With --encrypt-data it only remakes the encrypted game data (see DataTool).
 /// </summary>
 public static class Program
@@ -22,10 +24,10 @@ public static class Program
 			DataTool.EncryptGameData(Environment.CurrentDirectory);
 			return;
 		}
-		Scenes.editorLevel = args.Length > 1 ? int.Parse(args[1]) : 1;
+		Scenes.editorLevel = args.Length > 1 ? args[1] : "1";
 		Scenes.Start(args.Length > 0 ? args[0] : Scenes.First);
 		Run(1f);
-		for (string line; (line = Console.ReadLine()) != null && line.Trim() != "quit"; )
+		for (string line; !Application.quitting && (line = Console.ReadLine()) != null && line.Trim() != "quit"; )
 		{
 			string[] words = line.Trim().Split(new[] { ' ' }, 2);
 			string rest = words.Length > 1 ? words[1].Trim() : "";
@@ -41,7 +43,7 @@ public static class Program
 			else if (words[0] == "type") Array.ForEach(UnityEngine.Object.FindObjectsOfType<UnityEngine.UI.InputField>(), field => field.text = rest);
 			else if (words[0] == "gizmos") Scenes.EditorView();
 			else if (words[0] == "show") Show();
-			else if (words[0] != "") Console.WriteLine("Commands: wait SECONDS | tap NAME | swipe X1 Y1 X2 Y2 | press LABEL | type TEXT | gizmos | show | quit");
+			else if (words[0] != "") Console.WriteLine("Commands: wait SECONDS | tap NAME [#N] | swipe X1 Y1 X2 Y2 | press LABEL | type TEXT | gizmos | show | quit");
 		}
 		// As the engine does when the application quits.
 		PlayerPrefs.Save();
@@ -55,29 +57,38 @@ public static class Program
 
 	public static void Run(float seconds)
 	{
-		for (int i = Mathf.Max(1, (int)Math.Round(seconds / FrameTime)); i > 0; i--)
+		for (int i = Mathf.Max(1, (int)Math.Round(seconds / FrameTime)); i > 0 && !Application.quitting; i--)
 		{
 			Host.Frame(FrameTime);
 		}
 	}
 
 	/// <summary>
-	/// A finger down and up at the centre of the collider of the first active object of that name.
+	/// A finger down and up at the centre of the collider of the active object of that name: the first, or the
+	/// N-th that `show` numbers "NAME #N".
 	/// </summary>
 	public static bool Tap(string name)
 	{
-		foreach (Transform t in UnityEngine.Object.FindObjectsOfType<Transform>())
+		int hash = name.LastIndexOf(" #"), number;
+		if (hash < 0 || !int.TryParse(name.Substring(hash + 2), out number))
 		{
-			Bounds? box = t.name == name ? Box(t) : null;
-			if (box != null)
-			{
-				Vector2 at = Camera.main.WorldToScreenPoint(box.Value.center);
-				Touch(at, at, 3);
-				return true;
-			}
+			hash = name.Length;
+			number = 1;
+		}
+		List<Transform> found = Tappable(name.Substring(0, hash));
+		if (number >= 1 && number <= found.Count)
+		{
+			Vector2 at = Camera.main.WorldToScreenPoint(Box(found[number - 1]).Value.center);
+			Touch(at, at, 3);
+			return true;
 		}
 		Console.WriteLine("Nothing to tap named \"" + name + "\"");
 		return false;
+	}
+
+	static List<Transform> Tappable(string name)
+	{
+		return UnityEngine.Object.FindObjectsOfType<Transform>().Where(t => t.name == name && Box(t) != null).ToList();
 	}
 
 	/// <summary>
@@ -85,7 +96,7 @@ public static class Program
 	/// </summary>
 	public static void Touch(Vector2 from, Vector2 to, int frames)
 	{
-		for (int i = 0; i <= frames + 1; i++)
+		for (int i = 0; i <= frames + 1 && !Application.quitting; i++)
 		{
 			Vector2 at = from + (to - from) * Mathf.Min(1f, (float)i / frames);
 			EasyTouch.TouchPhase phase = i == 0 ? EasyTouch.TouchPhase.Began : i > frames ? EasyTouch.TouchPhase.Ended
@@ -127,7 +138,8 @@ public static class Program
 	}
 
 	/// <summary>
-	/// Lists the root objects and, under them, the active objects that display a text or can be tapped; then OnGUI.
+	/// Lists the root objects and, under them, the active objects that display a text or can be tapped; then the
+	/// level in play and OnGUI.
 	/// </summary>
 	static void Show()
 	{
@@ -138,7 +150,50 @@ public static class Program
 				Show(t, 0);
 			}
 		}
+		ShowLevel();
 		ShowGUI(true);
+	}
+
+	/// <summary>
+	/// What the screen shows of the level in play, in the screen pixels `swipe` takes: the shape left against the
+	/// target (the bamboo bar) or the boss's hit points, the outline, its iron edges, a tutorial's slash, the stars
+	/// (radius, motion per second), obstacles, electric pods and the bonuses thrown out.
+	/// </summary>
+	static void ShowLevel()
+	{
+		GameController game = UnityEngine.Object.FindObjectOfType<GameController>();
+		if (game == null || game.boundaryShape == null)
+		{
+			return;
+		}
+		float z = game.boundaryShape.frontZ;
+		Func<Vector3, Vector2> pixel = world => GameController.cameraPerspective.WorldToScreenPoint(new Vector3(world.x, world.y, z));
+		Func<Vector2, string> text = p => " (" + Format(p.x) + "," + Format(p.y) + ")";
+		Func<Transform, Vector2, string> at = (t, p) => text(pixel(t.localToWorldMatrix.MultiplyPoint3x4(p)));
+		Func<DynamicShape, int, string> corner = (shape, i) => at(shape.transform, shape.shapePoints[i % shape.shapePoints.Length].ToVector2());
+		Func<DynamicShape, string> outline = shape => string.Concat(shape.shapePoints.Select((p, i) => corner(shape, i)));
+		Boss boss = UnityEngine.Object.FindObjectOfType<Boss>();
+		Console.WriteLine("Level " + game.level + ": shape left " + Format(game.shapePercent * 100, "0.0") + "%, target " + Format(game.targetPercent * 100, "0.0") + "%"
+			+ (boss != null ? ", boss hit points " + boss.hitPoint : "") + "\n  outline" + outline(game.boundaryShape));
+		for (int i = 0; i < game.boundaryShape.shapePoints.Length; i++)
+		{
+			Console.Write(game.boundaryShape.shapePoints[i].type == ShapePointType.Iron ? "  iron edge" + corner(game.boundaryShape, i) + corner(game.boundaryShape, i + 1) + "\n" : "");
+		}
+		var slash = game.tutorialManager.hasActiveTutorial ? game.tutorialManager.currentAction as TutorialSlashAction : null;
+		Console.Write(slash != null ? "  tutorial slash" + at(game.boundaryShape.transform, slash.point1) + at(game.boundaryShape.transform, slash.point2) + "\n" : "");
+		foreach (Star star in game.stars)
+		{
+			Vector3 centre = star.transform.position;
+			Console.WriteLine("  star " + star.type + " at" + text(pixel(centre)) + ", radius " + Format(pixel(centre + new Vector3(star.radius, 0, 0)).x - pixel(centre).x)
+				+ ", moving" + text(pixel(centre + star.velocity) - pixel(centre)) + " a second");
+		}
+		game.obstacles.ForEach(obstacle => Console.WriteLine("  obstacle " + obstacle.type + outline(obstacle.shape)));
+		game.electricPods.ForEach(pod => Console.WriteLine("  electric pod " + pod.id + " at" + text(pixel(pod.transform.position))
+			+ (pod.childPodId >= 0 ? ", electricity " + (pod.isElectricityOn ? "on" : "off") + " to pod " + pod.childPodId : "")));
+		foreach (Bonus bonus in UnityEngine.Object.FindObjectsOfType<Bonus>().Where(b => b.isActive))
+		{
+			Console.WriteLine("  bonus " + bonus.type + " at" + text(GameController.cameraPerspective.WorldToScreenPoint(bonus.transform.position)));
+		}
 	}
 
 	/// <summary>
@@ -158,6 +213,11 @@ public static class Program
 		}
 	}
 
+	static string Format(float value, string format = "0")
+	{
+		return value.ToString(format, CultureInfo.InvariantCulture);
+	}
+
 	static void Show(Transform t, int depth)
 	{
 		var tmp = t.GetComponent<TextMeshPro>();
@@ -166,7 +226,8 @@ public static class Program
 		bool listed = t.parent == null || Box(t) != null || !string.IsNullOrEmpty(text);
 		if (listed)
 		{
-			Console.WriteLine(new string(' ', 2 * depth) + t.name + (Box(t) != null ? " [tap]" : "")
+			int count = Box(t) != null ? Tappable(t.name).Count : 0;
+			Console.WriteLine(new string(' ', 2 * depth) + t.name + (count > 1 ? " #" + (Tappable(t.name).IndexOf(t) + 1) : "") + (count > 0 ? " [tap]" : "")
 				+ (string.IsNullOrEmpty(text) ? "" : " \"" + text.Replace("\n", "\\n") + "\""));
 		}
 		foreach (Transform child in t)

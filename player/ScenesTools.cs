@@ -14,9 +14,9 @@ using UnityEngine;
 public static partial class Scenes
 {
 	/// <summary>
-	/// The level the level editor selects (from 1), set by the start's second argument.
+	/// The level the level editor selects (from 1), as the start's second argument names it.
 	/// </summary>
-	public static int editorLevel = 1;
+	public static string editorLevel = "1";
 
 	static void LevelEditorScene()
 	{
@@ -29,7 +29,13 @@ public static partial class Scenes
 		{
 			editor.levels.Add(new LevelData(level.ChildNodes));
 		}
-		editor.selectedLevel = editorLevel - 1;
+		int number;
+		editor.selectedLevel = int.TryParse(editorLevel, out number) && number >= 1 && number <= editor.levels.Count ? number - 1 : -1;
+		if (editor.selectedLevel < 0)
+		{
+			Console.WriteLine("No level " + editorLevel + ": no level selected");
+			return;
+		}
 
 		LevelData data = editor.levels[editor.selectedLevel];
 		Preview<LevelEditorShape>("Shape", Vector2.zero, 0f).DrawShape(data.shape.points);
@@ -64,6 +70,11 @@ public static partial class Scenes
 		if (editor == null)
 		{
 			Console.WriteLine("No level editor in this scene");
+			return;
+		}
+		if (editor.selectedLevel < 0)
+		{
+			Console.WriteLine("No level selected");
 			return;
 		}
 		LevelData level = editor.levels[editor.selectedLevel];

@@ -33,7 +33,9 @@ namespace UnityEngine
 		public static AsyncOperation LoadLevelAsync(string name) => Host.RequestScene(name);
 
 		public static void OpenURL(string url) => Debug.Log("Application.OpenURL: " + url);
-		public static void Quit() => Debug.Log("Application.Quit");
+		// Set by Quit: the player runs no more frames and ends.
+		public static bool quitting;
+		public static void Quit() { Debug.Log("Application.Quit"); quitting = true; }
 	}
 
 	public static class SystemInfo
