@@ -173,7 +173,7 @@ public static class Program
 		Func<DynamicShape, int, string> corner = (shape, i) => at(shape.transform, shape.shapePoints[i % shape.shapePoints.Length].ToVector2());
 		Func<DynamicShape, string> outline = shape => string.Concat(shape.shapePoints.Select((p, i) => corner(shape, i)));
 		Boss boss = UnityEngine.Object.FindObjectOfType<Boss>();
-		Console.WriteLine("Level " + game.level + ": shape left " + Format(game.shapePercent * 100, "0.0") + "%, target " + Format(game.targetPercent * 100, "0.0") + "%"
+		Console.WriteLine("Level " + game.level + ": shape left " + Format(game.shapePercent * 100, "0.##") + "%, target " + Format(game.targetPercent * 100, "0.##") + "%"
 			+ (boss != null ? ", boss hit points " + boss.hitPoint : "") + "\n  outline" + outline(game.boundaryShape));
 		for (int i = 0; i < game.boundaryShape.shapePoints.Length; i++)
 		{
