@@ -174,7 +174,7 @@ public static class Program
 		Func<DynamicShape, string> outline = shape => string.Concat(shape.shapePoints.Select((p, i) => corner(shape, i)));
 		Boss boss = UnityEngine.Object.FindObjectOfType<Boss>();
 		Console.WriteLine("Level " + game.level + ": shape left " + Format(game.shapePercent * 100, "0.##") + "%, target " + Format(game.targetPercent * 100, "0.##") + "%"
-			+ (boss != null ? ", boss hit points " + boss.hitPoint : "") + "\n  outline" + outline(game.boundaryShape));
+			+ (boss != null ? ", boss hit points " + Format(boss.hitPoint, "0.##") : "") + "\n  outline" + outline(game.boundaryShape));
 		for (int i = 0; i < game.boundaryShape.shapePoints.Length; i++)
 		{
 			Console.Write(game.boundaryShape.shapePoints[i].type == ShapePointType.Iron ? "  iron edge" + corner(game.boundaryShape, i) + corner(game.boundaryShape, i + 1) + "\n" : "");
