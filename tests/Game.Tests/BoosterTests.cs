@@ -11,16 +11,22 @@ using static TestSetup;
 /// </summary>
 public class BoosterTests
 {
-	/// <summary>
-	/// A player (the data's tutorials done) who finished the levels before this one and holds these boosters
-	/// ("type, count" pairs), in its game.
-	/// </summary>
 	static GameController Play(int level, LevelMode mode, int hardCoins, params object[] boosters)
+	{
+		return Play(true, level, mode, hardCoins, boosters);
+	}
+
+	/// <summary>
+	/// A player (the data's tutorials done if tutorialsDone) who finished the levels before this one and holds these
+	/// boosters ("type, count" pairs), in its game.
+	/// </summary>
+	internal static GameController Play(bool tutorialsDone, int level, LevelMode mode, int hardCoins, params object[] boosters)
 	{
 		TestSetup.NewDevice();
 		DataManager data = TestSetup.StartGame();
 		foreach (TutorialData tutorial in data.tutorialsData)
-			data.TutorialCompleted(tutorial.name);
+			if (tutorialsDone)
+				data.TutorialCompleted(tutorial.name);
 		for (int done = 1; done < (mode == LevelMode.Ninja ? 11 : level); done++)
 			data.LevelComplete(Level.mainLevelSetName, LevelMode.Casual, done, 10000, 3, 0);
 		for (int done = 1; done < level && mode == LevelMode.Ninja; done++)

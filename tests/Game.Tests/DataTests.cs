@@ -18,7 +18,7 @@ public class DataTests
 		Assert.Equal(0.5f, data.GetLevelData("Main", 1).settings.GetTargetPercent(LevelMode.Casual));
 		Assert.Contains("Energy", data.inGameItemSettings.Keys);
 		Assert.Equal("SaveMe", data.GetQuickItem("SaveMe").settings.name);
-		Assert.Equal(2, data.tutorialsData.Length);
+		Assert.Equal(9, data.tutorialsData.Length);
 	}
 
 	[Fact]

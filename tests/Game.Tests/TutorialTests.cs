@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 using Xunit;
 using static TestSetup;
@@ -49,5 +50,27 @@ public class TutorialTests
 		Assert.Same(slash, tutorial.currentAction);
 		Assert.NotNull(Object.FindObjectOfType<TutorialWrongSlashAsset>());
 		Assert.False(DataManager.Instance.IsTutorialCompleted("Slash"));
+	}
+
+	[Fact]
+	public void TheFirstBonusThrownStartsTheBonusTouchTutorialWhichEndsWhenTheBonusIsTapped()
+	{
+		GameController game = BoosterTests.Play(false, 6, LevelMode.Casual, 0);
+		TutorialManager tutorial = game.tutorialManager;
+		Assert.False(tutorial.hasActiveTutorial);
+
+		// The top or the bottom of the shape cut off clear of the stars throws the level's bomb bonus.
+		for (int i = 0; i < 300 && game.stars.Max(s => s.position.y) > -0.05f && game.stars.Min(s => s.position.y) < 0.05f; i++)
+			Program.Run(0.03f);
+		Swipe(true, game.stars.Max(s => s.position.y) < 0f ? 0.6f : -0.6f, 4);
+		Program.Run(0.5f);
+		Assert.Equal("BonusTouch", tutorial.currentTutorialName);
+		Assert.Equal("A bonus! Tap it before it falls.", Object.FindObjectOfType<CNTutorialLable>().text.text);
+
+		Program.Run(1.5f);
+		Assert.NotNull(Object.FindObjectOfType<TutorialHand>());
+		Tap("Bonus - Bomb");
+		Assert.Single(game.stars);
+		Assert.True(DataManager.Instance.IsTutorialCompleted("BonusTouch"));
 	}
 }
