@@ -153,6 +153,10 @@ public class BossSmoke : Boss
     private void OnAttackReady()
     {
         this.coreAction.ThrowSmoke();
+
+        // Tutorial mode: the smoke bomb tutorial starts once the smoke is out
+        if (this.isTutorialModeEnabled)
+            this.Invoke("StartSmokeBombTutorial", 1f);
     }
 
     private void OnAttackStart()

@@ -73,4 +73,29 @@ public class TutorialTests
 		Assert.Single(game.stars);
 		Assert.True(DataManager.Instance.IsTutorialCompleted("BonusTouch"));
 	}
+
+	[Fact]
+	public void TheSmokeBossStartsTheSmokeBombTutorialOnceItsSmokeIsOutAndDragonBreathEndsIt()
+	{
+		TestSetup.NewDevice();
+		DataManager data = TestSetup.StartGame();
+		foreach (TutorialData done in data.tutorialsData.Where(t => t.name != "SmokeBomb"))
+			data.TutorialCompleted(done.name);
+		for (int done = 1; done < 7; done++)
+			data.LevelComplete(Level.mainLevelSetName, LevelMode.Casual, done, 10000, 3, 0);
+		data.BoosterUnlocked(BoosterType.DragonBreath);
+		data.ChangeInGameItemCount(data.GetInGameItem(InGameItemKeys.GetBoosterKey(BoosterType.DragonBreath)), 1);
+		PlayerPrefs.Save();
+		TestSetup.StartPlayer();
+		Tap("Play", "Level - 7", "PlayCostEnergy", "BoosterPurchase0", "Collect");
+		TutorialManager tutorial = Object.FindObjectOfType<GameController>().tutorialManager;
+		for (int i = 0; i < 30 && !tutorial.hasActiveTutorial; i++)
+			Program.Run(0.5f);
+		Assert.Equal("SmokeBomb", tutorial.currentTutorialName);
+		Assert.NotNull(Object.FindObjectOfType<BossSmokeBomb>());
+
+		Program.Run(2f);
+		Tap("Booster DragonBreath");
+		Assert.True(DataManager.Instance.IsTutorialCompleted("SmokeBomb"));
+	}
 }
