@@ -85,8 +85,13 @@ public static partial class Scenes
 		Setup<CNHardCoinBuyContent>(content => content.listItemPrefabAndroid = Prefab<CNCoinBuyPopupItemAndroid>("Coin Item Android").gameObject);
 		Setup<SoftCoinBuyPopupContent>(content => content.listItemPrefab = Prefab<CoinBuyPopupItem>("Soft Coin Item").gameObject);
 		Setup<CNShopSubContentProp>(page => page.propListItemPrefab = Prefab<CNPropBuyPopupItem>("Prop Item").gameObject);
-		Setup<CNShopSubContentPackage>(page => page.packageTime1 = page.packageTime2 = page.packageTime3
-			= Prefab<CNPackageBuyPopupItem>("Package Item").gameObject);
+		// The three packs side by side, so that a tap finds each.
+		Setup<CNShopSubContentPackage>(page =>
+		{
+			page.packageTime1 = page.packageTime2 = page.packageTime3 = Prefab<CNPackageBuyPopupItem>("Package Item").gameObject;
+			page.placeholderTime = Make("placeholderTime", page.transform, new Vector3(-1.5f, 0f, 0f)).transform;
+			page.placeholderNoble = Make("placeholderNoble", page.transform, new Vector3(1.5f, 0f, 0f)).transform;
+		});
 		// A shop item's tile is its button, so the item's name (given by the page) is what a tap finds.
 		Setup<CNPropBuyPopupItem>(item => item.standartButton = Add<StandardButton>(item.gameObject));
 		Setup<CNPackageBuyPopupItem>(item =>
