@@ -194,10 +194,9 @@ public class GameController : MonoBehaviour
         }
 
         SetLevel();
-        EventManager.GameReady();
 
-        // A booster unlocked by this level is introduced first; its button then comes in, and the
-        // game starts when that animation is over.
+        // A booster unlocked by this level is introduced first; its button then comes in (the game is
+        // ready when all its buttons are), and the game starts when that animation is over.
         if (unlockedBooster != BoosterType.None)
         {
             Popup popup = PopupManager.CreateBoosterUnlockPopup(unlockedBooster);
@@ -206,7 +205,9 @@ public class GameController : MonoBehaviour
         }
         else
         {
-            StartGame();
+            EventManager.GameReady();
+            // After every script's Start: the pre-boosters need the power-ups' own.
+            Invoke("StartGame", 0f);
         }
     }
 
@@ -406,6 +407,7 @@ public class GameController : MonoBehaviour
     private void OnBoosterUnlockPopupDidClose()
     {
         gameBoard.AddBoosterButton(unlockedBooster, true);
+        EventManager.GameReady();
     }
 
     private void OnBoosterUnlockAnimDidFinish(BoosterButton button)

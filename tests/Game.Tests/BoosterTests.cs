@@ -17,6 +17,21 @@ public class BoosterTests
 	/// </summary>
 	static GameController Play(int level, LevelMode mode, int hardCoins, params object[] boosters)
 	{
+		OnMap(level, mode, hardCoins, boosters);
+		Tap("Level - " + level, "PlayCostEnergy");
+		if (Opened("Booster Unlock"))
+		{
+			Tap("Collect");
+			Program.Run(0.5f);
+		}
+		return Object.FindObjectOfType<GameController>();
+	}
+
+	/// <summary>
+	/// That player on the map of its mode.
+	/// </summary>
+	static void OnMap(int level, LevelMode mode, int hardCoins, params object[] boosters)
+	{
 		TestSetup.NewDevice();
 		DataManager data = TestSetup.StartGame();
 		foreach (TutorialData tutorial in data.tutorialsData)
@@ -40,13 +55,6 @@ public class BoosterTests
 			Tap("Ninja");
 			Program.Run(1f);
 		}
-		Tap("Level - " + level, "PlayCostEnergy");
-		if (Opened("Booster Unlock"))
-		{
-			Tap("Collect");
-			Program.Run(0.5f);
-		}
-		return Object.FindObjectOfType<GameController>();
 	}
 
 	static InGameItem Item(BoosterType type)
@@ -101,6 +109,18 @@ public class BoosterTests
 		Tap("Carriers Button");
 		Assert.True(Opened("Error"));
 		Assert.Equal(0, Item(BoosterType.Shield).count);
+	}
+
+	[Fact]
+	public void APreBoosterBoughtOnLevelStartIsInEffectWhenTheLevelStarts()
+	{
+		OnMap(4, LevelMode.Casual, 0, BoosterType.Bomb, 1);
+		foreach (PreBoosterSettings offer in DataManager.Instance.preBoostSettings)
+			offer.chance = offer.boosterType == PreBoosterType.Shield ? 100 : 0;
+		DataManager.Instance.softCoin = 300;
+		Tap("Level - 4", "Pre Booster Button(Clone)", "PlayCostEnergy");
+		Assert.Equal(1, Object.FindObjectOfType<GameController>().powerUpContoller.shieldCount);
+		Assert.Equal(0, DataManager.Instance.softCoin);
 	}
 
 	[Fact]
