@@ -18,7 +18,8 @@ public static partial class Scenes
 		+ "Dragon Breath Wind=DragonBreathWind+ParticleSystem,Slash Count Warning=SlashCountWarning,Ice Block=PowerUpIceBlock+GameSoundPlayer+AudioSource,"
 		+ "Star Explosion=StarExplosionHelper,Doom Star Explosion,Thunderbolt Anim,Obstacle Smoke=ObstacleSmoke+ParticleSystem,"
 		+ "Obstalce Electricity=ObstacleElectricity+ParticleSystem+ParticleDestroyer,Shield Use Animation=PowerUpShieldUseAnimation,Obstacle Select Point=ObstacleSelectPoint,"
-		+ "Shield Counter Info=ShieldCounterInfo,Power Slash Info=PowerSlashInfo,Bonus Reminder Hand=Animator,Bonus Select Animation,Bamboo Bonus Anim";
+		+ "Shield Counter Info=ShieldCounterInfo,Power Slash Info=PowerSlashInfo,Bonus Reminder Hand=Animator,Bonus Select Animation,Bamboo Bonus Anim,"
+		+ "Shape Regeneration Fx=ShapeRegeneraionFx+ParticleSystem";
 
 	const string StarPrefabs = "Standard=Star,Fast=FastStar,Big=BigStar,Saw=SawStar,Bamboo=BambooStar";
 	const string ObstaclePrefabs = "Iron=IronObstacle+ObstacleShape,FlatIron=FlatIronObstacle+ObstacleShape,Wood=WoodObstacle+ObstacleShape";
@@ -32,6 +33,7 @@ public static partial class Scenes
 		setups[typeof(ObstacleShape)] = c => ((ObstacleShape)c).meshSettings = new MeshCreatorSettings { baseHeight = 0.1f, bevelHeight = 0.05f, upperHeight = 0.1f, upperInset = 0f, cornerBevel = 0.02f };
 		setups[typeof(BossSmoke)] = c => ((BossSmoke)c).attackPrefab = SmokeAttack();
 		setups[typeof(BossGeneral)] = c => ((BossGeneral)c).smokeAttackPrefab = SmokeAttack();
+		setups[typeof(ShapeRegeneraionFx)] = c => Add<ParticleSystem>(Make("Sparks", c.transform));
 		setups[typeof(TutorialWrongSlashAsset)] = c =>
 		{
 			var hint = (TutorialWrongSlashAsset)c;
