@@ -260,7 +260,9 @@ public static partial class Scenes
 		{
 			string[] pair = entry.Split('=');
 			Component content = Prefab(pair[0] + " Content", Type.GetType(pair[1], true));
-			controller.popups.Add(new PopupControllerItem { name = pair[0], type = PopupType.Big, content = content.gameObject });
+			// The game helpers (their own title, Skip their way out) are transparent popups: no title area, no close button.
+			PopupType type = content is GameHelperContent ? PopupType.Transparent : PopupType.Big;
+			controller.popups.Add(new PopupControllerItem { name = pair[0], type = type, content = content.gameObject });
 		}
 		return controller;
 	}
@@ -272,6 +274,8 @@ public static partial class Scenes
 			popup.type = type;
 			popup.buttonClose = Add<Button>(Make("Close", popup.transform, new Vector3(2.2f, 3.5f, -0.1f)));
 			Send(popup.buttonClose, "Close", popup.gameObject);
+			// A transparent popup has no close button to show (Popup.ShowCloseButton leaves it alone).
+			popup.buttonClose.gameObject.SetActive(type != PopupType.Transparent);
 		}).gameObject;
 	}
 
