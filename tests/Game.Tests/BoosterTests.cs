@@ -62,27 +62,6 @@ public class BoosterTests
 		return DataManager.Instance.GetInGameItem(InGameItemKeys.GetBoosterKey(type));
 	}
 
-	/// <summary>
-	/// A thin slice off the shape's side with the most room from the (moving) stars, once they are clear of it.
-	/// </summary>
-	static void SliceOffEdge(GameController game)
-	{
-		for (int i = 0; i < 100; i++)
-		{
-			var points = game.boundaryShape.shapePoints;
-			float[] at = { points.Max(p => p.x) - 0.2f, points.Min(p => p.x) + 0.2f, points.Max(p => p.y) - 0.2f, points.Min(p => p.y) + 0.2f };
-			float[] room = { at[0] - game.stars.Max(s => s.position.x), game.stars.Min(s => s.position.x) - at[1],
-				at[2] - game.stars.Max(s => s.position.y), game.stars.Min(s => s.position.y) - at[3] };
-			int side = Array.IndexOf(room, room.Max());
-			if (room[side] > 1f)
-			{
-				Swipe(side >= 2, at[side], 4);
-				return;
-			}
-			Program.Run(0.03f);
-		}
-	}
-
 	[Fact]
 	public void ABoosterUsedTakesOneAndActsOnTheLevelThenWithNoneLeftItsPurchaseEndsUnpaid()
 	{

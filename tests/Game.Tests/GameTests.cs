@@ -13,7 +13,7 @@ public class GameTests
 {
 	/// <summary>
 	/// A player (the data's tutorials done) who finished the levels before this one, in its game; a boss level
-	/// is entered without a boss booster and its booster unlock popup collected.
+	/// is entered without a boss booster, and a booster unlocked there collected.
 	/// </summary>
 	static GameController Play(int level, bool boss = false)
 	{
@@ -27,7 +27,9 @@ public class GameTests
 		TestSetup.StartPlayer();
 		Tap("Play", "Level - " + level, "PlayCostEnergy");
 		if (boss)
-			Tap("BoosterPurchase0", "Collect");
+			Tap("BoosterPurchase0");
+		if (Opened("Booster Unlock"))
+			Tap("Collect");
 		Program.Run(1f);
 		return Object.FindObjectOfType<GameController>();
 	}
@@ -63,6 +65,51 @@ public class GameTests
 		Assert.NotNull(Object.FindObjectOfType<Map>());
 		Assert.Equal(2, DataManager.Instance.GetCurrentLevel(Level.mainLevelSetName, LevelMode.Casual));
 		Assert.True(Opened("Level Start"));
+	}
+
+	[Fact]
+	public void IronOnTheCutStopsTheBladeAndStarsOnBothSidesKeepTheShapeWhole()
+	{
+		// Level 9's iron obstacle lies across the middle: a cut through it, clear of the stars, removes nothing.
+		GameController game = Play(9);
+		Cut(game, false, 0.8f, (false, -0.4f), (false, 0.4f), (true, 0f));
+		Assert.Equal(1f, game.shapePercent);
+
+		// Iron edges (as a boss's attack makes them) at the bottom and the right stop a cut across either too.
+		game.AddIronEdge(0);
+		game.AddIronEdge(1);
+		Cut(game, false, 0.8f, (true, 0.9f), (true, -0.9f), (false, 1.6f), (false, -1.6f));
+		Assert.Equal(1f, game.shapePercent);
+
+		// Level 2 has no iron: a cut between its two stars removes nothing and the level goes on.
+		game = Play(2);
+		Cut(game, true, 0.8f, (false, -0.5f), (false, 0f), (false, 0.5f), (true, -0.3f), (true, 0f), (true, 0.3f));
+		Assert.Equal(1f, game.shapePercent);
+		Assert.Equal(2, game.stars.Count);
+		Assert.False(Opened("Save Me") || Opened("Level Failed"));
+	}
+
+	[Fact]
+	public void CutsInARowScoreAsAComboAndAWinAddsItsEnergyReward()
+	{
+		GameController game = Play(1);
+		int energy = DataManager.Instance.energyItem.count;
+		for (int i = 0; i < 20 && game.shapePercent > game.targetPercent; i++)
+			SliceOffEdge(game);
+		Program.Run(3f);
+		Assert.True(Opened("Level Complete"));
+
+		// Every slash cut, so the combo is their count, and the saved score has its part.
+		LevelStats stats = game.levelStats;
+		Assert.Equal(stats.slashCount, stats.maxCombo);
+		int slash, time, percent, combo;
+		miraTo.Math.CalculateScore(stats.slashCount, stats.levelTime, stats.shapePercentage, stats.maxCombo, game.levelData.settings, LevelMode.Casual, out slash, out time, out percent, out combo);
+		Assert.True(combo > 0);
+		Assert.Equal(slash + time + percent + combo, DataManager.Instance.GetUserLevelProgress(Level.mainLevelSetName, LevelMode.Casual, 1).score);
+
+		// Many slashes make fewer stars, and those earn energy.
+		Assert.True(game.energyRewards > 0);
+		Assert.Equal(energy + game.energyRewards, DataManager.Instance.energyItem.count);
 	}
 
 	[Fact]

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using Xunit;
@@ -90,6 +91,40 @@ static class TestSetup
 		Func<float, Vector2> screen = s => GameController.cameraPerspective.WorldToScreenPoint(new Vector3(horizontal ? s : at, horizontal ? at : s, z));
 		Program.Touch(screen(-3.5f), screen(3.5f), frames);
 		Program.Run(0.3f);
+	}
+
+	/// <summary>
+	/// A thin slice off the shape's side with the most room from the (moving) stars, once they are clear of it.
+	/// </summary>
+	public static void SliceOffEdge(GameController game)
+	{
+		var points = game.boundaryShape.shapePoints;
+		Cut(game, false, 1f, (false, points.Max(p => p.x) - 0.2f), (false, points.Min(p => p.x) + 0.2f),
+			(true, points.Max(p => p.y) - 0.2f), (true, points.Min(p => p.y) + 0.2f));
+	}
+
+	/// <summary>
+	/// Swipes the one of these lines (horizontal or vertical, at) with the most room between it and the (moving) stars,
+	/// once that is over `room` with the stars all on one side of it (or, `apart`, on both).
+	/// </summary>
+	public static void Cut(GameController game, bool apart, float room, params (bool horizontal, float at)[] lines)
+	{
+		Func<(bool horizontal, float at), float> clear = line =>
+		{
+			float[] off = game.stars.Select(s => (line.horizontal ? s.position.y : s.position.x) - line.at).ToArray();
+			return (off.Any(d => d > 0f) && off.Any(d => d < 0f)) == apart ? off.Min(d => Mathf.Abs(d)) : 0f;
+		};
+		for (int i = 0; i < 1000; i++)
+		{
+			var best = lines.OrderByDescending(clear).First();
+			if (clear(best) > room)
+			{
+				Swipe(best.horizontal, best.at, 4);
+				return;
+			}
+			Program.Run(0.03f);
+		}
+		Assert.True(false, "No line clear of the stars");
 	}
 
 	// Fields and methods the game's scenes or its own code set and call (static ones when target is a Type).
