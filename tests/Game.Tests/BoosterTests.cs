@@ -22,6 +22,21 @@ public class BoosterTests
 	/// </summary>
 	internal static GameController Play(bool tutorialsDone, int level, LevelMode mode, int hardCoins, params object[] boosters)
 	{
+		OnMap(tutorialsDone, level, mode, hardCoins, boosters);
+		Tap("Level - " + level, "PlayCostEnergy");
+		if (Opened("Booster Unlock"))
+		{
+			Tap("Collect");
+			Program.Run(0.5f);
+		}
+		return Object.FindObjectOfType<GameController>();
+	}
+
+	/// <summary>
+	/// That player on the map of its mode.
+	/// </summary>
+	static void OnMap(bool tutorialsDone, int level, LevelMode mode, int hardCoins, params object[] boosters)
+	{
 		TestSetup.NewDevice();
 		DataManager data = TestSetup.StartGame();
 		foreach (TutorialData tutorial in data.tutorialsData)
@@ -46,39 +61,11 @@ public class BoosterTests
 			Tap("Ninja");
 			Program.Run(1f);
 		}
-		Tap("Level - " + level, "PlayCostEnergy");
-		if (Opened("Booster Unlock"))
-		{
-			Tap("Collect");
-			Program.Run(0.5f);
-		}
-		return Object.FindObjectOfType<GameController>();
 	}
 
 	static InGameItem Item(BoosterType type)
 	{
 		return DataManager.Instance.GetInGameItem(InGameItemKeys.GetBoosterKey(type));
-	}
-
-	/// <summary>
-	/// A thin slice off the shape's side with the most room from the (moving) stars, once they are clear of it.
-	/// </summary>
-	static void SliceOffEdge(GameController game)
-	{
-		for (int i = 0; i < 100; i++)
-		{
-			var points = game.boundaryShape.shapePoints;
-			float[] at = { points.Max(p => p.x) - 0.2f, points.Min(p => p.x) + 0.2f, points.Max(p => p.y) - 0.2f, points.Min(p => p.y) + 0.2f };
-			float[] room = { at[0] - game.stars.Max(s => s.position.x), game.stars.Min(s => s.position.x) - at[1],
-				at[2] - game.stars.Max(s => s.position.y), game.stars.Min(s => s.position.y) - at[3] };
-			int side = Array.IndexOf(room, room.Max());
-			if (room[side] > 1f)
-			{
-				Swipe(side >= 2, at[side], 4);
-				return;
-			}
-			Program.Run(0.03f);
-		}
 	}
 
 	[Fact]
@@ -107,6 +94,18 @@ public class BoosterTests
 		Tap("Carriers Button");
 		Assert.True(Opened("Error"));
 		Assert.Equal(0, Item(BoosterType.Shield).count);
+	}
+
+	[Fact]
+	public void APreBoosterBoughtOnLevelStartIsInEffectWhenTheLevelStarts()
+	{
+		OnMap(true, 4, LevelMode.Casual, 0, BoosterType.Bomb, 1);
+		foreach (PreBoosterSettings offer in DataManager.Instance.preBoostSettings)
+			offer.chance = offer.boosterType == PreBoosterType.Shield ? 100 : 0;
+		DataManager.Instance.softCoin = 300;
+		Tap("Level - 4", "Pre Booster Button(Clone)", "PlayCostEnergy");
+		Assert.Equal(1, Object.FindObjectOfType<GameController>().powerUpContoller.shieldCount);
+		Assert.Equal(0, DataManager.Instance.softCoin);
 	}
 
 	[Fact]
