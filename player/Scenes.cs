@@ -56,6 +56,7 @@ public static partial class Scenes
 	{
 		{ typeof(TutorialHand), c => Add<Animator>(c.gameObject) },
 		{ typeof(LoaderAnimation), c => Add<Animator>(c.gameObject) },
+		{ typeof(ObstacleShape), c => ((ObstacleShape)c).meshSettings = new MeshCreatorSettings { baseHeight = 0.1f, bevelHeight = 0.05f, upperHeight = 0.1f, upperInset = 0f, cornerBevel = 0.02f } },
 		{ typeof(UnityEngine.UI.InputField), c => ((UnityEngine.UI.InputField)c).placeholder = Add<UnityEngine.UI.Text>(Make("Placeholder", c.transform)) },
 		{ typeof(CNMiscSpriteLib), c => ((CNMiscSpriteLib)c).mainMenuSpritesList = new List<MiscSpriteVO>(
 			Array.ConvertAll("Logo CN,Logo CN TW,Logo EN".Split(','), name => new MiscSpriteVO { name = name, sprite = blank })) },
@@ -87,7 +88,8 @@ public static partial class Scenes
 				var levelStart = (CNLevelStartPopupContent)c;
 				levelStart.reqItemPrefab = Prefab<LevelStartReqItem>("Level Start Req Item").gameObject;
 				levelStart.reqTextPrefab = Prefab<TMPro.TextMeshPro>("Level Start Req Text").gameObject;
-				levelStart.boosterBtnPrefab = Prefab<PreBoosterButton>("Pre Booster Button").gameObject;
+				levelStart.boosterBtnPrefab = Prefab<PreBoosterButton>("Pre Booster Button", b => b.preSprites = new List<PreBoosterSpriteItem>(
+					Array.ConvertAll((PreBoosterType[])Enum.GetValues(typeof(PreBoosterType)), type => new PreBoosterSpriteItem { type = type, sprite = blank }))).gameObject;
 				levelStart.boosterBtnBgPrefab = Prefab<SpriteRenderer>("Pre Booster Button Bg").gameObject;
 				levelStart.tagPrefab = Prefab<Tip>("Pre Booster Tag").gameObject;
 			}
@@ -190,6 +192,7 @@ public static partial class Scenes
 			Asset("Collected Energy Use", Prefab<CollectedEnergyUse>("Collected Energy Use")),
 			Asset("Tutorial First Level", Prefab<TutorialMapFirstLevel>("Tutorial First Level")),
 			Asset("Tutorial Ninja Mode", Prefab<TutorialMapNinjaMode>("Tutorial Ninja Mode")),
+			Asset("Iron Edge", Made("Iron Edge=IronEdge+ObstacleShape").transform),
 		});
 		Materials(assets);
 	}

@@ -30,7 +30,6 @@ public static partial class Scenes
 		counts["LevelCompleteAnimation.flags"] = 3;
 		counts["PowerUpShieldUseAnimation.pieces"] = 4;
 		setups[typeof(BossAnimator)] = c => Add<Animator>(c.gameObject);
-		setups[typeof(ObstacleShape)] = c => ((ObstacleShape)c).meshSettings = new MeshCreatorSettings { baseHeight = 0.1f, bevelHeight = 0.05f, upperHeight = 0.1f, upperInset = 0f, cornerBevel = 0.02f };
 		setups[typeof(BossSmoke)] = c => ((BossSmoke)c).attackPrefab = SmokeAttack();
 		setups[typeof(BossGeneral)] = c => ((BossGeneral)c).smokeAttackPrefab = SmokeAttack();
 		setups[typeof(ShapeRegeneraionFx)] = c => Add<ParticleSystem>(Make("Sparks", c.transform));

@@ -1147,8 +1147,20 @@ public class GameController : MonoBehaviour
         star.ChangeTo(StarType.Bamboo);
     }
 
+    /// <summary>
+    /// An iron edge knocked off leaves its edge of the shape plain, so a later cut does not make it iron again.
+    /// </summary>
     public void RemoveObstacleByThunderbolt(BaseObstacle obstacle)
     {
+        IronEdge edge = obstacle as IronEdge;
+        ShapePoint[] shapePoints = boundaryShape.shapePoints;
+        for (int i = 0; edge != null && i < shapePoints.Length; i++)
+        {
+            if (shapePoints[i].ToVector2() == ironEdgeEnds[edge][0])
+            {
+                shapePoints[i].type = ShapePointType.Normal;
+            }
+        }
         obstacle.RemoveByThunderbolt();
     }
 

@@ -97,15 +97,24 @@ public class BoosterTests
 	}
 
 	[Fact]
-	public void APreBoosterBoughtOnLevelStartIsInEffectWhenTheLevelStarts()
+	public void ThreePreBoostersBoughtOnOneLevelStartAreEachInEffectWhenTheLevelStarts()
 	{
-		OnMap(true, 4, LevelMode.Casual, 0, BoosterType.Bomb, 1);
+		OnMap(true, 18, LevelMode.Casual, 0);
 		foreach (PreBoosterSettings offer in DataManager.Instance.preBoostSettings)
-			offer.chance = offer.boosterType == PreBoosterType.Shield ? 100 : 0;
-		DataManager.Instance.softCoin = 300;
-		Tap("Level - 4", "Pre Booster Button(Clone)", "PlayCostEnergy");
-		Assert.Equal(1, Object.FindObjectOfType<GameController>().powerUpContoller.shieldCount);
+			offer.chance = offer.boosterType == PreBoosterType.Bomb || offer.boosterType == PreBoosterType.Shield || offer.boosterType == PreBoosterType.Thunderbolt ? 100 : 0;
+		DataManager.Instance.softCoin = 900;
+		Tap("Level - 18");
+		Assert.NotNull(Object.FindObjectOfType<IronEdge>());   // the level's iron edge, in the popup's preview
+		Tap("Pre Booster Button(Clone) #1", "Pre Booster Button(Clone) #2", "Pre Booster Button(Clone) #3", "PlayCostEnergy", "Collect");
+		Program.Run(2f);
+		GameController game = Object.FindObjectOfType<GameController>();
 		Assert.Equal(0, DataManager.Instance.softCoin);
+
+		// The bomb blows up one of the two stars, the shield is up and the thunderbolt knocks off the iron edge.
+		Assert.Single(game.stars);
+		Assert.Equal(1, game.powerUpContoller.shieldCount);
+		Assert.Empty(game.ironEdges);
+		Assert.DoesNotContain(game.boundaryShape.shapePoints, p => p.type == ShapePointType.Iron);
 	}
 
 	[Fact]
