@@ -27,7 +27,7 @@ namespace UnityEngine
 		static float fixedLag;
 		static bool inFrame;
 
-		// Runs one frame: Start of new scripts, FixedUpdate steps, Update, coroutines, due Invokes, LateUpdate, culling
+		// Runs one frame: Start of new scripts, FixedUpdate and physics steps, Update, coroutines, due Invokes, LateUpdate, culling
 		// (OnBecameVisible/OnBecameInvisible), OnGUI (one pass, GUI.drawn anew), due destroys, then a requested scene
 		// load. Time advances by deltaTime (scaled by Time.timeScale) first.
 		public static void Frame(float deltaTime)
@@ -39,7 +39,10 @@ namespace UnityEngine
 					b.started = true;
 					if (Call(b, "Start") is IEnumerator routine) StartCoroutine(b, routine, null);
 				}
-			for (fixedLag += Time.deltaTime; fixedLag >= Time.fixedDeltaTime; fixedLag -= Time.fixedDeltaTime) Each("FixedUpdate");
+			for (fixedLag += Time.deltaTime; fixedLag >= Time.fixedDeltaTime; fixedLag -= Time.fixedDeltaTime) {
+				Each("FixedUpdate");
+				foreach (GameObject go in objects.ToArray()) go.GetComponent<Rigidbody>()?.Step(Time.fixedDeltaTime);
+			}
 			Each("Update");
 			foreach (Coroutine co in coroutines.ToArray())
 				if (!co.done && co.frame != Time.frameCount && Ready(co)) Step(co);

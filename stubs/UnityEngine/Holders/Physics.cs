@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine's physics (rigidbodies, colliders) as plain data holders: nothing is simulated.
+// Stand-in for the Unity engine's physics (rigidbodies, colliders): a body not kinematic falls under gravity; no spin or collisions.
 namespace UnityEngine
 {
 	public enum ForceMode { Impulse = 1 }
@@ -13,6 +13,14 @@ namespace UnityEngine
 		// An impulse changes the velocity at once; torque ignores the inertia tensor.
 		public void AddForce(Vector3 force, ForceMode mode) => velocity += force / mass;
 		public void AddTorque(Vector3 torque, ForceMode mode) => angularVelocity += torque / mass;
+
+		// A physics step of the frame loop: an active body moves by its velocity, which gravity pulls down.
+		internal void Step(float dt)
+		{
+			if (isKinematic || !gameObject.activeInHierarchy) return;
+			velocity += new Vector3(0f, -9.81f, 0f) * dt;
+			transform.position += velocity * dt;
+		}
 	}
 
 	public class Collider : Component
