@@ -126,7 +126,8 @@ public static partial class Scenes
 		var bonuses = new List<AssetManager.BonusAsset>();
 		foreach (BonusType type in Enum.GetValues(typeof(BonusType)))
 		{
-			GameObject bonus = Prefab<Bonus>(type + " Bonus", b => { b.type = type; Add<Rigidbody>(b.gameObject); Add<BoxCollider>(b.gameObject); }).gameObject;
+			// The mass makes BonusController's throw (an impulse of 300-350 up) a pop of a few units that falls back.
+			GameObject bonus = Prefab<Bonus>(type + " Bonus", b => { b.type = type; Add<Rigidbody>(b.gameObject).mass = 50f; Add<BoxCollider>(b.gameObject); }).gameObject;
 			bonuses.Add(new AssetManager.BonusAsset { type = type, obj = bonus });
 		}
 		Assets(assets, "bonuses", bonuses);
