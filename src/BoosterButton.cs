@@ -333,7 +333,7 @@ public class BoosterButton : GameBoardButton
 
     protected override void OnDestroy()
     {
-        base.OnEnable();
+        base.OnDestroy();
 
         UnregisterEvents();
     }

@@ -97,6 +97,21 @@ public class BoosterTests
 	}
 
 	[Fact]
+	public void TheBoosterButtonsOfALevelLeftAnswerNoMoreTouches()
+	{
+		Play(2, LevelMode.Casual, 0);
+		BoosterButton left = Object.FindObjectOfType<BoosterButton>();
+		Tap("Pause", "Restart");
+		Program.Run(1f);
+		Tap("PlayCostEnergy");
+		Assert.False(left);
+
+		// A touch on the new level's board, on no object.
+		Program.Touch(new Vector2(540f, 960f), new Vector2(540f, 960f), 3);
+		Assert.Equal(Button.ButtonState.None, left.buttonState);
+	}
+
+	[Fact]
 	public void APreBoosterBoughtOnLevelStartIsInEffectWhenTheLevelStarts()
 	{
 		OnMap(true, 4, LevelMode.Casual, 0, BoosterType.Bomb, 1);
