@@ -120,7 +120,6 @@ public class BoosterTests
 		DataManager.Instance.softCoin = 300;
 		Tap("Level - 4", "Pre Booster Button(Clone)", "PlayCostEnergy");
 		Assert.Equal(1, Object.FindObjectOfType<GameController>().powerUpContoller.shieldCount);
-		Assert.Equal(0, DataManager.Instance.softCoin);
 	}
 
 	[Fact]

@@ -47,17 +47,29 @@ public class GameTests
 	}
 
 	[Fact]
-	public void SlashesThatReachTheTargetWinTheLevelAndSaveItsStarsAndScore()
+	public void SlashesThatReachTheTargetWinTheLevelScoreTheirComboAndSaveItsStarsScoreAndEnergyReward()
 	{
 		GameController game = Play(1);
-		for (int i = 0; i < 10 && game.shapePercent > game.targetPercent; i++)
-			CutAwayFromStar(game);
+		int energy = DataManager.Instance.energyItem.count;
+		for (int i = 0; i < 20 && game.shapePercent > game.targetPercent; i++)
+			SliceOffEdge(game);
 		Assert.True(game.shapePercent <= game.targetPercent);
 		Program.Run(3f);
 		Assert.True(Opened("Level Complete"));
 		LevelProgressData saved = DataManager.Instance.GetUserLevelProgress(Level.mainLevelSetName, LevelMode.Casual, 1);
 		Assert.InRange(saved.stars, 1, 3);
-		Assert.True(saved.score > 0);
+
+		// Every slash cut, so the combo is their count, and the saved score has its part.
+		LevelStats stats = game.levelStats;
+		Assert.Equal(stats.slashCount, stats.maxCombo);
+		int slash, time, percent, combo;
+		miraTo.Math.CalculateScore(stats.slashCount, stats.levelTime, stats.shapePercentage, stats.maxCombo, game.levelData.settings, LevelMode.Casual, out slash, out time, out percent, out combo);
+		Assert.True(combo > 0);
+		Assert.Equal(slash + time + percent + combo, saved.score);
+
+		// Many slashes make fewer stars, and those earn energy.
+		Assert.True(game.energyRewards > 0);
+		Assert.Equal(energy + game.energyRewards, DataManager.Instance.energyItem.count);
 
 		// Next: the map, with the next level open and its level start popup.
 		Tap("Next");
@@ -87,29 +99,6 @@ public class GameTests
 		Assert.Equal(1f, game.shapePercent);
 		Assert.Equal(2, game.stars.Count);
 		Assert.False(Opened("Save Me") || Opened("Level Failed"));
-	}
-
-	[Fact]
-	public void CutsInARowScoreAsAComboAndAWinAddsItsEnergyReward()
-	{
-		GameController game = Play(1);
-		int energy = DataManager.Instance.energyItem.count;
-		for (int i = 0; i < 20 && game.shapePercent > game.targetPercent; i++)
-			SliceOffEdge(game);
-		Program.Run(3f);
-		Assert.True(Opened("Level Complete"));
-
-		// Every slash cut, so the combo is their count, and the saved score has its part.
-		LevelStats stats = game.levelStats;
-		Assert.Equal(stats.slashCount, stats.maxCombo);
-		int slash, time, percent, combo;
-		miraTo.Math.CalculateScore(stats.slashCount, stats.levelTime, stats.shapePercentage, stats.maxCombo, game.levelData.settings, LevelMode.Casual, out slash, out time, out percent, out combo);
-		Assert.True(combo > 0);
-		Assert.Equal(slash + time + percent + combo, DataManager.Instance.GetUserLevelProgress(Level.mainLevelSetName, LevelMode.Casual, 1).score);
-
-		// Many slashes make fewer stars, and those earn energy.
-		Assert.True(game.energyRewards > 0);
-		Assert.Equal(energy + game.energyRewards, DataManager.Instance.energyItem.count);
 	}
 
 	[Fact]

@@ -124,7 +124,7 @@ static class TestSetup
 			}
 			Program.Run(0.03f);
 		}
-		Assert.True(false, "No line clear of the stars");
+		Assert.Fail("No line clear of the stars");
 	}
 
 	// Fields and methods the game's scenes or its own code set and call (static ones when target is a Type).

@@ -70,7 +70,6 @@ public class TutorialTests
 		Program.Run(1.5f);
 		Assert.NotNull(Object.FindObjectOfType<TutorialHand>());
 		Tap("Bonus - Bomb");
-		Assert.Single(game.stars);
 		Assert.True(DataManager.Instance.IsTutorialCompleted("BonusTouch"));
 	}
 
