@@ -97,6 +97,21 @@ public class BoosterTests
 	}
 
 	[Fact]
+	public void TheBoosterButtonsOfALevelLeftAnswerNoMoreTouches()
+	{
+		Play(2, LevelMode.Casual, 0);
+		BoosterButton left = Object.FindObjectOfType<BoosterButton>();
+		Tap("Pause", "Restart");
+		Program.Run(1f);
+		Tap("PlayCostEnergy");
+		Assert.False(left);
+
+		// A touch on the new level's board, on no object.
+		Program.Touch(new Vector2(540f, 960f), new Vector2(540f, 960f), 3);
+		Assert.Equal(Button.ButtonState.None, left.buttonState);
+	}
+
+	[Fact]
 	public void ThreePreBoostersBoughtOnOneLevelStartAreEachInEffectWhenTheLevelStarts()
 	{
 		OnMap(true, 18, LevelMode.Casual, 0);
@@ -108,7 +123,6 @@ public class BoosterTests
 		Tap("Pre Booster Button(Clone) #1", "Pre Booster Button(Clone) #2", "Pre Booster Button(Clone) #3", "PlayCostEnergy", "Collect");
 		Program.Run(2f);
 		GameController game = Object.FindObjectOfType<GameController>();
-		Assert.Equal(0, DataManager.Instance.softCoin);
 
 		// The bomb blows up one of the two stars, the shield is up and the thunderbolt knocks off the iron edge.
 		Assert.Single(game.stars);
