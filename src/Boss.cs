@@ -183,11 +183,12 @@ public class Boss : MonoBehaviour
     }
 
     /// <summary>
-    /// A boss that loses a quarter of its hit points strikes back at once.
+    /// A boss that loses a quarter of its hit points strikes back soon: within the 2 seconds an
+    /// attack's fx plays, so the fx of the attack before is over (it ignores a Play while it runs).
     /// </summary>
     protected virtual void OnChangeBossState()
     {
-        this.actionTime = 0f;
+        this.actionTime = Mathf.Min(this.actionTime, 2f);
     }
 
     #endregion

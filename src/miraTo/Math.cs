@@ -10,6 +10,8 @@ namespace miraTo {
 	public static class Math {
 
 		private const double EPSILON = 1e-9;
+		// A float coordinate's rounding, in shape units
+		private const double ROUNDING = 1e-5;
 
 		#region Shapes
 
@@ -68,8 +70,9 @@ namespace miraTo {
 		/// <summary>
 		/// Whether the segment point1-point2 crosses the shape edge p1-p2. The edge includes p1 but not
 		/// p2, so a cut through a corner is found once, on the edge starting there. The segment counts
-		/// as reaching tolerance further at both ends, so a slash that stops just short of an edge still
-		/// crosses it.
+		/// as reaching tolerance further past its end, so a slash that stops just short of an edge still
+		/// crosses it; before its start only by ROUNDING, so a cut from the outline crosses there but a
+		/// finger's move does not cross again the edge it left in the move before.
 		/// </summary>
 		public static bool SegmentsIntersection(Vector2 point1, Vector2 point2, ShapePoint p1, ShapePoint p2, out IntersectionPoint intersection, float tolerance)
 		{
@@ -78,18 +81,19 @@ namespace miraTo {
 			double rx = (double)point2.x - point1.x, ry = (double)point2.y - point1.y;
 			double sx = (double)p2.x - p1.x, sy = (double)p2.y - p1.y;
 			double denominator = rx * sy - ry * sx;
+			double length = System.Math.Sqrt(rx * rx + ry * ry);
 
-			// Parallel (or a zero-length segment): no single crossing.
-			if(System.Math.Abs(denominator) < EPSILON) {
+			// Parallel to ROUNDING (the edge's ends as far from the segment's line), as an edge a cut
+			// made along that line is, or a zero-length segment: no single crossing.
+			if(System.Math.Abs(denominator) <= ROUNDING * length) {
 				return false;
 			}
 
 			double qx = (double)p1.x - point1.x, qy = (double)p1.y - point1.y;
 			double t = (qx * sy - qy * sx) / denominator;
 			double u = (qx * ry - qy * rx) / denominator;
-			double extent = tolerance / System.Math.Sqrt(rx * rx + ry * ry);
 
-			if(u < 0 || u >= 1 || t < -extent || t > 1 + extent) {
+			if(u < 0 || u >= 1 || t < -ROUNDING / length || t > 1 + tolerance / length) {
 				return false;
 			}
 

@@ -12,8 +12,8 @@ using static TestSetup;
 public class GameTests
 {
 	/// <summary>
-	/// A player (the data's tutorials done) who finished the levels before this one, in its game; a boss level
-	/// is entered without a boss booster, and a booster unlocked there collected.
+	/// A player (the data's tutorials done) who finished the levels before this one, in its game (Ninja mode's
+	/// unlock shown); a boss level is entered without a boss booster, and a booster unlocked there collected.
 	/// </summary>
 	static GameController Play(int level, bool boss = false)
 	{
@@ -21,6 +21,7 @@ public class GameTests
 		DataManager data = TestSetup.StartGame();
 		foreach (TutorialData tutorial in data.tutorialsData)
 			data.TutorialCompleted(tutorial.name);
+		data.isNinjaLevelsTutorialShowed = true;
 		for (int done = 1; done < level; done++)
 			data.LevelComplete(Level.mainLevelSetName, LevelMode.Casual, done, 10000, 3, 0);
 		PlayerPrefs.Save();
@@ -111,6 +112,18 @@ public class GameTests
 	}
 
 	[Fact]
+	public void OneSwipeThroughTheShapeIsOneSlash()
+	{
+		// Ninja level 2's shape: long swipes (in screen pixels, as `swipe` takes them) that nick its bottom left and
+		// top right corners.
+		GameController game = BoosterTests.Play(true, 2, LevelMode.Ninja, 0);
+		Program.Touch(new Vector2(22.28f, 972.72f), new Vector2(446.55f, 548.45f), 10);
+		Assert.Equal(5, TestSetup.Get(game, "slashesLeft"));
+		Program.Touch(new Vector2(1051, 953), new Vector2(646, 1358), 10);
+		Assert.Equal(4, TestSetup.Get(game, "slashesLeft"));
+	}
+
+	[Fact]
 	public void ABossLevelRunsItsBossAndIsWonWhenItsHitPointsRunOut()
 	{
 		GameController game = Play(7, boss: true);
@@ -122,5 +135,23 @@ public class GameTests
 		Assert.Equal(0f, boss.hitPoint);
 		Program.Run(3f);
 		Assert.True(Opened("Level Complete"));
+	}
+
+	[Fact]
+	public void ABossThatLosesAQuarterWhileItsAttackPlaysAttacksAgain()
+	{
+		// Level 15's Iron boss: a fourth of the shape cut before its first attack, then a slice as its first iron
+		// edge shows (at the top or the bottom, whichever is clear of the star) make a quarter of its hit points.
+		GameController game = Play(15, boss: true);
+		BossIron boss = Object.FindObjectOfType<BossIron>();
+		Cut(game, false, 0.6f, (true, 0.65f), (true, -0.65f));
+		for (int i = 0; i < 100 && game.ironEdges.Count == 0; i++)
+			Program.Run(0.1f);
+		var points = game.boundaryShape.shapePoints;
+		Cut(game, false, 0.6f, (true, points.Max(p => p.y) - 0.3f), (true, points.Min(p => p.y) + 0.3f));
+		Assert.Equal(1, boss.bossState);
+		int edges = game.ironEdges.Count;
+		Program.Run(3f);
+		Assert.True(game.ironEdges.Count > edges);
 	}
 }
