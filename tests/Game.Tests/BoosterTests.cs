@@ -35,7 +35,7 @@ public class BoosterTests
 	/// <summary>
 	/// That player on the map of its mode.
 	/// </summary>
-	static void OnMap(bool tutorialsDone, int level, LevelMode mode, int hardCoins, params object[] boosters)
+	internal static void OnMap(bool tutorialsDone, int level, LevelMode mode, int hardCoins, params object[] boosters)
 	{
 		TestSetup.NewDevice();
 		DataManager data = TestSetup.StartGame();

@@ -12,21 +12,13 @@ using static TestSetup;
 public class GameTests
 {
 	/// <summary>
-	/// A player (the data's tutorials done) who finished the levels before this one, in its game (Ninja mode's
-	/// unlock shown); a boss level is entered without a boss booster, and a booster unlocked there collected.
+	/// A player (the data's tutorials done) who finished the levels before this one, in its game; a boss level
+	/// is entered without a boss booster, and a booster unlocked there collected.
 	/// </summary>
 	static GameController Play(int level, bool boss = false)
 	{
-		TestSetup.NewDevice();
-		DataManager data = TestSetup.StartGame();
-		foreach (TutorialData tutorial in data.tutorialsData)
-			data.TutorialCompleted(tutorial.name);
-		data.isNinjaLevelsTutorialShowed = true;
-		for (int done = 1; done < level; done++)
-			data.LevelComplete(Level.mainLevelSetName, LevelMode.Casual, done, 10000, 3, 0);
-		PlayerPrefs.Save();
-		TestSetup.StartPlayer();
-		Tap("Play", "Level - " + level, "PlayCostEnergy");
+		BoosterTests.OnMap(true, level, LevelMode.Casual, 0);
+		Tap("Level - " + level, "PlayCostEnergy");
 		if (boss)
 			Tap("BoosterPurchase0");
 		if (Opened("Booster Unlock"))
