@@ -194,6 +194,7 @@ public static partial class Scenes
 			Asset("Tutorial Ninja Mode", Prefab<TutorialMapNinjaMode>("Tutorial Ninja Mode")),
 			Asset("Iron Edge", Made("Iron Edge=IronEdge+ObstacleShape").transform),
 		});
+		Obstacles(assets);
 		Materials(assets);
 	}
 

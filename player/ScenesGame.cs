@@ -120,7 +120,7 @@ public static partial class Scenes
 
 		Assets(assets, "gameObjects", Array.ConvertAll(GameObjects.Split(','), spec => Asset(spec.Split('=')[0], Made(spec).transform)));
 		Assets(assets, "stars", Typed(StarPrefabs, (StarType t, GameObject go) => new AssetManager.StarAsset { type = t, obj = go }));
-		Assets(assets, "obstacles", Typed(ObstaclePrefabs, (ObstacleType t, GameObject go) => new AssetManager.ObstacleAsset { type = t, obj = go }));
+		Obstacles(assets);
 		Assets(assets, "bosses", Typed(BossPrefabs, (BossType t, GameObject go) => new AssetManager.BossAsset { type = t, obj = go }));
 		var bonuses = new List<AssetManager.BonusAsset>();
 		foreach (BonusType type in Enum.GetValues(typeof(BonusType)))
@@ -220,6 +220,14 @@ public static partial class Scenes
 	{
 		return new List<string>(specs.Split(',')).ConvertAll(spec =>
 			asset((E)Enum.Parse(typeof(E), spec.Split('=')[0]), Made(typeof(E).Name.Replace("Type", " ") + spec)));
+	}
+
+	/// <summary>
+	/// The obstacles' prefabs, for the level and for the Level Start preview.
+	/// </summary>
+	static void Obstacles(AssetManager assets)
+	{
+		Assets(assets, "obstacles", Typed(ObstaclePrefabs, (ObstacleType t, GameObject go) => new AssetManager.ObstacleAsset { type = t, obj = go }));
 	}
 
 	static GameObject SmokeAttack()

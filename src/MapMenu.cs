@@ -666,9 +666,15 @@ public class MapMenu : MonoBehaviour
 
 	void ShowCoinStarterPackPopup()
 	{
+		starterPackPopupOpenStatus = PopupOpenStatus.Fired;
 		Popup popup = PopupManager.CreateCoinStarterPack();
 		popup.SetCloseCallBack(gameObject, "OnStarterPackPopupClosed");
 		popup.Show(true, true);
+	}
+
+	void OnStarterPackPopupClosed()
+	{
+		starterPackPopupOpenStatus = PopupOpenStatus.None;
 	}
 
 	void ShowSettingsPopup()

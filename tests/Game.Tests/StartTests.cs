@@ -37,6 +37,7 @@ public class StartTests
 		Assert.True(OnScreen("Level - 9"));
 		TestSetup.Tap("Level - 9");
 		Assert.True(TestSetup.Opened("Level Start"));
+		Assert.NotNull(Object.FindObjectOfType<IronObstacle>());   // level 9's obstacle, in the popup's preview
 	}
 
 	/// <summary>
