@@ -22,6 +22,7 @@ public class AnimationSequencer : MonoBehaviour {
 		// Find animation time
 		foreach (var item in animations) {
 			StartCoroutine(InstantiateDelayed(item));
+			destroyDelay = Mathf.Max(destroyDelay, item.delay);
 			var anim = item.gameObject.GetComponent<Animation>();
 			if (anim) {
 				destroyDelay = Mathf.Max(destroyDelay, item.delay + anim.clip.length);
@@ -31,6 +32,7 @@ public class AnimationSequencer : MonoBehaviour {
 		// find particle emmiter
 		foreach (var item in particles) {
 			StartCoroutine(InstantiateDelayed(item));
+			destroyDelay = Mathf.Max(destroyDelay, item.delay);
 			var emitter = item.gameObject.GetComponent<ParticleEmitter>();
 			if (emitter) {
 				destroyDelay = Mathf.Max(destroyDelay, item.delay + emitter.maxEnergy);
