@@ -52,8 +52,8 @@ public static class AssetBundleManager
 		DownloadAssetBundleSuccessAction onSuccess, DownloadAssetBundleFailAction onFail)
 	{
 		string keyName = url + version.ToString ();
-		// A key that is already loaded does nothing and calls neither callback. Two calls before
-		// the first finishes both download, and the second Add throws.
+		// A key that is already loaded calls onSuccess at once. Two calls before the first
+		// finishes both download, and the later one keeps the bundle stored first.
 		if (!dictAssetBundleRefs.ContainsKey (keyName)) 
 		{
 			DownloadManager.Instance.DownloadAssetBundle(url, version, 
@@ -63,7 +63,11 @@ public static class AssetBundleManager
 					
 					// Stored under the key built from the request arguments, not from the values
 					// the callback returns.
-					dictAssetBundleRefs.Add(keyName, abRef);			
+					AssetBundleRef existingRef;
+					if (!dictAssetBundleRefs.TryGetValue(keyName, out existingRef))
+						dictAssetBundleRefs.Add(keyName, abRef);
+					else if (asssetBundle != null && existingRef.assetBundle != asssetBundle)
+						asssetBundle.Unload(false);
 						
 					onSuccess(url, version);
 				}, 
@@ -71,6 +75,10 @@ public static class AssetBundleManager
 					onFail(url, version);
 				});			
 		}	
+		else
+		{
+			onSuccess(url, version);
+		}
 	}
 	
 	/// <summary>
