@@ -101,6 +101,8 @@ public class BoosterConfirmPopup : MonoBehaviour
 
         _boosterType = type;
 
+        HOTween.Kill(popup.transform);
+
         OnWillVisible();
 
         // Overshoots 0.1 above the target, then settles, before OnVisible unlocks input.
@@ -123,6 +125,8 @@ public class BoosterConfirmPopup : MonoBehaviour
             return;
 
         OnWillInvisible();
+
+        HOTween.Kill(popup.transform);
 
         HOTween.To(popup.transform, 0.3f,
             new TweenParms().Prop("position", invisiblePos).Ease(EaseType.EaseInBack).OnComplete(OnInvisible));
