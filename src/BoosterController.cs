@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Xml;
+using System.Globalization;
 using UnityEngine;
 
 /// <summary>
@@ -138,7 +139,7 @@ public class BoosterController : MonoBehaviour {
             {
                 if (node.Name == "obstacleFireBreakTime")
                 {
-                    dragonBreathObstacleFireBreakTime = float.Parse(node.InnerText);
+                    dragonBreathObstacleFireBreakTime = float.Parse(node.InnerText, CultureInfo.InvariantCulture);
                 }
             }
         }
@@ -166,7 +167,7 @@ public class BoosterController : MonoBehaviour {
 			{
 				if (node.Name == "extraBambooPercent")
 				{
-					extraBambooPercent = float.Parse(node.InnerText);
+					extraBambooPercent = float.Parse(node.InnerText, CultureInfo.InvariantCulture);
 				}
 			}
 		}
