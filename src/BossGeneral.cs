@@ -472,6 +472,14 @@ public class BossGeneral : Boss
         this.ironCoreAction.AddIronEdge(true);
         this.isAttackWaitingForTheAnim = false;
 
+        // No edge could be added, so end the attack and wait for next turn
+        if (this.currentAttackType == AttackType.Iron)
+        {
+            this.isActionEnabled = true;
+            this.actionTime = this.GetActionTime();
+            this.currentAttackType = AttackType.None;
+        }
+
         // Note: We are not waiting for Iron Box to disappear, so current attack ends for now
     }
 
@@ -526,6 +534,10 @@ public class BossGeneral : Boss
 
         // Stop time attack looped sound
         this.soundPlayer.Stop(0, 0);
+
+        // No attack is running after a reset
+        this.currentAttackType = AttackType.None;
+        this.isAttackWaitingForTheAnim = false;
     }
 
     /// <summary>
