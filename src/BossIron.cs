@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Xml;
+using System.Globalization;
 using miraTo;
 
 /// <summary>
@@ -55,10 +56,10 @@ public class BossIron : Boss
             // Note that this boss reads "bigEdgeSelectRation" (with a trailing n), while
             // BossGeneral reads "ironBigEdgeSelectRatio".
             if (node.Name == "nearEdgeLen")
-                this.coreAction.minNearEdgeLength = float.Parse(node.InnerText);
+                this.coreAction.minNearEdgeLength = float.Parse(node.InnerText, CultureInfo.InvariantCulture);
 
             else if (node.Name == "bigEdgeSelectRation")
-                this.coreAction.bigEdgeSelectRatio = float.Parse(node.InnerText);
+                this.coreAction.bigEdgeSelectRatio = float.Parse(node.InnerText, CultureInfo.InvariantCulture);
         }
     }
 
