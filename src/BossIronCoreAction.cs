@@ -107,6 +107,7 @@ public class BossIronCoreAction
             return false;
 
         IronEdge ironEdge = gameController.AddIronEdge(pointIndex);
+        this.isEdgesDirty = true;
         ironEdge.ShowWithElectricityAnim();
 
         if (OnAttacked != null)
