@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Xml;
+using System.Globalization;
 
 public class BossSmoke : Boss
 {
@@ -78,13 +79,13 @@ public class BossSmoke : Boss
         {
             string name = node.Name;
             if (name == "smokeDur")
-                this.coreAction.smokeDuration = float.Parse(node.InnerText);
+                this.coreAction.smokeDuration = float.Parse(node.InnerText, CultureInfo.InvariantCulture);
 
             else if (name == "smokeScale")
-                this.coreAction.smokeScale = float.Parse(node.InnerText);
+                this.coreAction.smokeScale = float.Parse(node.InnerText, CultureInfo.InvariantCulture);
 
             else if (name == "dragonBreathBreak")
-                this.dragonBreathBreakTime = float.Parse(node.InnerText);
+                this.dragonBreathBreakTime = float.Parse(node.InnerText, CultureInfo.InvariantCulture);
         }
     }
 
