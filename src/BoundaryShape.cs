@@ -132,6 +132,7 @@ public class BoundaryShape : DynamicShape
 		}
 
         Init(shapePoints, mats, meshSettings);
+		_frontZ = frontZ;
 
 		var starContainerGo = new GameObject("Stars");
 		starContainerGo.layer = gameObject.layer;
@@ -181,6 +182,7 @@ public class BoundaryShape : DynamicShape
 			// The paths, borders and decals are baked into mats[0] only. mats[2] keeps the plain
 			// texture.
 			mats[0].mainTexture = CreateTextureWithPaths(mainTexture, pathMaterial);
+			Destroy(pathMaterial);
 
 			AddCollider(shapeColliderType, _meshFilter.sharedMesh);
 
@@ -256,6 +258,7 @@ public class BoundaryShape : DynamicShape
 					var material = new Material(decalMaterial);
 					material.mainTexture = decalTexture;
                     RenderDecal(material, decal.position, decal.scale, decal.rotation, width, height);
+					Destroy(material);
 					Resources.UnloadAsset(decalTexture);
 				}
 			}
@@ -375,6 +378,7 @@ public class BoundaryShape : DynamicShape
 
 		var line = DrawPath(points, null, null, borderData.size, false, true);
         RenderMesh(line.mesh, new Material[] { material }, Vector2.zero, Vector2.one, 0, borderData.alpha);
+        Destroy(material);
 
         Resources.UnloadAsset(decalTexture);
         DestroyImmediate(line.vectorObject);
@@ -870,13 +874,13 @@ public class BoundaryShape : DynamicShape
 		if (_shake != null)
 			_shake.Reset();
 
-		UpdateCollider();
-
         // The outline is restored from a copy, so originalShapePoints stays untouched for the next
         // reset.
         _shapePoints = (ShapePoint[])originalShapePoints.Clone();
         
         CreateShape(originalShapePoints);
+
+		UpdateCollider();
 
 		SetDecoratives();
 		SetDecals();
@@ -913,6 +917,13 @@ public class BoundaryShape : DynamicShape
 	{
 		print("OnDestroy : " + transform.name);
 		// The baked path texture is detached from the material when the shape is destroyed.
+		var bakedTexture = mats[0].mainTexture;
 		mats[0].mainTexture = null;
+		if (mats[0] != mats[2])
+		{
+			Destroy(bakedTexture);
+			Destroy(mats[2]);
+		}
+		Destroy(mats[0]);
 	}
 }
