@@ -270,6 +270,8 @@ public class Button : MonoBehaviour {
 			if (gesture.GetCurrentPickedObject() == gameObject) {
 				OnButtonUp(true);
 				RaiseEvent(MessageName.On_ButtonUp);
+			} else {
+				OnButtonSwipeOut();
 			}
 			_buttonState = ButtonState.Up;
 			buttonFingerIndex = -1;

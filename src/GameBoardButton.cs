@@ -64,4 +64,10 @@ public class GameBoardButton : Button
             HOTween.To(shadow.transform, 0.35f, parms);
         }
     }
+
+    protected override void OnButtonSwipeOut()
+    {
+        base.OnButtonSwipeOut();
+        if (shadow) HOTween.To(shadow.transform, 0.1f, new TweenParms().Prop("localScale", defaultShadowScale).Ease(EaseType.EaseOutSine));
+    }
 }
