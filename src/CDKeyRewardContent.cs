@@ -35,12 +35,13 @@ public class CDKeyRewardContent : PopupContent {
         int listSize = rewardList.Count;
         float[] yArray = new float[2];
         float[] xArray = new float[3];
+        float[] xPairArray = new float[2];
         
         //set position
         if (listSize <= 3)
         {
             // With three rewards or fewer there is one row, centred vertically in rect.
-            yArray[0] = (rect.y - rect.height) / 2;
+            yArray[0] = (rect.y + rect.height) / 2;
         }
         else
         {
@@ -49,24 +50,24 @@ public class CDKeyRewardContent : PopupContent {
         }
         // A row of two uses two slots at a third and two thirds of the width; one or three items
         // use the centre, left and right slots.
-        if ((listSize % 3) != 2)
         {
             xArray[0] = (rect.width + rect.x) / 2;
             xArray[1] = rect.x;
             xArray[2] = rect.width;
         }
-        else
+        if ((listSize % 3) == 2)
         {
             // Example: rect.x 0 and width 300 puts the two icons at x 100 and x 200.
-            xArray[0] = (rect.width - rect.x) / 3;
-            xArray[1] = ((rect.width - rect.x) / 3) * 2;
+            xPairArray[0] = rect.x + (rect.width - rect.x) / 3;
+            xPairArray[1] = rect.x + ((rect.width - rect.x) / 3) * 2;
         }
         for (int i = 0; i < listSize; i++)
         {
             GameObject obj = Instantiate(iconCDkeyRewardPrefab);
             obj.transform.parent = transform;
             // Slot i lands in column i%3 and row i/3, so item 4 goes to column 1 of row 1.
-            obj.transform.localPosition = new Vector3(xArray[i%3], yArray[i/3], 0);
+            float x = ((listSize % 3) == 2 && i / 3 == listSize / 3) ? xPairArray[i % 3] : xArray[i % 3];
+            obj.transform.localPosition = new Vector3(x, yArray[i/3], 0);
             IconCDkeyReward content = obj.GetComponent<IconCDkeyReward>();
             content.icon.sprite = spriteList[GetSprite(rewardList[i].name)];
             content.lable.text = "x"+rewardList[i].amount;
