@@ -163,6 +163,8 @@ public class CNButtonAdVideo : MonoBehaviour {
     {
 		if(showAdBtnIndex)
 		{
+            btnVideo.gameObject.SetActive(true);
+            titleLabel.gameObject.SetActive(true);
             SetButtonVideoColor(setBtnGrayIndex);
             btnVideo.isActive = setBtnTouchAbleIndex;
 
@@ -170,8 +172,7 @@ public class CNButtonAdVideo : MonoBehaviour {
         }
         else
         {
-	        // Hidden states only deactivate objects; no branch here reactivates them, so a later
-	        // Enable leaves them inactive.
+	        // Hidden states only deactivate objects; the visible branch above reactivates them.
 	        btnVideo.gameObject.SetActive(false);
 			titleLabel.gameObject.SetActive(false);        	
         }
