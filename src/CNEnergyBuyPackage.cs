@@ -143,9 +143,12 @@ public class CNEnergyBuyPackage : MonoBehaviour
 		else
 		{
 			buttonPackSmall.enabled = false;
-			// The current sprite is saved before greying so it can be restored; on a second empty
-			// refresh the grey sprite itself gets saved.
-			oldButton = smallBg.sprite;
+			// The current sprite is saved before greying so it can be restored; a sprite that is
+			// already grey is not saved.
+			if(smallBg.sprite != grayButton)
+			{
+				oldButton = smallBg.sprite;
+			}
 			smallBg.sprite = grayButton;
 			lablePackSmall.color = new Color(0.8392157f,0.8392157f,0.8392157f);
 		}
