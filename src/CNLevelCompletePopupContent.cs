@@ -633,7 +633,6 @@ public class CNLevelCompletePopupContent : PopupContent
 		}
 		else if (buttonName == "Next")
 		{
-			// PressedNextLevel below repeats this coroutine, event, log and sprite clear.
 			base.StartCoroutine(this.GotoTheNextLevel((!animationForceToFinish) ? 0f : 0.5f));
 			Yodo1SDK.CustomEvent("Clear_Click_Next", string.Empty, null);
 			if (level == 1)
@@ -642,7 +641,6 @@ public class CNLevelCompletePopupContent : PopupContent
 			}
 			this.LogEvent("Next");
 			sharePicture.sprite = null;
-			this.PressedNextLevel(animationForceToFinish);
 		}
 	}
 
