@@ -171,14 +171,18 @@ public class CNShopDataManager
 
 	public SubContentPackageItemVO GetPackageItemWithType (PackType type)
 	{
-		foreach (var item in packageData) {
+		// A LimitPack request matches by the name of the currently active limit pack. It is
+		// checked before the plain type match, so the active pack wins over the first entry
+		// whose pack type is LimitPack.
+		if (type == PackType.LimitPack) {
 			GiftPackSettings tempSetting = this.dataManager.GetActiveLimitPack ();
-			// A LimitPack request matches by the name of the currently active limit pack. It is
-			// checked before the plain type match, so the active pack wins over the first entry
-			// whose pack type is LimitPack.
-			if (type == PackType.LimitPack && item.packageName == tempSetting.name) {
-				return item;
+			foreach (var limitItem in packageData) {
+				if (limitItem.packageName == tempSetting.name) {
+					return limitItem;
+				}
 			}
+		}
+		foreach (var item in packageData) {
 			if (type == item.packagePackType) {
 				return item;
 			}
