@@ -1,5 +1,6 @@
 using System;
 using System.Xml;
+using System.Globalization;
 
 /// <summary>
 /// Coin starter-pack settings read from child XML nodes.
@@ -112,9 +113,9 @@ public class CoinStarterPackSettings
             }
             else if (nodeName == "discountPercent")
             {
-                // float.Parse uses the current culture, so a decimal comma or point reads
-                // differently by device locale.
-                _discountPercent = float.Parse(mainNode.InnerText);
+                // float.Parse uses the invariant culture, so a decimal point reads
+                // the same on every device locale.
+                _discountPercent = float.Parse(mainNode.InnerText, CultureInfo.InvariantCulture);
             }
             else if (nodeName == "realPriceIAPKey")
             {
