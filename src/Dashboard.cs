@@ -127,6 +127,7 @@ public class Dashboard : MonoBehaviour
 		{
 			return;
 		}
+		HOTween.Kill(transform);
 		OnWillVisible();
 		if(withAnimation)
 		{
@@ -149,6 +150,7 @@ public class Dashboard : MonoBehaviour
 		{
 			return;
 		}
+		HOTween.Kill(transform);
 		OnWillInvisible();
 		if(withAnimation)
 		{

@@ -158,6 +158,7 @@ public class LevelModeButton : MonoBehaviour
 	/// </summary>
 	public void Show (bool withAnimation = true, float delay = 0)
 	{
+		HOTween.Kill(transform);
 		Vector3 permanentPos = GetPosition(true, _isUnlocked, _isSelected);
 		
 		if (withAnimation) {
@@ -198,6 +199,7 @@ public class LevelModeButton : MonoBehaviour
 	/// </summary>
 	public void Hide (bool withAnimation = true, float delay = 0)
 	{
+		HOTween.Kill(transform);
 		// deactivate button when mouse down on button because it will play animation
 		button.SetActive(false);
 		
