@@ -182,6 +182,7 @@ public class DashboardTimer : MonoBehaviour
 
     void OnHideAnimationDidFinish()
     {
+        if (isVisible) return;
         board.SetActive(false);
         enabled = false;
     }
