@@ -153,8 +153,8 @@ public class DownloadManager : MonoBehaviour
 
 
     /// <summary>
-    /// Returns false only for FieldAccessException; other IO exceptions propagate out of the
-    /// coroutine and no callback runs.
+    /// Returns false when writing the file throws; exceptions from creating the folder still
+    /// propagate out of the coroutine and no callback runs.
     /// </summary>
     private bool WriteAllBytes(string path, byte[] bytes)
     {
@@ -176,7 +176,7 @@ public class DownloadManager : MonoBehaviour
         {
             System.IO.File.WriteAllBytes(FileUtils.GetFullPath(path), bytes);
         }
-        catch (System.FieldAccessException ex)
+        catch (System.Exception ex)
         {
             return false;
         }
