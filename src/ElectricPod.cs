@@ -114,7 +114,7 @@ public class ElectricPod : MoveableObject
 		}
 
 		// Force remove
-		SetElectiricity(loopDelay <= 0);
+		SetElectiricity(loopDelay <= 0 && this._isElectricityEnabled);
 
 
 		this._electricityLoopDelay = loopDelay;
@@ -152,6 +152,7 @@ public class ElectricPod : MoveableObject
 				// electricity is turned off for good.
 				if (!ConnectPod(_childPodId))
 				{
+					SetElectiricity(false);
 					_isElectricityEnabled = false;
 					return;
 				}
