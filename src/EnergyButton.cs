@@ -230,7 +230,18 @@ public class EnergyButton : GameBoardButton
     private void ShowMajorWinAnim(int newMajor, int newMinor)
     {
         // show minorFillAnim
-        ShowMinorFillAnim(newMinor, minor, 0.3f);
+        int fromMinor = minor;
+        if (newMinor < minor)
+        {
+            for (int i = 0; i < minor; i++)
+            {
+                bars[i].SetActive(false);
+            }
+
+            fromMinor = 0;
+        }
+
+        ShowMinorFillAnim(newMinor, fromMinor, 0.3f);
         // The badge text does not change here. The animation's OnChangeMajorValue event applies
         // majorValueForAnim.
         animator.SetTrigger("Win");
@@ -397,7 +408,7 @@ public class EnergyButton : GameBoardButton
     private void OnEnergyAnimDidFinish()
     {
         // there is buffered animation want to be played - see AddEnergyAnim
-        if (nextEnergyValue != -1)
+        if (nextEnergyValue != -1 && nextEnergyValue != energy)
         {
             // new animation playing
             SetEnegry(nextEnergyValue);
@@ -405,6 +416,7 @@ public class EnergyButton : GameBoardButton
         }
         else
         {
+            nextEnergyValue = -1;
             isPlaying = false;
         }
     }
