@@ -400,7 +400,6 @@ public class EnergyBuyPopupContent : EnergyBuyBasePopupContent {
 							Ixtefen.Utils.GetGMTInSeconds().ToString());
 				StartVideoADEngeryTimer(Ixtefen.Utils.GetGMTInSeconds());
 				UpdateAll();
-				this.ShowEnergyRefillVideo();
 				break;	
 			}
 			
