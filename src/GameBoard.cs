@@ -147,6 +147,7 @@ public class GameBoard : MonoBehaviour
         /* ----- the pause button pos -------- */
 
         /* ----- the energy button pos -------- */
+        float energyButtonY = energyButton.transform.position.y;
         if (isShowEnergyButton)
         {
             xBasePos += pauseWidthInUnit * 0.5f + boardWidthInUnit * 0.5f
@@ -157,6 +158,7 @@ public class GameBoard : MonoBehaviour
             tempPos.x = xBasePos;
             tempPos.y += bottomYOffset;
             energyButton.SetPostionAndScale(tempPos, referScale);
+            energyButtonY = energyButton.transform.position.y;
         }
         else
         {
@@ -205,9 +207,8 @@ public class GameBoard : MonoBehaviour
             recordingPoint.transform.position.y, recordingPoint.transform.position.z);
 
         _size.x = totalUIWidthInUnit + normalMarginX * totalButtonNums;
-        // Reads the energy button position, so it depends on the line above having been executed
-        // even when the button is hidden.
-        _size.y = (xBottomUIInUnit * 0.5f) + energyButton.transform.position.y + boardSizeReferInPixels / (2 * 100);
+        // Uses the energy button height recorded before any move that hides it.
+        _size.y = (xBottomUIInUnit * 0.5f) + energyButtonY + boardSizeReferInPixels / (2 * 100);
 
         if (UReplayKit.IsRecording)
         {
