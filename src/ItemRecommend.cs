@@ -163,7 +163,7 @@ public class ItemRecommend : MonoBehaviour
             // the repeat limit.
             quickItem.isOnDiscount = true;
         }
-        else if (recommendTimes[boosterType.ToString()] < 1)
+        else if (recommendTimes[boosterType.ToString()] < maxRecommendTimes[boosterType.ToString()])
         {
             recommendTimes[boosterType.ToString()]++;
         }
@@ -186,6 +186,7 @@ public class ItemRecommend : MonoBehaviour
         }
 
         ReSet();
+        shieldCount = 0;
 
         // The keys are copied first, because assigning through the indexer while enumerating Keys
         // throws InvalidOperationException on Mono.
@@ -250,7 +251,6 @@ public class ItemRecommend : MonoBehaviour
     {
 
 
-        shieldCount = 0;
         isShieldBreak = false;
         isLastChanceNoShield = false;
         timeIntervalSliced = 0f;
