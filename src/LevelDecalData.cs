@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Xml;
 using UnityEngine;
 
@@ -39,7 +40,7 @@ public class LevelDecalData : LevelObjectData
                     scale = Ixtefen.Utils.ParseVector2(node.InnerText);
                     break;
                 case "r":
-                    rotation = float.Parse(node.InnerText);
+                    rotation = float.Parse(node.InnerText, CultureInfo.InvariantCulture);
                     break;
             }
         }
@@ -53,8 +54,8 @@ public class LevelDecalData : LevelObjectData
         // output does not matter.
         xml += GetXMLString(false);
         // Scale is written as "x,y", for example "1.5,2".
-        xml += @"<s>" + scale.x + @"," + scale.y + @"</s>";
-        xml += @"<r>" + rotation + @"</r>";
+        xml += @"<s>" + scale.x.ToString(CultureInfo.InvariantCulture) + @"," + scale.y.ToString(CultureInfo.InvariantCulture) + @"</s>";
+        xml += @"<r>" + rotation.ToString(CultureInfo.InvariantCulture) + @"</r>";
         xml += @"</dcl>";
 
         return xml;
