@@ -193,7 +193,7 @@ public class LevelData {
 
 		// Passing false leaves the name out of the XML.
 		if (includeAll && name != null && name != string.Empty) {
-			xmlStr += "<name>" + name + "</name>";
+			xmlStr += "<name>" + System.Security.SecurityElement.Escape(name) + "</name>";
 		}
 
 		if (isDisabled) {
