@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Xml;
 
 /// <summary>
@@ -31,7 +32,7 @@ public class LevelObstacleSettings
 
     /// <summary>
     /// Unknown tags are skipped and missing ones keep the field defaults. Floats are parsed with
-    /// the current culture, so the writer must use the same culture.
+    /// the invariant culture, so the writer must use the same culture.
     /// </summary>
     public LevelObstacleSettings(XmlNodeList xmlNodes)
     {
@@ -43,10 +44,10 @@ public class LevelObstacleSettings
                     fireModeEnabled = node.InnerText == "1";
                     break;
                 case "fi":
-                    fireModeInterval = float.Parse(node.InnerText);
+                    fireModeInterval = float.Parse(node.InnerText, CultureInfo.InvariantCulture);
                     break;
                 case "fd":
-                    fireModeDelay = float.Parse(node.InnerText);
+                    fireModeDelay = float.Parse(node.InnerText, CultureInfo.InvariantCulture);
                     break;
                 case "fo":
                     fireModeOn = node.InnerText == "1";
@@ -64,8 +65,8 @@ public class LevelObstacleSettings
         // set back gives 0, 0 and true.
         if (fireModeEnabled)
         {
-            xml += @"<fi>" + fireModeInterval + @"</fi>";
-            xml += @"<fd>" + fireModeDelay + @"</fd>";
+            xml += @"<fi>" + fireModeInterval.ToString(CultureInfo.InvariantCulture) + @"</fi>";
+            xml += @"<fd>" + fireModeDelay.ToString(CultureInfo.InvariantCulture) + @"</fd>";
             xml += @"<fo>" + (fireModeOn ? @"1" : @"0") + @"</fo>";
         }
 
