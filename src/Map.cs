@@ -200,11 +200,11 @@ public class Map : MonoBehaviour
 
             if (dataManager.userRetryLevel != -1)
             {
-                LocateTheLevelPoint(points[dataManager.userRetryLevel], false, true, false);
+                LocateTheLevelPoint(points[dataManager.userRetryLevel - 1], false, true, false);
             }
             else if (dataManager.userNextLevel != -1 && dataManager.userNextLevel < currentLevel)
             {
-                LocateTheLevelPoint(points[dataManager.userNextLevel], false, true, false);
+                LocateTheLevelPoint(points[dataManager.userNextLevel - 1], false, true, false);
             }
             else
             {
