@@ -42,6 +42,7 @@ public class MapLight : MonoBehaviour
     public void Show(bool withAnimation, float delay = 0f)
     {
         gameObject.SetActive(true);
+        Holoville.HOTween.HOTween.Kill(spriteRenderer);
         
         // Flicking stays off during the fade-in and only starts once the fade completes.
         isFlicking = false;
@@ -72,6 +73,7 @@ public class MapLight : MonoBehaviour
     public void Hide(bool withAnimation, float delay = 0f)
     {
         StopFlick();
+        Holoville.HOTween.HOTween.Kill(spriteRenderer);
         
         color.a = 0;
         
