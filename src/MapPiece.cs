@@ -67,6 +67,9 @@ public class MapPiece : MonoBehaviour
     public void Load(bool asyncLoad = true)
     {
         // Loading again while ready or loading is ignored; Init must run first.
+        if (_isLoading)
+            willUnload = false;
+
         if(!_init || _isReady || _isLoading)
             return;
 
@@ -136,7 +139,7 @@ public class MapPiece : MonoBehaviour
     {
         string spriteName = spritesToLoad[index];
 
-        var request = Resources.LoadAsync("Map/" + spriteName);
+        var request = Resources.LoadAsync("Map/" + spriteName, typeof(Sprite));
         yield return request;
       
         // A missing or non-sprite asset leaves null here; loading still goes on.

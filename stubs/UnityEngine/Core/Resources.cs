@@ -26,7 +26,7 @@ namespace UnityEngine
 
 		public static T Load<T>(string path) where T : Object => (T)Load(path, typeof(T));
 		public static Object Load(string path) => Load(path, typeof(Object));
-		public static ResourceRequest LoadAsync(string path) => new ResourceRequest { asset = Load(path), isDone = true };
+		public static ResourceRequest LoadAsync(string path, Type type) => new ResourceRequest { asset = Load(path, type), isDone = true };
 		public static void UnloadAsset(Object assetToUnload) { foreach (var pair in new List<KeyValuePair<string, Object>>(loaded)) if (ReferenceEquals(pair.Value, assetToUnload)) loaded.Remove(pair.Key); }
 		public static AsyncOperation UnloadUnusedAssets() => new AsyncOperation { isDone = true };
 
