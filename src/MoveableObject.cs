@@ -228,6 +228,7 @@ public class MoveableObject : ObjectOnShape {
         float oldPercentOnPath = percentOnPath;
         float oldPositionOnPath = positionOnPath;
         float oldAngle = _rotationAngle;
+        Vector3 oldPosition = _position;
         bool closedJumpDetected = false;
         bool bumpedIntoEdge = false;
 		
@@ -412,7 +413,7 @@ public class MoveableObject : ObjectOnShape {
             positionOnPath = oldPositionOnPath;
 
             // вернем старую позицию
-            UpdatePositionAndRotation(_position, oldAngle);
+            UpdatePositionAndRotation(oldPosition, oldAngle);
             _rotationAngle = oldAngle;
         }
 
