@@ -80,6 +80,7 @@ public class MusicManager : MonoBehaviour
             return;
         }
         
+        HOTween.Kill(this);
         source.clip = clip;
 
 
@@ -102,9 +103,10 @@ public class MusicManager : MonoBehaviour
         }
         else
         {
-            // The fade starts from 0 and HOTween raises _volume to the target, but this branch
-            // never calls source.Play.
+            // The fade starts from 0 and HOTween raises _volume to the target while the clip
+            // plays.
             SetVolume(0);
+            source.Play();
 
             HOTween.To(this, fadeInDuration,
                         new TweenParms().Prop("_volume", targetVolume)
@@ -251,7 +253,10 @@ public class MusicManager : MonoBehaviour
     {
         UnregisterEvents();
         // Clears the shared instance so a later MusicManager can take over.
-        Dispose();
+        if (_instance == this)
+        {
+            Dispose();
+        }
     }
 
     private void UnregisterEvents()
