@@ -236,7 +236,7 @@ public class ObstacleShape : DynamicShape
             _shatter.Split(slicePlanes, out resultHulls);
 
             // If we did have a proper slice (and not just an edge getting cut off)
-            if (resultHulls.Count > 1)
+            if (resultHulls.Count > 1 && tmpIntersections.Count > 1)
             {
                 IntersectionPoint ip1 = tmpIntersections[0];
                 IntersectionPoint ip2 = tmpIntersections[1];
@@ -309,7 +309,7 @@ public class ObstacleShape : DynamicShape
             }
         }
 
-        // This path does not clear the intersection list.
+        tmpIntersections.Clear();
         removedShape = null;
         return false;
     }
