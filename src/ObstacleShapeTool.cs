@@ -25,7 +25,7 @@ internal static class ObstacleShapeTool
         /// nodes
         //------------------------------------
         // top
-        Vector3 n1 = new Vector3(-length * pivot.x, width * pivot.x, (height + radiusHeight) * pivot.z);
+        Vector3 n1 = new Vector3(-length * pivot.x, width * pivot.y, (height + radiusHeight) * pivot.z);
         Vector3 n2 = n1;
         Vector3 n3 = new Vector3(n1.x + length, n1.y, n1.z);
         // The bottom edge moves in by width/tan(angle) on each side, e.g. width 1 and angle 45
