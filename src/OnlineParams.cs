@@ -113,7 +113,7 @@ public class OnlineParams  {
     /// </summary>
     public static bool GetBool(OnlineKeys keyName)
     {
-        string representString = GetString(keyName).ToLower();
+        string representString = (GetString(keyName) ?? string.Empty).ToLower();
 
         if(!string.IsNullOrEmpty(representString))
         {
@@ -424,6 +424,8 @@ public class OnlineParams  {
 	{
 		// Reads the same extends document as ExtendsSettings, so the online energy values flow
 		// into the Energy item.
+		if(GameSettingsExtends == null)
+			return;
 		XmlNode extNode = GameSettingsExtends.GetElementsByTagName("basicSettings")[0];
 		
 		string UnitEnergyRefillCost = XmlDataHelper.GetStringFromChild(extNode, "unitEnergyRefillCost");
