@@ -368,9 +368,8 @@ public class OnlineParamsVO
 			{
 				System.Xml.XmlNode node = nodeList[i];
 				
-				// The online discount value is written to the "chance" child here, but to
-				// "discount" in UpdateNode.
-				SetNodeValue(node, "chance", settings[i].discount);
+				// The online discount value is written to the "discount" child, as in UpdateNode.
+				SetNodeValue(node, "discount", settings[i].discount);
 				SetNodeValue(node, "limitCount", settings[i].limitCount);
 				SetNodeValue(node, "enabled", settings[i].enabled);
 			}
@@ -467,7 +466,7 @@ public class OnlineParamsVO
 			{
 				System.Xml.XmlNode _node = nodes[i];
 				
-				SetNodeValue(_node, "discount", settings[i].chance);
+				SetNodeValue(_node, "chance", settings[i].chance);
 				SetNodeValue(_node, "limitCount", settings[i].limitCount);
 				SetNodeValue(_node, "enabled", settings[i].enabled);
 			}
