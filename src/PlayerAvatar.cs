@@ -153,7 +153,7 @@ public class PlayerAvatar : MonoBehaviour
 
             // A failed cache write reports an error but still delivers the downloaded image.
             try { File.WriteAllBytes(cachePath, www.bytes); }
-            catch (System.FieldAccessException e) { onError(filename, e.Message); }
+            catch (System.Exception e) { onError(filename, e.Message); }
             onSuccess(image, filename);
         }
         else onError(filename, www.error);

@@ -82,7 +82,7 @@ namespace Ixtefen
 			{
 				File.WriteAllBytes(GetFullPath(filename), encryptedData);
 			}
-			catch (FieldAccessException)
+			catch (Exception)
 			{
 				return false;
 			}
