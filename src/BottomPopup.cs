@@ -85,7 +85,14 @@ public class BottomPopup : MonoBehaviour
                                                          .OnComplete(OnExitScreen)
             );
         }
-        else OnExitScreen();
+        else
+        {
+            ChangeButtonStatus(false);
+            Vector3 targetPos = defaultDisappearPos;
+            targetPos.z = transform.localPosition.z;
+            transform.localPosition = targetPos;
+            OnExitScreen();
+        }
     }
 
     protected virtual void OnEnterScreen()

@@ -427,6 +427,9 @@ public class Popup : MonoBehaviour
 			}
 			else
 			{
+				Vector3 popupPos = defaultPopupDisappearPos;
+				popupPos.z = popupContainer.localPosition.z;
+				popupContainer.localPosition = popupPos;
 				OnExitScreen();
 			}
 		}
@@ -654,12 +657,12 @@ public class Popup : MonoBehaviour
 		if (_content != null)
 		{
 			_content.OnExitScreen();
+		}
 
-			// The next popup is shown only when this popup has content.
-			if (nextPopupAfterClose != null)
-			{
-				nextPopupAfterClose.Show(false, true);
-			}
+		// The next popup is shown after the content is notified.
+		if (nextPopupAfterClose != null)
+		{
+			nextPopupAfterClose.Show(false, true);
 		}
 
 		if (_closeReceiverObject != null && _closeCallBackMethodName != null)
