@@ -115,14 +115,14 @@ public class PowerUpShowController : MonoBehaviour
 		if (playingAnims.Count == 0) {
 			// Finishing everything is reported only when nothing is left playing and no queued
 			// item will be started.
-			if (!playNextAnimationWhenCurrentFinish || animQueue == null || animQueue.Count <= 0) {
+			if (animQueue == null || animQueue.Count <= 0) {
 				controller.OnPowerUpShowAllAnimDidFinish();
 				destroyWhenAllAnimsFinished = true;
 				return;
 			}
 		}
 		
-		if (playNextAnimationWhenCurrentFinish) PlayAnimation(animQueue[0]);
+		if (playNextAnimationWhenCurrentFinish || playingAnims.Count == 0) PlayAnimation(animQueue[0]);
 	}
 		
 	void Reset () {
