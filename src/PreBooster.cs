@@ -23,8 +23,8 @@ public class PreBooster
     {
         get
         {
-            // Relies on PreBoosterType and BoosterType sharing numeric values.
-            return (BoosterType)type;
+            // PreBoosterType and BoosterType share values only up to ExtraBamboo.
+            return type <= PreBoosterType.ExtraBamboo ? (BoosterType)type : BoosterType.None;
         }
     }
 }

@@ -85,7 +85,7 @@ public class ShopPropSettings : BasePropSettings
 
     public BoosterType GetBoosterType(PreBoosterType pType)
     {
-        // A direct integer cast, so both enums must give the same number to matching boosters.
-        return (BoosterType)pType;
+        // PreBoosterType and BoosterType share values only up to ExtraBamboo.
+        return pType <= PreBoosterType.ExtraBamboo ? (BoosterType)pType : BoosterType.None;
     }
 }
