@@ -263,8 +263,7 @@ SetPrice(InGameItemCost)
     }
 
     private void SetPriceLabel(float price, bool iconPosIndex = false) {
-        // A zero price with useFreeText set leaves the label and icon untouched here. Only
-        // SetUseFreeText switches to the free label.
+        // A zero price with useFreeText set hides the icon and shows the free label.
         if (price != 0 || !_useFreeText) {
             coinIcon.gameObject.SetActive(true);
 
@@ -275,6 +274,9 @@ SetPrice(InGameItemCost)
             } else {
                 priceLabel.text = price.ToString();
             }
+        } else {
+            coinIcon.gameObject.SetActive(false);
+            priceLabel.text = LocalizationManager.GetTermTranslation("BUTTON/FREE");
         }
 
         UpdatePositions(iconPosIndex);
@@ -285,8 +287,7 @@ SetPrice(InGameItemCost)
         if (_useFreeText == use) return;
 
         _useFreeText = use;
-        // The free label is applied only when useFreeText changes. Setting the price to 0
-        // afterwards does not bring it in.
+        // The free label is applied here when useFreeText is turned on with a zero price.
         if (price == 0 && _useFreeText) {
             coinIcon.gameObject.SetActive(false);
             priceLabel.text = LocalizationManager.GetTermTranslation("BUTTON/FREE");
