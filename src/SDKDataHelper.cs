@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 
 /// <summary>
@@ -24,14 +25,14 @@ public class SDKDataHelper {
 	public static double GetChildDouble(string[] raws ,int index) {
 
 		double iResult = 0;
-		double.TryParse(SDKDataHelper.GetChildString(raws, index), out iResult) ;
+		double.TryParse(SDKDataHelper.GetChildString(raws, index), NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out iResult) ;
 		return iResult;
 	}
 
 	public static float GetChildFloat(string[] raws ,int index) {
 
 		float iResult = 0f;
-		float.TryParse(SDKDataHelper.GetChildString(raws, index), out iResult) ;
+		float.TryParse(SDKDataHelper.GetChildString(raws, index), NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out iResult) ;
 		return iResult;
 	}
 
