@@ -173,9 +173,11 @@ public class SDKDemoMain : MonoBehaviour {
 					Debug.Log ("Start Recordging");
 
 					bool suc = UReplayKit.StartRecording (true);
-					// The state changes even when StartRecording returns false. IsRecoeding then
+					// The state changes only when StartRecording returns true. IsRecoeding then
 					// shows "Waiting" until UReplayKit.IsRecording turns true.
-					state = State.IsRecoeding;
+					if (suc) {
+						state = State.IsRecoeding;
+					}
 				}
 
 				GUILayout.Space(5);
@@ -243,6 +245,12 @@ public class SDKDemoMain : MonoBehaviour {
 
 			} else {
 				GUILayout.Label ("Waiting for recording... ");
+
+				if (GUILayout.Button("Return", GUILayout.Width(400), GUILayout.Height(100))) {
+					UReplayKit.StopRecording ();
+					UReplayKit.Discard ();
+					state = State.Ready;
+				}
 			}
 
 			break;
