@@ -78,7 +78,7 @@ public class CNSaveMeContent : GameHelperContent
         {
             _title = LocalizationManager.GetTermTranslation("GAME_HELPER/SAVE_ME/NAME");
         }
-        else if (offerReason == SaveMe.SaveMeOfferReason.BoosterUsed)
+        else
         {
             _title = LocalizationManager.GetTermTranslation("GAME_HELPER/SAVE_ME/NAME");
 

@@ -54,7 +54,7 @@ public class SaveMeContent : GameHelperContent
         else if(offerReason == SaveMe.SaveMeOfferReason.BoosterUsed)
             message = I2.Loc.LocalizationManager.GetTermTranslation("GAME_HELPER/SAVE_ME/TITLE_BOOSTER_USED");
 
-        else if(offerReason == SaveMe.SaveMeOfferReason.BoosterUsed)
+        else
             message = I2.Loc.LocalizationManager.GetTermTranslation("GAME_HELPER/SAVE_ME/TITLE_LEVEL_TIME");
 
         // Required translation strings
