@@ -210,6 +210,7 @@ public class StandardButton : Button
 		}
 		set
 		{
+			_color = value;
 			SetColor(value);
 		}
 	}
@@ -461,15 +462,14 @@ public class StandardButton : Button
 
 	/// <summary>
 	/// Inactive buttons are drawn at half alpha. The tween drives the color property, and
-	/// UpdateColor pushes _color to the renderers on each frame because the property setter writes
-	/// no field.
+	/// UpdateColor pushes the stored _color to the renderers on each frame.
 	/// </summary>
 	public void SetActive(bool active, bool changeAlpha, bool withAnimation)
 	{
 		SetActive(active);
 
 		float targetAlpha = active ? 1f : 0.5f;
-		if(_color.a != targetAlpha)
+		if(changeAlpha && _color.a != targetAlpha)
 		{
 			if(withAnimation)
 			{
