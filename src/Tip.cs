@@ -127,6 +127,11 @@ public class Tip : MonoBehaviour
     public GameObject TipCreate(string tipString)
     {
         this.tipString = tipString;
+        if (tipObj != null)
+        {
+            Destroy(tipObj);
+        }
+        tipList.Clear();
         tipObj = new GameObject("TipCreate");
         tipObj.transform.parent = label.transform;
         tipObj.transform.localPosition = Vector3.zero;
