@@ -418,9 +418,9 @@ public class TutorialManager : MonoBehaviour {
 
 		InitHand(action.sortingLayerName);
 		Vector2 point = action.point;
-		// Angle is passed to Mathf.Cos as radians while the hand uses it as degrees; with angle 0
-		// the hand sits 0.4 × circleSize below the point.
-		point.y -= action.circleSize * 0.4f * Mathf.Cos(action.angle);
+		// Angle is converted from degrees to radians for Mathf.Cos, as the hand uses degrees; with
+		// angle 0 the hand sits 0.4 × circleSize below the point.
+		point.y -= action.circleSize * 0.4f * Mathf.Cos(action.angle * Mathf.Deg2Rad);
 		if(action.useArrowSprite) {
 			hand.UseArrowSprite();
 		}
