@@ -22,6 +22,8 @@ public class TutorialMask : MonoBehaviour
     Vector2 circlePosition;
     #endregion
 
+    RenderTexture maskTexture;
+
     #region Methods
     public void Init(Camera renderCamera, float aBackgrounAlpha, Vector2 aCirclePosition, float aCircleSize, string sortingLayerName)
     {
@@ -31,7 +33,9 @@ public class TutorialMask : MonoBehaviour
 
         // Half screen resolution keeps the mask texture small; the soft circle edge hides the
         // loss.
+        ReleaseMaskTexture();
         RenderTexture renderTexture = new RenderTexture(Screen.width / 2, Screen.height / 2, 16);
+        maskTexture = renderTexture;
         maskCamera.orthographicSize = renderCamera.orthographicSize;
         maskCamera.targetTexture = renderTexture;
         // Starts fully opaque so nothing is dimmed until Show fades the alpha.
@@ -138,6 +142,26 @@ public class TutorialMask : MonoBehaviour
     void OnMaskHideAnimDidFinish(TweenEvent e)
     {
         Destroy(gameObject);
+    }
+
+    void OnDestroy()
+    {
+        ReleaseMaskTexture();
+    }
+
+    private void ReleaseMaskTexture()
+    {
+        if (maskTexture == null)
+        {
+            return;
+        }
+        if (maskCamera != null && maskCamera.targetTexture == maskTexture)
+        {
+            maskCamera.targetTexture = null;
+        }
+        maskTexture.Release();
+        Destroy(maskTexture);
+        maskTexture = null;
     }
     #endregion
 }

@@ -97,6 +97,7 @@ namespace UnityEngine
 
 		public static RenderTexture GetTemporary(int width, int height) => new RenderTexture(width, height, 0);
 		public static void ReleaseTemporary(RenderTexture temp) { }
+		public void Release() { }
 	}
 
 	// Immediate-mode drawing: nothing is drawn.
