@@ -12,6 +12,7 @@ public class BossIronCoreAction
 	
 	#region Variables
     
+    private static BossIronCoreAction activeInstance;
     private GameController gameController;
     private BoundaryShape boundaryShape;
 
@@ -61,6 +62,12 @@ public class BossIronCoreAction
         this.boundaryShape = aGameController.boundaryShape;
 
         // Recalc
+        if (activeInstance != null)
+        {
+            EventManager.OnGameStart -= activeInstance.OnGameStart;
+            EventManager.OnShapeSliced -= activeInstance.OnShapeSliced;
+        }
+        activeInstance = this;
         EventManager.OnGameStart += this.OnGameStart;
         EventManager.OnShapeSliced += this.OnShapeSliced;
     }

@@ -6,6 +6,7 @@ public class UserData
 {
     private readonly DataManager dataManager;
     private MainTimer mainTimer;
+    private static UserData activeInstance;
     public static readonly string guestPlayerName = "guest";
     public static readonly string preBossterPrefix = "Pre_";
     
@@ -202,6 +203,12 @@ public class UserData
         _segments = new Dictionary<string, string>();
         // These handlers keep energy, extra slots and roadblocks in step with item and settings
         // changes for as long as this object is subscribed.
+        if (activeInstance != null)
+        {
+            EventManager.OnInGameItemChanged -= activeInstance.OnInGameItemChanged;
+            EventManager.OnGameSettingsChanged -= activeInstance.OnGameSettingsChanged;
+        }
+        activeInstance = this;
         EventManager.OnInGameItemChanged += OnInGameItemChanged;
         EventManager.OnGameSettingsChanged += OnGameSettingsChanged;
 
