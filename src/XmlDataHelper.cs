@@ -48,7 +48,7 @@ public class XmlDataHelper
 		if (string.IsNullOrEmpty (strValue)) {
 			return 0;
 		}
-		return double.Parse (strValue);
+		return double.Parse (strValue, System.Globalization.CultureInfo.InvariantCulture);
 	}
 
 	public static float GetFloatFromChild(XmlNode node, string key){
@@ -56,7 +56,7 @@ public class XmlDataHelper
 		if (string.IsNullOrEmpty (strValue)) {
 			return 0;
 		}
-		return float.Parse (strValue);
+		return float.Parse (strValue, System.Globalization.CultureInfo.InvariantCulture);
 	}
 
 	public static bool GetBoolFromChild(XmlNode node, string key){
