@@ -206,7 +206,7 @@ public class Yodo1SDK_Android : MonoBehaviour {
 	public PublishChannelCode GetChannelCode(){
 		channelCode = PublishChannelCode.Default;
 		channelCode = PublishChannelCode.Others;
-		string chCode = Yodo1ManagerCLS.CallStatic<string> (API_GET_CHANNEL_CODE);
+		string chCode = (IsAndroidRuntime && isReady) ? Yodo1ManagerCLS.CallStatic<string> (API_GET_CHANNEL_CODE) : null;
 		switch (chCode) {
 		case "CMCC":
 			channelCode = PublishChannelCode.CMCC;
