@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Xml;
 
 /// <summary>
@@ -44,10 +45,10 @@ public class BasicGameSettings
                     ninjaModeMinLevel = int.Parse(text);
                     break;
                 case "userDataMinSyncTime":
-                    userDataMinSyncTime = double.Parse(text);
+                    userDataMinSyncTime = double.Parse(text, CultureInfo.InvariantCulture);
                     break;
                 case "energyRefillVideoSecondsBetweenWatch":
-                    energyRefillVideoSecondsBetweenWatch = double.Parse(text);
+                    energyRefillVideoSecondsBetweenWatch = double.Parse(text, CultureInfo.InvariantCulture);
                     break;
                 case "bombBoosterMaxUseCountInLevel":
                     bombBoosterMaxUseCountInLevel = int.Parse(text);
@@ -65,7 +66,7 @@ public class BasicGameSettings
                     priorityBiggestPercentageBonus = XmlDataHelper.ParseBool(text);
                     break;
                 case "bonusPriorityPercentageToleration":
-                    bonusPriorityPercentageToleration = float.Parse(text);
+                    bonusPriorityPercentageToleration = float.Parse(text, CultureInfo.InvariantCulture);
                     break;
                 case "bonusMissCountForResetTouchTutorial":
                     bonusMissCountForResetTouchTutorial = int.Parse(text);

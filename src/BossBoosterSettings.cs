@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Xml;
 
 /// <summary>
@@ -15,7 +16,7 @@ public class BossBoosterSettings
         for (int i = 0; i < items.Count; i++)
         {
             XmlNode powerNode = items[i].SelectSingleNode("extraData/power");
-            powers[i] = powerNode != null ? float.Parse(powerNode.InnerText) : 1f;
+            powers[i] = powerNode != null ? float.Parse(powerNode.InnerText, CultureInfo.InvariantCulture) : 1f;
         }
     }
 }

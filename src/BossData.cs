@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Xml;
 
 /// <summary>
@@ -23,7 +24,7 @@ public class BossData
             {
                 if (child.Name == "actionTime")
                 {
-                    actionTime = float.Parse(child.InnerText);
+                    actionTime = float.Parse(child.InnerText, CultureInfo.InvariantCulture);
                 }
                 else if (child.Name == "other")
                 {

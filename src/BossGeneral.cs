@@ -1,6 +1,7 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Xml;
 using miraTo;
 
@@ -131,7 +132,7 @@ public class BossGeneral : Boss
 
         // Set settings
         XmlNode otherXml = settings.otherXML;
-        // Unknown nodes are ignored. float.Parse uses the current culture and throws on malformed
+        // Unknown nodes are ignored. float.Parse uses the invariant culture and throws on malformed
         // text.
         foreach (XmlNode node in otherXml.ChildNodes)
         {
@@ -140,16 +141,16 @@ public class BossGeneral : Boss
                 this.timeAttackWeights = Ixtefen.Utils.ConvertToIntArray(node.InnerText);
 
             else if (name == "timeComboDelay")
-                this.timeComboDelay = float.Parse(node.InnerText);
+                this.timeComboDelay = float.Parse(node.InnerText, CultureInfo.InvariantCulture);
 
             else if (name == "smokeWeights")
                 this.smokeAttackWeights = Ixtefen.Utils.ConvertToIntArray(node.InnerText);
 
             else if (name == "smokeDur")
-                this.smokeCoreAction.smokeDuration = float.Parse(node.InnerText);
+                this.smokeCoreAction.smokeDuration = float.Parse(node.InnerText, CultureInfo.InvariantCulture);
 
             else if (name == "smokeScale")
-                this.smokeCoreAction.smokeScale = float.Parse(node.InnerText);
+                this.smokeCoreAction.smokeScale = float.Parse(node.InnerText, CultureInfo.InvariantCulture);
 
             else if (name == "waitSmokeBombDissapearForAttack")
                 this.waitSmokeBombDissapearForAttack = node.InnerText == "1";
@@ -158,10 +159,10 @@ public class BossGeneral : Boss
                 this.ironAttackWeights = Ixtefen.Utils.ConvertToIntArray(node.InnerText);
 
             else if (name == "ironNearEdgeLen")
-                this.ironCoreAction.minNearEdgeLength = float.Parse(node.InnerText);
+                this.ironCoreAction.minNearEdgeLength = float.Parse(node.InnerText, CultureInfo.InvariantCulture);
 
             else if (name == "ironBigEdgeSelectRatio")
-                this.ironCoreAction.bigEdgeSelectRatio = float.Parse(node.InnerText);
+                this.ironCoreAction.bigEdgeSelectRatio = float.Parse(node.InnerText, CultureInfo.InvariantCulture);
         }
     }
 

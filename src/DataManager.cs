@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Xml;
 using System.IO;
 using UnityEngine;
@@ -2332,35 +2333,35 @@ public class DataManager
             string name = node.Name;
             if (name == "speed")
             {
-                _cloudSettings.speed = float.Parse(node.InnerText);
+                _cloudSettings.speed = float.Parse(node.InnerText, CultureInfo.InvariantCulture);
             }
             else if (name == "slowDownSpeed")
             {
-                _cloudSettings.slowDownSpeed = float.Parse(node.InnerText);
+                _cloudSettings.slowDownSpeed = float.Parse(node.InnerText, CultureInfo.InvariantCulture);
             }
             else if (name == "cloudsBaseScale")
             {
-                _cloudSettings.cloudsBaseScale = float.Parse(node.InnerText);
+                _cloudSettings.cloudsBaseScale = float.Parse(node.InnerText, CultureInfo.InvariantCulture);
             }
             else if (name == "maxCloudScale")
             {
-                _cloudSettings.maxCloudScale = float.Parse(node.InnerText);
+                _cloudSettings.maxCloudScale = float.Parse(node.InnerText, CultureInfo.InvariantCulture);
             }
             else if (name == "minCloudScale")
             {
-                _cloudSettings.minCloudScale = float.Parse(node.InnerText);
+                _cloudSettings.minCloudScale = float.Parse(node.InnerText, CultureInfo.InvariantCulture);
             }
             else if (name == "motherCloudAlpha")
             {
-                _cloudSettings.motherCloudAlpha = float.Parse(node.InnerText);
+                _cloudSettings.motherCloudAlpha = float.Parse(node.InnerText, CultureInfo.InvariantCulture);
             }
             else if (name == "minChildCloudAlpha")
             {
-                _cloudSettings.minChildCloudAlpha = float.Parse(node.InnerText);
+                _cloudSettings.minChildCloudAlpha = float.Parse(node.InnerText, CultureInfo.InvariantCulture);
             }
             else if (name == "maxChildCloudAlpha")
             {
-                _cloudSettings.maxChildCloudAlpha = float.Parse(node.InnerText);
+                _cloudSettings.maxChildCloudAlpha = float.Parse(node.InnerText, CultureInfo.InvariantCulture);
             }
             else if (name == "removeEndOfLevel")
             {
@@ -2388,27 +2389,27 @@ public class DataManager
             string name = node.Name;
             if (name == "minAppearTime")
             {
-                settings.minAppearTime = float.Parse(node.InnerText);
+                settings.minAppearTime = float.Parse(node.InnerText, CultureInfo.InvariantCulture);
             }
             else if (name == "maxAppearTime")
             {
-                settings.maxAppearTime = float.Parse(node.InnerText);
+                settings.maxAppearTime = float.Parse(node.InnerText, CultureInfo.InvariantCulture);
             }
             else if (name == "minReappearTime")
             {
-                settings.minReappearTime = float.Parse(node.InnerText);
+                settings.minReappearTime = float.Parse(node.InnerText, CultureInfo.InvariantCulture);
             }
             else if (name == "maxReappearTime")
             {
-                settings.maxReappearTime = float.Parse(node.InnerText);
+                settings.maxReappearTime = float.Parse(node.InnerText, CultureInfo.InvariantCulture);
             }
             else if (name == "minAfterWindAppearTime")
             {
-                settings.minAfterWindAppearTime = float.Parse(node.InnerText);
+                settings.minAfterWindAppearTime = float.Parse(node.InnerText, CultureInfo.InvariantCulture);
             }
             else if (name == "maxAfterWindAppearTime")
             {
-                settings.maxAfterWindAppearTime = float.Parse(node.InnerText);
+                settings.maxAfterWindAppearTime = float.Parse(node.InnerText, CultureInfo.InvariantCulture);
             }
         }
     }

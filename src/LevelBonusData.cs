@@ -18,7 +18,7 @@ public class LevelBonusData
     /// </summary>
     public string GetXMLString()
     {
-        return (int)type + "," + percentage;
+        return (int)type + "," + percentage.ToString(System.Globalization.CultureInfo.InvariantCulture);
     }
 
     public LevelBonusData Clone()

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Xml;
 
 [Serializable]
@@ -39,10 +40,10 @@ public class LevelBorderData
                     id = int.Parse(node.InnerText);
                     break;
                 case "a":
-                    alpha = float.Parse(node.InnerText);
+                    alpha = float.Parse(node.InnerText, CultureInfo.InvariantCulture);
                     break;
                 case "s":
-                    size = float.Parse(node.InnerText);
+                    size = float.Parse(node.InnerText, CultureInfo.InvariantCulture);
                     break;
             }
         }
@@ -58,8 +59,8 @@ public class LevelBorderData
 
         string xml = @"<brd>";
         xml += @"<id>" + id + @"</id>";
-        xml += @"<a>" + alpha + @"</a>";
-        xml += @"<s>" + size + @"</s>";
+        xml += @"<a>" + alpha.ToString(CultureInfo.InvariantCulture) + @"</a>";
+        xml += @"<s>" + size.ToString(CultureInfo.InvariantCulture) + @"</s>";
         xml += @"</brd>";
 
         return xml;

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 
 using UnityEngine;
+using System.Globalization;
 using System.Xml;
 
 using Ixtefen;
@@ -135,7 +136,7 @@ public class LevelData {
 				string bonusStr = node.InnerText;
 				string[] parts = bonusStr.Split(',');
 				for (int i = 0; i < parts.Length; i += 2) {
-					bonuses.Add(new LevelBonusData((BonusType)(int.Parse(parts[i])), float.Parse(parts[i + 1]), true));
+					bonuses.Add(new LevelBonusData((BonusType)(int.Parse(parts[i])), float.Parse(parts[i + 1], CultureInfo.InvariantCulture), true));
 				}
 			}
 		}
@@ -357,23 +358,23 @@ public class LevelSettings {
 
 			// Target (Standard)
 			} else if (nodeName == "p" && gameMode == GameMode.Standard) {
-				targetPercents[0] = float.Parse(node.InnerText);
+				targetPercents[0] = float.Parse(node.InnerText, CultureInfo.InvariantCulture);
 			} else if (nodeName == "p_n" && gameMode == GameMode.Standard) {
-				targetPercents[1] = float.Parse(node.InnerText);
+				targetPercents[1] = float.Parse(node.InnerText, CultureInfo.InvariantCulture);
 			} else if (nodeName == "sc_n") {
 				targetSlashCount = int.Parse(node.InnerText);
 			} else if (nodeName == "os_i") {
-				ironObstacleSpeed = float.Parse(node.InnerText);
+				ironObstacleSpeed = float.Parse(node.InnerText, CultureInfo.InvariantCulture);
 			} else if (nodeName == "ors_i") {
-				ironObstacleRotationSpeed = float.Parse(node.InnerText);
+				ironObstacleRotationSpeed = float.Parse(node.InnerText, CultureInfo.InvariantCulture);
 			} else if (nodeName == "os_f") {
-				flatIronObstacleSpeed = float.Parse(node.InnerText);
+				flatIronObstacleSpeed = float.Parse(node.InnerText, CultureInfo.InvariantCulture);
 			} else if (nodeName == "ors_f") {
-				flatIronObstacleRotationSpeed = float.Parse(node.InnerText);
+				flatIronObstacleRotationSpeed = float.Parse(node.InnerText, CultureInfo.InvariantCulture);
 			} else if (nodeName == "os_w") {
-				woodObstacleSpeed = float.Parse(node.InnerText);
+				woodObstacleSpeed = float.Parse(node.InnerText, CultureInfo.InvariantCulture);
 			} else if (nodeName == "ors_w") {
-				woodObstacleRotationSpeed = float.Parse(node.InnerText);
+				woodObstacleRotationSpeed = float.Parse(node.InnerText, CultureInfo.InvariantCulture);
 			} else if (nodeName == "cld") {
 				// Only the exact text "1" counts as enabled.
 				cloudEnabled = node.InnerText == "1" ? true : false;
@@ -385,31 +386,31 @@ public class LevelSettings {
 		string xmlStr = "<settings>";
 
 		xmlStr += "<m>" + (int)gameMode + "</m>";
-		xmlStr += "<p>" + targetPercents[0] + "</p>";
+		xmlStr += "<p>" + targetPercents[0].ToString(CultureInfo.InvariantCulture) + "</p>";
 		// The second percent is written only when positive, so 0 reads back as 0.
 		if (targetPercents[1] > 0) {
-			xmlStr += "<p_n>" + targetPercents[1] + "</p_n>";
+			xmlStr += "<p_n>" + targetPercents[1].ToString(CultureInfo.InvariantCulture) + "</p_n>";
 		}
 		if (targetSlashCount > 0) {
 			xmlStr += "<sc_n>" + targetSlashCount + "</sc_n>";
 		}
 		if (ironObstacleSpeed > 0) {
-			xmlStr += "<os_i>" + ironObstacleSpeed + "</os_i>";
+			xmlStr += "<os_i>" + ironObstacleSpeed.ToString(CultureInfo.InvariantCulture) + "</os_i>";
 		}
 		if (ironObstacleRotationSpeed > 0) {
-			xmlStr += "<ors_i>" + ironObstacleRotationSpeed + "</ors_i>";
+			xmlStr += "<ors_i>" + ironObstacleRotationSpeed.ToString(CultureInfo.InvariantCulture) + "</ors_i>";
 		}
 		if (flatIronObstacleSpeed > 0) {
-			xmlStr += "<os_f>" + flatIronObstacleSpeed + "</os_f>";
+			xmlStr += "<os_f>" + flatIronObstacleSpeed.ToString(CultureInfo.InvariantCulture) + "</os_f>";
 		}
 		if (flatIronObstacleRotationSpeed > 0) {
-			xmlStr += "<ors_f>" + flatIronObstacleRotationSpeed + "</ors_f>";
+			xmlStr += "<ors_f>" + flatIronObstacleRotationSpeed.ToString(CultureInfo.InvariantCulture) + "</ors_f>";
 		}
 		if (woodObstacleSpeed > 0) {
-			xmlStr += "<os_w>" + woodObstacleSpeed + "</os_w>";
+			xmlStr += "<os_w>" + woodObstacleSpeed.ToString(CultureInfo.InvariantCulture) + "</os_w>";
 		}
 		if (woodObstacleRotationSpeed > 0) {
-			xmlStr += "<ors_w>" + woodObstacleRotationSpeed + "</ors_w>";
+			xmlStr += "<ors_w>" + woodObstacleRotationSpeed.ToString(CultureInfo.InvariantCulture) + "</ors_w>";
 		}
 		if (cloudEnabled) {
 			xmlStr += "<cld>1</cld>";
@@ -486,7 +487,7 @@ public class LevelShapeData {
 					// gives (1,2) Normal and (3,4) Circular. A type of 0 is Normal and any other
 					// value is Circular.
 					for (int i = 0; i < parts.Length; i += 3) {
-						Vector2 point = new Vector2(float.Parse(parts[i]), float.Parse(parts[i + 1]));
+						Vector2 point = new Vector2(float.Parse(parts[i], CultureInfo.InvariantCulture), float.Parse(parts[i + 1], CultureInfo.InvariantCulture));
 						ShapePointType type = int.Parse(parts[i + 2]) == 0 ? ShapePointType.Normal : ShapePointType.Circular;
 						points.Add(new LevelShapePointData(point, type));
 					}
@@ -634,7 +635,7 @@ public class LevelShapePointData {
 
 	public string GetXMLString() {
 		// Produces "x,y,type" with no tag; the shape joins these with commas inside "ps".
-		return point.x + "," + point.y + "," + (int)type;
+		return point.x.ToString(CultureInfo.InvariantCulture) + "," + point.y.ToString(CultureInfo.InvariantCulture) + "," + (int)type;
 	}
 
 	public LevelShapePointData Clone() {
@@ -701,7 +702,7 @@ public class LevelObjectData {
 	}
 
 	protected string GetXMLString(bool withNodeTag = true) {
-		string xmlStr = "<p>" + _position.x + "," + _position.y + "</p>";
+		string xmlStr = "<p>" + _position.x.ToString(CultureInfo.InvariantCulture) + "," + _position.y.ToString(CultureInfo.InvariantCulture) + "</p>";
 
 		// A path is written only when it has at least two points.
 		if (_pathData != null && _pathData.points.Count > 1) {
@@ -767,11 +768,11 @@ public class LevelElectricPodData : LevelObjectData {
 			} else if (nodeName == "eon") {
 				electricityOn = node.InnerText == "1";
 			} else if (nodeName == "ed") {
-				electricityDelay = float.Parse(node.InnerText);
+				electricityDelay = float.Parse(node.InnerText, CultureInfo.InvariantCulture);
 			} else if (nodeName == "edon") {
-				electricityDurationOn = float.Parse(node.InnerText);
+				electricityDurationOn = float.Parse(node.InnerText, CultureInfo.InvariantCulture);
 			} else if (nodeName == "edoff") {
-				electricityDurationOff = float.Parse(node.InnerText);
+				electricityDurationOff = float.Parse(node.InnerText, CultureInfo.InvariantCulture);
 			}
 		}
 	}
@@ -793,13 +794,13 @@ public class LevelElectricPodData : LevelObjectData {
 				xmlStr += "<eon>1</eon>";
 			}
 			if (electricityDelay > 0) {
-				xmlStr += "<ed>" + electricityDelay + "</ed>";
+				xmlStr += "<ed>" + electricityDelay.ToString(CultureInfo.InvariantCulture) + "</ed>";
 			}
 			if (electricityDurationOn > 0) {
-				xmlStr += "<edon>" + electricityDurationOn + "</edon>";
+				xmlStr += "<edon>" + electricityDurationOn.ToString(CultureInfo.InvariantCulture) + "</edon>";
 			}
 			if (electricityDurationOff > 0) {
-				xmlStr += "<edoff>" + electricityDurationOff + "</edoff>";
+				xmlStr += "<edoff>" + electricityDurationOff.ToString(CultureInfo.InvariantCulture) + "</edoff>";
 			}
 		}
 
@@ -868,9 +869,9 @@ public class LevelStarData : LevelObjectData {
 			} else if (nodeName == "at") {
 				angleType = (StarAngleType)(int.Parse(node.InnerText));
 			} else if (nodeName == "a1") {
-				angle = float.Parse(node.InnerText);
+				angle = float.Parse(node.InnerText, CultureInfo.InvariantCulture);
 			} else if (nodeName == "a2") {
-				angleStart = float.Parse(node.InnerText);
+				angleStart = float.Parse(node.InnerText, CultureInfo.InvariantCulture);
 			}
 		}
 	}
@@ -883,8 +884,8 @@ public class LevelStarData : LevelObjectData {
 		xmlStr += GetXMLString(false);
 
 		xmlStr += "<at>" + (int)angleType + "</at>";
-		xmlStr += "<a1>" + angle + "</a1>";
-		xmlStr += "<a2>" + angleStart + "</a2>";
+		xmlStr += "<a1>" + angle.ToString(CultureInfo.InvariantCulture) + "</a1>";
+		xmlStr += "<a2>" + angleStart.ToString(CultureInfo.InvariantCulture) + "</a2>";
 		xmlStr += "</str>";
 
 		return xmlStr;
@@ -955,7 +956,7 @@ public class LevelObstacleData : LevelObjectData {
 			if (nodeName == "t") {
 				type = (ObstacleType)(int.Parse(node.InnerText));
 			} else if (nodeName == "a") {
-				_angle = float.Parse(node.InnerText);
+				_angle = float.Parse(node.InnerText, CultureInfo.InvariantCulture);
 			} else if (nodeName == "rt") {
 				rotateType = (MoveableRotateType)(int.Parse(node.InnerText));
 			} else if (nodeName == "ps") {
@@ -966,7 +967,7 @@ public class LevelObstacleData : LevelObjectData {
 					points = new List<Vector3>();
 					string[] parts = pointsStr.Split(',');
 					for (int i = 0; i < parts.Length; i += 2) {
-						points.Add(new Vector3(float.Parse(parts[i]), float.Parse(parts[i + 1]), 0));
+						points.Add(new Vector3(float.Parse(parts[i], CultureInfo.InvariantCulture), float.Parse(parts[i + 1], CultureInfo.InvariantCulture), 0));
 					}
 				} else {
 					points = null;
@@ -1013,7 +1014,7 @@ public class LevelObstacleData : LevelObjectData {
 		string xmlStr = "<ob>";
 		xmlStr += "<t>" + (int)type + "</t>";
 		xmlStr += GetXMLString(false);	// Position and Path Data (only path if it is animated)
-		xmlStr += "<a>" + angle + "</a>";
+		xmlStr += "<a>" + angle.ToString(CultureInfo.InvariantCulture) + "</a>";
 		xmlStr += "<rt>" + (int)rotateType + "</rt>";
 
 		// Points
@@ -1023,7 +1024,7 @@ public class LevelObstacleData : LevelObjectData {
 			if (i > 0) {
 				xmlStr += ",";
 			}
-			xmlStr += points[i].x + "," + points[i].y;
+			xmlStr += points[i].x.ToString(CultureInfo.InvariantCulture) + "," + points[i].y.ToString(CultureInfo.InvariantCulture);
 		}
 		xmlStr += "</ps>";
 

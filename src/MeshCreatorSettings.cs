@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Xml;
 
 /// <summary>
@@ -34,19 +35,19 @@ public class MeshCreatorSettings
 			switch (node.Name)
 			{
 				case "bh":
-					baseHeight = float.Parse(node.InnerText);
+					baseHeight = float.Parse(node.InnerText, CultureInfo.InvariantCulture);
 					break;
 				case "bvh":
-					bevelHeight = float.Parse(node.InnerText);
+					bevelHeight = float.Parse(node.InnerText, CultureInfo.InvariantCulture);
 					break;
 				case "uh":
-					upperHeight = float.Parse(node.InnerText);
+					upperHeight = float.Parse(node.InnerText, CultureInfo.InvariantCulture);
 					break;
 				case "ui":
-					upperInset = float.Parse(node.InnerText);
+					upperInset = float.Parse(node.InnerText, CultureInfo.InvariantCulture);
 					break;
 				case "cb":
-					cornerBevel = float.Parse(node.InnerText);
+					cornerBevel = float.Parse(node.InnerText, CultureInfo.InvariantCulture);
 					break;
 			}
 		}
@@ -77,11 +78,11 @@ public class MeshCreatorSettings
 	public string GetXMLString()
 	{
 		string xmlStr = "";
-		if (baseHeight >= 0) xmlStr += "<bh>" + baseHeight + "</bh>";
-		if (bevelHeight >= 0) xmlStr += "<bvh>" + bevelHeight + "</bvh>";
-		if (upperHeight >= 0) xmlStr += "<uh>" + upperHeight + "</uh>";
-		if (upperInset >= 0) xmlStr += "<ui>" + upperInset + "</ui>";
-		if (cornerBevel >= 0) xmlStr += "<cb>" + cornerBevel + "</cb>";
+		if (baseHeight >= 0) xmlStr += "<bh>" + baseHeight.ToString(CultureInfo.InvariantCulture) + "</bh>";
+		if (bevelHeight >= 0) xmlStr += "<bvh>" + bevelHeight.ToString(CultureInfo.InvariantCulture) + "</bvh>";
+		if (upperHeight >= 0) xmlStr += "<uh>" + upperHeight.ToString(CultureInfo.InvariantCulture) + "</uh>";
+		if (upperInset >= 0) xmlStr += "<ui>" + upperInset.ToString(CultureInfo.InvariantCulture) + "</ui>";
+		if (cornerBevel >= 0) xmlStr += "<cb>" + cornerBevel.ToString(CultureInfo.InvariantCulture) + "</cb>";
 		return xmlStr == "" ? xmlStr : "<mesh>" + xmlStr + "</mesh>";
 	}
 }

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using System.Xml;
 using UnityEngine;
 
@@ -29,7 +30,7 @@ public class PathData
 					string[] parts = node.InnerText.Split(',');
 					for (int i = 0; i + 1 < parts.Length; i += 2)
 					{
-						points.Add(new Vector3(float.Parse(parts[i]), float.Parse(parts[i + 1]), 0));
+						points.Add(new Vector3(float.Parse(parts[i], CultureInfo.InvariantCulture), float.Parse(parts[i + 1], CultureInfo.InvariantCulture), 0));
 					}
 					break;
 				case "s":
@@ -39,7 +40,7 @@ public class PathData
 					reverseDir = node.InnerText == "1";
 					break;
 				case "pp":
-					positionOnPath = float.Parse(node.InnerText);
+					positionOnPath = float.Parse(node.InnerText, CultureInfo.InvariantCulture);
 					break;
 			}
 		}
@@ -73,7 +74,7 @@ public class PathData
 			{
 				xmlStr += ",";
 			}
-			xmlStr += points[i].x + "," + points[i].y;
+			xmlStr += points[i].x.ToString(CultureInfo.InvariantCulture) + "," + points[i].y.ToString(CultureInfo.InvariantCulture);
 		}
 		xmlStr += "</ps>";
 		if (spline)
@@ -86,7 +87,7 @@ public class PathData
 		}
 		if (positionOnPath != 0)
 		{
-			xmlStr += "<pp>" + positionOnPath + "</pp>";
+			xmlStr += "<pp>" + positionOnPath.ToString(CultureInfo.InvariantCulture) + "</pp>";
 		}
 		xmlStr += "</path>";
 		return xmlStr;

@@ -65,14 +65,14 @@ public class SDKDataHelper {
 	public static double GetDouble(object obj)
 	{
 		double iResult = 0;
-		double.TryParse(SDKDataHelper.GetString (obj), out iResult);
+		double.TryParse(SDKDataHelper.GetString (obj), NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out iResult);
 		return iResult;
 	}
 
 	public static float GetFloat(object obj)
 	{
 		float iResult = 00;
-		float.TryParse(SDKDataHelper.GetString (obj), out iResult);
+		float.TryParse(SDKDataHelper.GetString (obj), NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out iResult);
 		return iResult;
 	}
 

@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Xml;
 using UnityEngine;
 
@@ -54,12 +55,12 @@ public class SaveMeSettings
                                     switch (subChildNodeName)
                                     {
                                         case "base":
-                                            // float.Parse follows the current culture and throws
+                                            // float.Parse follows the invariant culture and throws
                                             // on bad text, so a bad value stops the whole load.
-                                            _maxLeftPercentageToOffer = float.Parse(subChildNode.InnerText);
+                                            _maxLeftPercentageToOffer = float.Parse(subChildNode.InnerText, CultureInfo.InvariantCulture);
                                             break;
 										case "boosterUsed":
-											_maxLeftPercentageToOfferIfBoosterUsed = float.Parse(subChildNode.InnerText);
+											_maxLeftPercentageToOfferIfBoosterUsed = float.Parse(subChildNode.InnerText, CultureInfo.InvariantCulture);
                                             break;
                                         case "spendTime":
 											// Each child of spendTime gives one pair: its text is
@@ -75,10 +76,10 @@ public class SaveMeSettings
 												int x = 0;
                                             	foreach (XmlNode vNode in subChildNode)
                                             	{
-                                            		_maxLeftPercentagesToOfferIfTimeSpends[x] = float.Parse(vNode.InnerText);
+                                            		_maxLeftPercentagesToOfferIfTimeSpends[x] = float.Parse(vNode.InnerText, CultureInfo.InvariantCulture);
 													var minTimeAttr = vNode.Attributes.GetNamedItem("minTime");
                                                 	if(minTimeAttr != null)
-                                                		_levelTimesToOffers[x] = float.Parse(minTimeAttr.Value);
+                                                		_levelTimesToOffers[x] = float.Parse(minTimeAttr.Value, CultureInfo.InvariantCulture);
 													x++;
                                             	}
                                             }
@@ -93,13 +94,13 @@ public class SaveMeSettings
                                     switch (subChildNodeName)
                                     {
                                         case "levelFailByCollideCount":
-											_levelFailByCollideCountModifier = float.Parse(subChildNode.InnerText);
+											_levelFailByCollideCountModifier = float.Parse(subChildNode.InnerText, CultureInfo.InvariantCulture);
 											var minFailCountAttr = subChildNode.Attributes.GetNamedItem("minFailCount");
                                             if(minFailCountAttr != null)
                                                 _minFailByCollideCountToModifyPercentage = int.Parse(minFailCountAttr.Value);
                                             break;
 										case "hasEnoughCoin":
-											_hasEnoughCoinModifier = float.Parse(subChildNode.InnerText);
+											_hasEnoughCoinModifier = float.Parse(subChildNode.InnerText, CultureInfo.InvariantCulture);
                                             break;
                                     }
                                 }
@@ -128,10 +129,10 @@ public class SaveMeSettings
 						switch(childNodeName)
 						{
 							case "minNeededPercentageToShow":
-								_rewardedVideoMinNeededPercentageToShow = float.Parse(childNode.InnerText);
+								_rewardedVideoMinNeededPercentageToShow = float.Parse(childNode.InnerText, CultureInfo.InvariantCulture);
 								break;
 							case "offerAppearChance":
-								_rewardedVideoOfferAppearChance = float.Parse(childNode.InnerText);
+								_rewardedVideoOfferAppearChance = float.Parse(childNode.InnerText, CultureInfo.InvariantCulture);
 								break;
 							case "dailyCap":
 								// int.Parse throws on non-integer text, which stops the whole

@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Xml;
 using UnityEngine;
 
@@ -33,7 +34,7 @@ public class ShapeSettingsData
 					break;
 				case "decalColor":
 					string[] parts = node.InnerText.Split(',');
-					decalColor = new Color(float.Parse(parts[0]), float.Parse(parts[1]), float.Parse(parts[2]), parts.Length > 3 ? float.Parse(parts[3]) : 1f);
+					decalColor = new Color(float.Parse(parts[0], CultureInfo.InvariantCulture), float.Parse(parts[1], CultureInfo.InvariantCulture), float.Parse(parts[2], CultureInfo.InvariantCulture), parts.Length > 3 ? float.Parse(parts[3], CultureInfo.InvariantCulture) : 1f);
 					break;
 			}
 		}

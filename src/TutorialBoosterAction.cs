@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Xml;
 using UnityEngine;
 
@@ -27,7 +28,7 @@ public class TutorialBoosterAction : TutorialAction
 					point = Ixtefen.Utils.ParseVector2(node.InnerText);
 					break;
 				case "circleSize":
-					circleSize = float.Parse(node.InnerText);
+					circleSize = float.Parse(node.InnerText, CultureInfo.InvariantCulture);
 					break;
 				case "isMaskEnabled":
 					isMaskEnabled = XmlDataHelper.ParseBool(node.InnerText);

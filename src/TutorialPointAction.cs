@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Xml;
 using UnityEngine;
 
@@ -25,10 +26,10 @@ public class TutorialPointAction : TutorialAction
 					point = Ixtefen.Utils.ParseVector2(node.InnerText);
 					break;
 				case "circleSize":
-					circleSize = float.Parse(node.InnerText);
+					circleSize = float.Parse(node.InnerText, CultureInfo.InvariantCulture);
 					break;
 				case "angle":
-					angle = float.Parse(node.InnerText);
+					angle = float.Parse(node.InnerText, CultureInfo.InvariantCulture);
 					break;
 				case "isMaskEnabled":
 					isMaskEnabled = XmlDataHelper.ParseBool(node.InnerText);

@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Xml;
 using UnityEngine;
 
@@ -25,7 +26,7 @@ public class TutorialSlashAction : TutorialAction
 					point2 = Ixtefen.Utils.ParseVector2(node.InnerText);
 					break;
 				case "tolerance":
-					tolerance = float.Parse(node.InnerText);
+					tolerance = float.Parse(node.InnerText, CultureInfo.InvariantCulture);
 					break;
 			}
 		}

@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Xml;
 
 /// <summary>
@@ -14,7 +15,7 @@ public class TutorialWaitAction : TutorialAction
 		{
 			if (node.Name == "duration")
 			{
-				duration = float.Parse(node.InnerText);
+				duration = float.Parse(node.InnerText, CultureInfo.InvariantCulture);
 			}
 		}
 	}

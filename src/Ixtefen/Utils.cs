@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Globalization;
 using System.Text;
 using UnityEngine;
 using TMPro;
@@ -62,7 +63,7 @@ namespace Ixtefen
 		public static Vector2 ParseVector2(string text)
 		{
 			string[] parts = text.Split(',');
-			return new Vector2(float.Parse(parts[0]), float.Parse(parts[1]));
+			return new Vector2(float.Parse(parts[0], CultureInfo.InvariantCulture), float.Parse(parts[1], CultureInfo.InvariantCulture));
 		}
 
 		/// <summary>
@@ -93,7 +94,7 @@ namespace Ixtefen
 			float[] values = new float[parts.Length];
 			for (int i = 0; i < parts.Length; i++)
 			{
-				values[i] = float.Parse(parts[i]);
+				values[i] = float.Parse(parts[i], CultureInfo.InvariantCulture);
 			}
 			return values;
 		}
