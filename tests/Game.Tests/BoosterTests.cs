@@ -132,6 +132,18 @@ public class BoosterTests
 	}
 
 	[Fact]
+	public void APowerUpTakenWhileTheLastOneFliesToItsPlaceStillLands()
+	{
+		GameController game = Play(4, LevelMode.Casual, 100, BoosterType.Shield, 1);
+		Assert.True(Program.Tap("Booster Shield"));
+		Program.Run(1.2f);   // the shield's icon has shown (1.1 s) and is flying to its counter (0.5 s)
+		game.powerUpContoller.UsePowerSlashPowerUp();   // as GameController.UsePreBoosters does
+		Program.Run(3f);
+		var timer = (PowerUpHudTimer)Call(game.powerUpContoller, "FindTimer", PowerUpController.powerSlashTimerName);
+		Assert.True(timer.gameObject.activeSelf);
+	}
+
+	[Fact]
 	public void AThunderboltRemovesTheObstacleChosenOnConfirm()
 	{
 		GameController game = Play(9, LevelMode.Casual, 100, BoosterType.Thunderbolt, 1);

@@ -64,9 +64,13 @@ public class GameTests
 		Assert.True(game.energyRewards > 0);
 		Assert.Equal(energy + game.energyRewards, DataManager.Instance.energyItem.count);
 
-		// Next: the map, with the next level open and its level start popup.
-		Tap("Next");
-		Program.Run(2f);
+		// Next, started once: the map, with the next level open and its level start popup.
+		var log = new System.IO.StringWriter();
+		var output = Console.Out;
+		Console.SetOut(log);
+		try { Tap("Next"); Program.Run(2f); }
+		finally { Console.SetOut(output); }
+		Assert.Single(log.ToString().Split('\n'), line => line.Contains("customEvent Clear_Click_Next"));
 		Assert.NotNull(Object.FindObjectOfType<Map>());
 		Assert.Equal(2, DataManager.Instance.GetCurrentLevel(Level.mainLevelSetName, LevelMode.Casual));
 		Assert.True(Opened("Level Start"));
@@ -104,6 +108,17 @@ public class GameTests
 	}
 
 	[Fact]
+	public void ALevelPutBackToItsStartAfterASliceIsTouchedOnItsWholeShape()
+	{
+		// As a lost level's popups put it back: the shape's collider is its whole mesh again, not the cut one.
+		GameController game = Play(1);
+		SliceOffEdge(game);
+		game.Reset();
+		Program.Run(0.5f);
+		Assert.Same(game.boundaryShape.meshFilter.sharedMesh, game.boundaryShape.GetComponent<MeshCollider>().sharedMesh);
+	}
+
+	[Fact]
 	public void OneSwipeThroughTheShapeIsOneSlash()
 	{
 		// Ninja level 2's shape: long swipes (in screen pixels, as `swipe` takes them) that nick its bottom left and
@@ -113,6 +128,33 @@ public class GameTests
 		Assert.Equal(5, TestSetup.Get(game, "slashesLeft"));
 		Program.Touch(new Vector2(1051, 953), new Vector2(646, 1358), 10);
 		Assert.Equal(4, TestSetup.Get(game, "slashesLeft"));
+	}
+
+	[Fact]
+	public void AnEndOfAChainOfElectricPodsIsOffWhileItsPodSendsNoCurrent()
+	{
+		// Level 12's pod sends current to a pod at the chain's end, in turns: while it is off, no pod is lit or heard.
+		GameController game = Play(12);
+		ElectricPod source = game.electricPods.Single(p => p.childPodId >= 0);
+		for (int i = 0; i < 400 && source.isElectricityOn; i++)
+			Program.Run(0.05f);
+		Assert.All(game.electricPods, p => Assert.False(p.isElectricityOn));
+		Assert.Equal(0, Get(game.soundManager, "podElectricityRetainCount"));
+	}
+
+	[Fact]
+	public void TheEnergyButtonShowsEnergyThatFillsAUnitAndTheEnergyAfterIt()
+	{
+		// Units of 5 bars: 9 to 11 crosses a full unit (4 bars to 1), then 12 adds a bar.
+		Play(4);
+		EnergyButton button = Object.FindObjectOfType<EnergyButton>();
+		foreach (int energy in new[] { 9, 11, 12 })
+		{
+			DataManager.Instance.ChangeInGameItemCount(DataManager.Instance.energyItem, energy);
+			Program.Run(2f);
+		}
+		Assert.Equal(2, ((GameObject[])Get(button, "bars")).Count(bar => bar.activeSelf));
+		Assert.False((bool)Get(button, "isPlaying"));
 	}
 
 	[Fact]
@@ -145,5 +187,21 @@ public class GameTests
 		int edges = game.ironEdges.Count;
 		Program.Run(3f);
 		Assert.True(game.ironEdges.Count > edges);
+	}
+
+	[Fact]
+	public void ABossLevelResetWhileAnAttackWaitsForItsAnimationAttacksAgain()
+	{
+		// Level 24's General boss, with only its iron attack: the level put back to its start while that attack
+		// waits to show, as closing the boss booster popup of a lost level does.
+		GameController game = Play(24, boss: true);
+		BossGeneral boss = Object.FindObjectOfType<BossGeneral>();
+		Set(boss, "smokeAttackWeights", new[] { 0, 0, 0, 0 });
+		Set(boss, "timeAttackWeights", new[] { 0, 0, 0, 0 });
+		for (int i = 0; i < 1000 && !(bool)Get(boss, "isAttackWaitingForTheAnim"); i++)
+			Program.Run(0.02f);
+		Call(game, "RefreshLevel");   // what closing that popup calls
+		Program.Run(15f);
+		Assert.NotEmpty(game.ironEdges);
 	}
 }
