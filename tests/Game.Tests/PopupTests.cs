@@ -105,6 +105,40 @@ public class PopupTests
 	}
 
 	[Fact]
+	public void LevelRestartedFromPauseBehindALockedRoadblockCentresTheMapOnThatLevel()
+	{
+		OnMap(12, 25, 1, d => d.isNinjaLevelsTutorialShowed = true);
+		Tap("Ninja");
+		Program.Run(2f);   // the map scrolls to the roadblock
+		Tap("Level - 25", "PlayCostEnergy");
+		if (Opened("Booster Unlock"))
+			Tap("Collect");
+		Program.Run(1f);
+
+		Tap("Pause", "Restart");
+		Program.Run(2f);
+		Map map = UnityEngine.Object.FindObjectOfType<Map>();
+		float level25 = -map.points[24].transform.localPosition.y * (float)Get(map, "scrollScale");
+		Assert.Equal(Call(map, "TrimScrollPos", level25), Get(map, "scrollPos"));
+	}
+
+	[Fact]
+	public void DashboardAndItsEnergyTimerShownAgainWhileTheirHideRunsStayShown()
+	{
+		OnMap(1, more: d => d.ChangeInGameItemCount(d.energyItem, 20));
+		Dashboard dashboard = UnityEngine.Object.FindObjectOfType<Dashboard>();
+		DashboardTimer timer = dashboard.energyTimer;
+		dashboard.Hide(true);
+		timer.Hide(true);
+		Program.Run(0.05f);
+		dashboard.Show(true);   // energy being short, it shows its timer again too
+		Program.Run(1f);
+		Assert.Equal(Dashboard.DashboardStatus.Visible, dashboard.status);
+		Assert.True(dashboard.board.activeSelf);
+		Assert.True(timer.enabled && timer.board.activeInHierarchy);
+	}
+
+	[Fact]
 	public void SoundSwitchIsKeptAcrossARestart()
 	{
 		OnMap(1);
