@@ -318,13 +318,13 @@ public class BaseObstacle : MoveableObject {
     /// <param name="angle">Angle.</param>
     protected override Vector2 GetBoundaryShapeIntersectionVector(Vector2 position, float angle)
     {
-        Vector2 vectorBoolArray = Vector2.zero;
-        float angleDoka = 0;
+        Vector2 intersVector = Vector2.zero;
+        float intersDistance = 0;
         // The intersection is tested with the small fixed _collideRadius circle at the position,
         // not the obstacle's real outline.
-        if (miraTo.Math.CircleSegmentIntersectionVector(_boundaryShape.shapePoints, true, position, _collideRadius, ref angleDoka, ref vectorBoolArray))
+        if (miraTo.Math.CircleSegmentIntersectionVector(_boundaryShape.shapePoints, true, position, _collideRadius, ref intersDistance, ref intersVector))
         {
-            return vectorBoolArray;
+            return intersVector;
         }
         return Vector2.zero;
     }
