@@ -147,7 +147,7 @@ public class EnergyBuyPopupContent : EnergyBuyBasePopupContent {
 			// The twinkle waits half a second and is skipped when the button is hidden by an
 			// inactive parent.
 			if(availableEnergyRefillVideo && this.rewardedVideoButton.gameObject.activeInHierarchy) {
-				this.Invoke("ShowDuang", 0.5f);
+				this.Invoke("ShowButtonTwinkle", 0.5f);
 				rewardedVideoButton.SetText(I2.Loc.LocalizationManager.GetTermTranslation("BUTTON/FREE"));
 			}
 			
@@ -210,7 +210,7 @@ public class EnergyBuyPopupContent : EnergyBuyBasePopupContent {
 	/// <summary>
 	/// Re-checks visibility because the button may have been hidden during the Invoke delay.
 	/// </summary>
-	private void ShowDuang() {
+	private void ShowButtonTwinkle() {
 		if(!this.rewardedVideoButton.gameObject.activeInHierarchy) {
 			return;
 		}
