@@ -59,7 +59,7 @@ public class EventManager : MonoBehaviour
     /// <summary>
     /// times is the running count of hits on the same iron object, as supplied by the caller.
     /// </summary>
-    public delegate void SameIronCollect(int times);
+    public delegate void SameIronCollectAction(int times);
 
     public delegate void LevelLoad(int level);
     public delegate void NewDay(int day);
@@ -260,10 +260,7 @@ public class EventManager : MonoBehaviour
 
     public static event SimpleAction OnSliceCollidedWithIron;
 
-    /// <summary>
-    /// The trigger method is GetSameIronCollect, not SameIronCollect.
-    /// </summary>
-    public static event SameIronCollect OnSameIronCollect;
+    public static event SameIronCollectAction OnSameIronCollect;
 
     public static event SimpleAction OnTipHide;
 
@@ -390,7 +387,7 @@ public class EventManager : MonoBehaviour
 
     public static void SliceCollidedWithIron() { if (OnSliceCollidedWithIron != null) OnSliceCollidedWithIron(); }
 
-    public static void GetSameIronCollect(int times) { if (OnSameIronCollect != null) OnSameIronCollect(times); }
+    public static void SameIronCollect(int times) { if (OnSameIronCollect != null) OnSameIronCollect(times); }
 
     public static void LevelModeButtonUp() { if (OnLevelModeButtonUp != null) OnLevelModeButtonUp(); }
 

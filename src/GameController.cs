@@ -757,7 +757,7 @@ public class GameController : MonoBehaviour
 
         sameIronCollideCount = iron == lastCollidedIron ? sameIronCollideCount + 1 : 1;
         lastCollidedIron = iron;
-        EventManager.GetSameIronCollect(sameIronCollideCount);
+        EventManager.SameIronCollect(sameIronCollideCount);
     }
 
     /// <summary>
