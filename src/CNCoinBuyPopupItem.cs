@@ -131,14 +131,14 @@ public class CNCoinBuyPopupItem : MonoBehaviour
         // current position.
         if (argPriceStr != notAvailableString)
         {
-            float S_A_L_offsetX = 0.1f;
-            Vector3 S_L_initLocalP = symbolAndLabel.transform.localPosition;
-            symbolAndLabel.transform.localPosition = new Vector3(S_A_L_offsetX, S_L_initLocalP.y, S_L_initLocalP.z);
+            float symbolAndLabelX = 0.1f;
+            Vector3 symbolAndLabelPosition = symbolAndLabel.transform.localPosition;
+            symbolAndLabel.transform.localPosition = new Vector3(symbolAndLabelX, symbolAndLabelPosition.y, symbolAndLabelPosition.z);
         }
 
         currencyIcon.gameObject.SetActive(argPriceStr != notAvailableString);
         Vector3 C_L_offest = currencyIcon.transform.localPosition;
-        Vector3 L_C_offest = priceLabel.transform.localPosition;
+        Vector3 labelPosition = priceLabel.transform.localPosition;
         float labelWidth = Ixtefen.Utils.GetTextWidth(priceLabel, true);
         priceLabel.text = argPriceStr;
         float offsetX = -0.08f;
@@ -146,9 +146,9 @@ public class CNCoinBuyPopupItem : MonoBehaviour
         float offsetZ = 0f;
         // The icon sits at the label's left edge minus 0.08: e.g. label x 0 and width 0.3 give
         // -0.23.
-        float iconPositionX = L_C_offest.x - (labelWidth / 2) + offsetX;
-        float iconPositionY = L_C_offest.y + offsetY;
-        float iconPositionZ = L_C_offest.z + offsetZ;
+        float iconPositionX = labelPosition.x - (labelWidth / 2) + offsetX;
+        float iconPositionY = labelPosition.y + offsetY;
+        float iconPositionZ = labelPosition.z + offsetZ;
         currencyIcon.transform.localPosition = new Vector3(iconPositionX, iconPositionY, iconPositionZ);
     }
 
