@@ -420,15 +420,15 @@ public class CNLevelCompletePopupContent : PopupContent
 	/// </summary>
 	private void PlayStarIdleAnimation(int starIndex, float startDelay, float endDelay)
 	{
-		Transform transform = this.starBgs[starIndex].transform;
-		Vector3 localScale = transform.localScale;
-		Tweener a = HOTween.To(transform, 0.3f, new TweenParms().Prop("localScale", localScale * 1.03f).Ease(EaseType.EaseInOutSine));
-		Tweener b = HOTween.To(transform, 0.3f, new TweenParms().Prop("localScale", localScale).Ease(EaseType.EaseInOutSine));
+		Transform starBg = this.starBgs[starIndex].transform;
+		Vector3 localScale = starBg.localScale;
+		Tweener grow = HOTween.To(starBg, 0.3f, new TweenParms().Prop("localScale", localScale * 1.03f).Ease(EaseType.EaseInOutSine));
+		Tweener shrink = HOTween.To(starBg, 0.3f, new TweenParms().Prop("localScale", localScale).Ease(EaseType.EaseInOutSine));
 		Sequence sequence = new Sequence(new SequenceParms());
 		sequence.AppendInterval(startDelay);
-		sequence.Append(a);
+		sequence.Append(grow);
 		sequence.AppendInterval(0.2f);
-		sequence.Append(b);
+		sequence.Append(shrink);
 		sequence.AppendInterval(endDelay);
 		sequence.loops = -1;
 		sequence.loopType = LoopType.Restart;
@@ -518,17 +518,17 @@ public class CNLevelCompletePopupContent : PopupContent
 		{
 			for (int i = 0; i < this.totalStar; i++)
 			{
-				Transform transform = this.stars[i].transform;
-				Transform transform2 = this.starBgs[i].transform;
-				SpriteRenderer component = this.stars[i].GetComponent<SpriteRenderer>();
-				HOTween.Kill(transform);
-				HOTween.Kill(component);
-				transform.parent = transform2.transform;
-				transform.localPosition = Vector3.zero;
-				transform.localScale = Vector3.one;
-				transform.localRotation = Quaternion.identity;
-				component.color = Color.white;
-				transform.gameObject.SetActive(true);
+				Transform star = this.stars[i].transform;
+				Transform starBg = this.starBgs[i].transform;
+				SpriteRenderer starRenderer = this.stars[i].GetComponent<SpriteRenderer>();
+				HOTween.Kill(star);
+				HOTween.Kill(starRenderer);
+				star.parent = starBg.transform;
+				star.localPosition = Vector3.zero;
+				star.localScale = Vector3.one;
+				star.localRotation = Quaternion.identity;
+				starRenderer.color = Color.white;
+				star.gameObject.SetActive(true);
 			}
 
 			// Index 0 and the idle value -1 play no sound here.
