@@ -116,8 +116,8 @@ public class NewsContent : PopupContent
 
 	private void On_ButtonUp(Button button)
 	{
-		string str = button.buttonName;
-		if (str == "Action")
+		string buttonName = button.buttonName;
+		if (buttonName == "Action")
 		{
 		}
 	}

@@ -49,26 +49,26 @@ public class PausePopupContent : PopupContent
 		bool flag = button == null;
 		if (!flag)
 		{
-			string text = button.buttonName;
-			if (text == "Restart")
+			string buttonName = button.buttonName;
+			if (buttonName == "Restart")
 			{
 				this.RestartLevel();
 			}
-			else if (text == "Resume")
+			else if (buttonName == "Resume")
 			{
 				this.popup.Close(true, true);
 				this.LogEvent("Resume");
 			}
-			else if (text == "End Game")
+			else if (buttonName == "End Game")
 			{
 				this.EndGame();
 			}
-			else if (text == "Sound")
+			else if (buttonName == "Sound")
 			{
 				// Each press flips the stored setting. Pressing twice logs nothing on exit.
 				this.dataManager.isSoundEnabled = !this.dataManager.isSoundEnabled;
 			}
-			else if (text == "Music")
+			else if (buttonName == "Music")
 			{
 				this.dataManager.isMusicEnabled = !this.dataManager.isMusicEnabled;
 			}

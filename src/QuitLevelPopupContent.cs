@@ -38,8 +38,8 @@ public class QuitLevelPopupContent : PopupContent
 	/// </summary>
 	private void On_ButtonUp(StandardButton button)
 	{
-		string text = button.buttonName;
-		if (text == "Ok")
+		string buttonName = button.buttonName;
+		if (buttonName == "Ok")
 		{
 			DataManager instance = DataManager.Instance;
 			InGameItem energyItem = instance.energyItem;
@@ -47,7 +47,7 @@ public class QuitLevelPopupContent : PopupContent
 			this.gameController.GoBackToMap(false);
 			this.LogEvent("Ok");
 		}
-		else if (text == "Cancel")
+		else if (buttonName == "Cancel")
 		{
 			base.popup.Close(true, true);
 			this.LogEvent("Cancel");
