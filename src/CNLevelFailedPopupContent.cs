@@ -39,11 +39,11 @@ public class CNLevelFailedPopupContent : PopupContent
 			Yodo1SDK.CustomEvent("Master_Level_Completed" , null , Yodo1JSON.Serialize(dicParam));
 		}
 		this.gameController = controller;
-		DataManager instance = DataManager.Instance;
+		DataManager dataManager = DataManager.Instance;
 		AssetManager assetManager = this.gameController.assetManager;
 		titleLabel.text = LocalizationManager.GetTermTranslation("QUIT_LEVEL/TITLE", false);
 		descLabel.text = LocalizationManager.GetTermTranslation("QUIT_LEVEL/TEXT", false);
-		this.master.sprite = ((instance.currentLevelMode == LevelMode.Casual) ? assetManager.GetSprite("Master Quit") : assetManager.GetSprite("Ninja Quit"));
+		this.master.sprite = ((dataManager.currentLevelMode == LevelMode.Casual) ? assetManager.GetSprite("Master Quit") : assetManager.GetSprite("Ninja Quit"));
 		this.buttonCancel.text = LocalizationManager.GetTermTranslation("BUTTON/GIVE_UP", false);
 		this.buttonOk.text = LocalizationManager.GetTermTranslation("BUTTON/RESTART", false);
 		this.popup.SetTitleText(LocalizationManager.GetTermTranslation("QUIT_LEVEL/TITLE", false));

@@ -20,12 +20,12 @@ public class QuitLevelPopupContent : PopupContent
 	public void Init(GameController controller)
 	{
 		this.gameController = controller;
-		DataManager instance = DataManager.Instance;
+		DataManager dataManager = DataManager.Instance;
 		AssetManager assetManager = this.gameController.assetManager;
 		this.titleLabel.text = LocalizationManager.GetTermTranslation("QUIT_LEVEL/TITLE", false, 0);
 		this.descLabel.text = LocalizationManager.GetTermTranslation("QUIT_LEVEL/TEXT", false, 0);
 		// Master level mode shows the master sprite. Every other mode shows the ninja sprite.
-		this.master.sprite = ((LevelMode.Casual != instance.currentLevelMode) ? assetManager.GetSprite("Ninja Quit") : assetManager.GetSprite("Master Quit"));
+		this.master.sprite = ((LevelMode.Casual != dataManager.currentLevelMode) ? assetManager.GetSprite("Ninja Quit") : assetManager.GetSprite("Master Quit"));
 		this.buttonOk.text = LocalizationManager.GetTermTranslation("BUTTON/GIVE_UP", false, 0);
 		this.buttonCancel.text = LocalizationManager.GetTermTranslation("BUTTON/PLAY_ON", false, 0);
 		base.popup.SetTitleText(LocalizationManager.GetTermTranslation("QUIT_LEVEL/TITLE", false, 0));
@@ -41,9 +41,9 @@ public class QuitLevelPopupContent : PopupContent
 		string buttonName = button.buttonName;
 		if (buttonName == "Ok")
 		{
-			DataManager instance = DataManager.Instance;
-			InGameItem energyItem = instance.energyItem;
-			instance.ChangeInGameItemCount(energyItem, energyItem.count - miraTo.Config.levelExitEnergyLose, true);
+			DataManager dataManager = DataManager.Instance;
+			InGameItem energyItem = dataManager.energyItem;
+			dataManager.ChangeInGameItemCount(energyItem, energyItem.count - miraTo.Config.levelExitEnergyLose, true);
 			this.gameController.GoBackToMap(false);
 			this.LogEvent("Ok");
 		}
