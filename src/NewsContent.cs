@@ -48,13 +48,13 @@ public class NewsContent : PopupContent
 		bool flag = sprite != null;
 		if (flag)
 		{
-			float num = (float)sprite.texture.height / 200f;
-			Vector3 localPosition2 = this.spriteRenderer.transform.localPosition;
-			y -= num;
-			localPosition2.y = y;
-			this.spriteRenderer.transform.localPosition = localPosition2;
+			float halfHeight = (float)sprite.texture.height / 200f;
+			Vector3 spritePosition = this.spriteRenderer.transform.localPosition;
+			y -= halfHeight;
+			spritePosition.y = y;
+			this.spriteRenderer.transform.localPosition = spritePosition;
 			// Moves past the lower half of the image plus a 0.2 gap to reach the label's position.
-			y -= num + 0.2f;
+			y -= halfHeight + 0.2f;
 		}
 		else
 		{

@@ -110,7 +110,7 @@ public class PausePopupContent : PopupContent
 	/// </summary>
 	private void RestartLevel()
 	{
-		bool flag = true;
+		bool canRestart = true;
 		bool flag2 = !this.gameController.isTutorialEnabled;
 		if (flag2)
 		{
@@ -120,7 +120,7 @@ public class PausePopupContent : PopupContent
 			bool flag3 = energyItem.count == 0;
 			if (flag3)
 			{
-				flag = false;
+				canRestart = false;
 			}
 			else
 			{
@@ -128,7 +128,7 @@ public class PausePopupContent : PopupContent
 				AnalyticsManager.LoseResource(AnalyticsManager.ResourceCurrency.Energy, miraTo.Config.levelExitEnergyLose, AnalyticsManager.ResourceItemType.Continuity, "RestartGame");
 			}
 		}
-		bool flag4 = flag;
+		bool flag4 = canRestart;
 		if (flag4)
 		{
 			this.gameController.Reset();

@@ -23,10 +23,10 @@ public class RewardSlashRay : MonoBehaviour
 	/// </summary>
 	public virtual void Init(Vector2 point1, Vector2 point2)
 	{
-		float num = Vector2.Distance(point1, point2);
+		float distance = Vector2.Distance(point1, point2);
 		this.angle = RewardSlashRay.GetAngle(point1, point2);
-		this.scale.x = Mathf.Max(this.minScale.x, num * this.scaleFacor.x);
-		this.scale.y = Mathf.Max(this.minScale.y, num * this.scaleFacor.y);
+		this.scale.x = Mathf.Max(this.minScale.x, distance * this.scaleFacor.x);
+		this.scale.y = Mathf.Max(this.minScale.y, distance * this.scaleFacor.y);
 		// A maxScale component of 0 or less means no upper limit on that axis.
 		bool flag = this.maxScale.x > 0f;
 		if (flag)

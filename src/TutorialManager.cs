@@ -81,7 +81,7 @@ public class TutorialManager : MonoBehaviour {
 		LevelMode levelMode = gameController.levelMode;
 		string tutorialName = GetTutorialName(level, levelSetName, levelMode);
 		if(tutorialName != null) {
-			bool flag = true;
+			bool runTutorial = true;
 			// A booster tutorial only runs when that booster is offered on this level and is not
 			// the recommended one; a null booster list suppresses it.
 			if(Tutorial.IsBoosterTutorial(tutorialName)) {
@@ -90,15 +90,15 @@ public class TutorialManager : MonoBehaviour {
 				gameController.boosterController.GetBoosters(levelSetName, level, out list, out recommendBooster, false);
 				if(list != null) {
 					BoosterType boosterType = Tutorial.GetBoosterType(tutorialName);
-					flag = boosterType != recommendBooster && list.Contains(boosterType);
+					runTutorial = boosterType != recommendBooster && list.Contains(boosterType);
 				} else {
-					flag = false;
+					runTutorial = false;
 				}
 			}
 
 			// When the level's tutorial is rejected or cannot be loaded, the whole object is
 			// deactivated so its touch and reset handlers stop firing.
-			if(flag && SetTutorial(tutorialName)) {
+			if(runTutorial && SetTutorial(tutorialName)) {
 				isTutorialStartAtBeginingOfLevel = true;
 			} else {
 				Disable();
