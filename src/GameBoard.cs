@@ -92,11 +92,11 @@ public class GameBoard : MonoBehaviour
 
         float bottomScaleMaxLimit = 1.075f;
 
-        float boosterRadioInPixels = 0.140625f;
+        float boosterToScreenWidthRatio = 0.140625f;
 
         // Booster width scales with screen width up to a cap: a 5-unit screen gives 500 * 0.140625
         // / 95 ≈ 0.74, while wide screens stop at 1.075.
-        float referScale = Mathf.Min(screenWidthInPixels * boosterRadioInPixels / boardSizeReferInPixels,  bottomScaleMaxLimit);
+        float referScale = Mathf.Min(screenWidthInPixels * boosterToScreenWidthRatio / boardSizeReferInPixels,  bottomScaleMaxLimit);
 
         float boardWidthInUnit = boardSizeReferInPixels * referScale / 100f;
 
