@@ -186,14 +186,14 @@ public class CNShopPackagePopupContent : PopupContent
             return;
         }
 
-        string IDCNString = string.Empty;
-        IDCNString = "ANDROID";
+        string platform = string.Empty;
+        platform = "ANDROID";
         if (itemData.packageCoinType == CoinType.Currency)
         {
             // Check isshow or not? 
-            iOSPurchaseComponent.gameObject.SetActive(IDCNString == "IOS");
-            androidPurchaseComponent.gameObject.SetActive(IDCNString == "ANDROID");
-            if (IDCNString == "IOS")
+            iOSPurchaseComponent.gameObject.SetActive(platform == "IOS");
+            androidPurchaseComponent.gameObject.SetActive(platform == "ANDROID");
+            if (platform == "IOS")
             {
                 return;
             }
