@@ -71,7 +71,7 @@ public static class AssetBundleManager
 						
 					onSuccess(url, version);
 				}, 
-				(onFailUrl, onSuccessVersion)=>{
+				(onFailUrl, onFailVersion)=>{
 					onFail(url, version);
 				});			
 		}	
