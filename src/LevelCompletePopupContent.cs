@@ -106,19 +106,17 @@ public class LevelCompletePopupContent : PopupContent {
 		LevelStats levelStats = gameController.levelStats;
 		
 		int slashScore;
-		int comboScore;
 		int timeScore;
-		int bonusScore;
-		miraTo.Math.CalculateScore(levelStats.slashCount, levelStats.levelTime, levelStats.shapePercentage, levelStats.maxCombo, levelSettings, levelMode, out slashScore, out comboScore, out timeScore, out bonusScore);
+		int bambooScore;
+		int comboScore;
+		miraTo.Math.CalculateScore(levelStats.slashCount, levelStats.levelTime, levelStats.shapePercentage, levelStats.maxCombo, levelSettings, levelMode, out slashScore, out timeScore, out bambooScore, out comboScore);
 
 		// Score titles
-		AddScoreAnimation(I2.Loc.LocalizationManager.GetTermTranslation("LEVEL_COMPLETE/BAMBOO"), timeScore);
-		// The labels and score parts here are paired as written. The titled lists below sum every
-		// non-negative part, so reordering changes only the display order.
-		AddScoreAnimation(I2.Loc.LocalizationManager.GetTermTranslation("LEVEL_COMPLETE/TIME"), comboScore);
+		AddScoreAnimation(I2.Loc.LocalizationManager.GetTermTranslation("LEVEL_COMPLETE/BAMBOO"), bambooScore);
+		AddScoreAnimation(I2.Loc.LocalizationManager.GetTermTranslation("LEVEL_COMPLETE/TIME"), timeScore);
 		AddScoreAnimation(I2.Loc.LocalizationManager.GetTermTranslation("LEVEL_COMPLETE/SLASH"), slashScore);
-		if(bonusScore > 0) {
-			AddScoreAnimation(string.Format(I2.Loc.LocalizationManager.GetTermTranslation("LEVEL_COMPLETE/X_COMBO"), levelStats.maxCombo), bonusScore);
+		if(comboScore > 0) {
+			AddScoreAnimation(string.Format(I2.Loc.LocalizationManager.GetTermTranslation("LEVEL_COMPLETE/X_COMBO"), levelStats.maxCombo), comboScore);
 		}
 		
 		// Stars start hidden and are shown one by one by ShowScoreStar, or all at once by
