@@ -148,17 +148,15 @@ public class CNLevelCompletePopupContent : PopupContent
 		this.popup.SetTitleText(string.Format(LocalizationManager.GetTermTranslation("GAMEPLAY/LEVEL_X", false), this.level));
 		this.rewardTitleLabel.text = LocalizationManager.GetTermTranslation("LEVEL_COMPLETE/REWARDS", false);
 		this.btnNext.text = LocalizationManager.GetTermTranslation("BUTTON/NEXT", false).ToUpper();
-		int obj, cash, time, combo;
-		// The out order is obj, time, cash, combo, while the arguments after levelStats run in a
-		// different order, so check each name against its position.
-		miraTo.Math.CalculateScore(levelStats.slashCount, levelStats.levelTime, levelStats.shapePercentage, levelStats.maxCombo, levelSettings, currentLevelMode, out obj, out time, out cash, out combo);
-		AddScoreAnimation(LocalizationManager.GetTermTranslation("LEVEL_COMPLETE/BAMBOO", false), cash);
-		AddScoreAnimation(LocalizationManager.GetTermTranslation("LEVEL_COMPLETE/TIME", false), time);
-		AddScoreAnimation(LocalizationManager.GetTermTranslation("LEVEL_COMPLETE/SLASH", false), obj);
+		int slashScore, bambooScore, timeScore, comboScore;
+		miraTo.Math.CalculateScore(levelStats.slashCount, levelStats.levelTime, levelStats.shapePercentage, levelStats.maxCombo, levelSettings, currentLevelMode, out slashScore, out timeScore, out bambooScore, out comboScore);
+		AddScoreAnimation(LocalizationManager.GetTermTranslation("LEVEL_COMPLETE/BAMBOO", false), bambooScore);
+		AddScoreAnimation(LocalizationManager.GetTermTranslation("LEVEL_COMPLETE/TIME", false), timeScore);
+		AddScoreAnimation(LocalizationManager.GetTermTranslation("LEVEL_COMPLETE/SLASH", false), slashScore);
 		// The combo step is only added when it scores; AddScoreAnimation also drops negative
 		// scores, so steps can be fewer than four.
-		if (combo > 0) {
-			AddScoreAnimation(string.Format(LocalizationManager.GetTermTranslation("LEVEL_COMPLETE/X_COMBO", false), levelStats.maxCombo), combo);
+		if (comboScore > 0) {
+			AddScoreAnimation(string.Format(LocalizationManager.GetTermTranslation("LEVEL_COMPLETE/X_COMBO", false), levelStats.maxCombo), comboScore);
 		}
 
 		GameObject[] array = this.stars;
@@ -196,7 +194,7 @@ public class CNLevelCompletePopupContent : PopupContent
 		AnalyticsManager.LevelCompleted(this.levelSetName, currentLevelMode, this.level, this.totalScore);
 		this.share.SetActive(false);
 		this.btnShare.gameObject.SetActive(false);
-		this.ShowResultDetails(obj, cash, time, combo);
+		this.ShowResultDetails(slashScore, bambooScore, timeScore, comboScore);
 	}
 
 	private void ShowResultDetails (int slashScore, int percentScore, int timeScore, int comboScore) 
