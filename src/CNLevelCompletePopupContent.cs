@@ -148,17 +148,15 @@ public class CNLevelCompletePopupContent : PopupContent
 		this.popup.SetTitleText(string.Format(LocalizationManager.GetTermTranslation("GAMEPLAY/LEVEL_X", false), this.level));
 		this.rewardTitleLabel.text = LocalizationManager.GetTermTranslation("LEVEL_COMPLETE/REWARDS", false);
 		this.btnNext.text = LocalizationManager.GetTermTranslation("BUTTON/NEXT", false).ToUpper();
-		int obj, cash, time, combo;
-		// The out order is obj, time, cash, combo, while the arguments after levelStats run in a
-		// different order, so check each name against its position.
-		miraTo.Math.CalculateScore(levelStats.slashCount, levelStats.levelTime, levelStats.shapePercentage, levelStats.maxCombo, levelSettings, currentLevelMode, out obj, out time, out cash, out combo);
-		AddScoreAnimation(LocalizationManager.GetTermTranslation("LEVEL_COMPLETE/BAMBOO", false), cash);
-		AddScoreAnimation(LocalizationManager.GetTermTranslation("LEVEL_COMPLETE/TIME", false), time);
-		AddScoreAnimation(LocalizationManager.GetTermTranslation("LEVEL_COMPLETE/SLASH", false), obj);
+		int slashScore, bambooScore, timeScore, comboScore;
+		miraTo.Math.CalculateScore(levelStats.slashCount, levelStats.levelTime, levelStats.shapePercentage, levelStats.maxCombo, levelSettings, currentLevelMode, out slashScore, out timeScore, out bambooScore, out comboScore);
+		AddScoreAnimation(LocalizationManager.GetTermTranslation("LEVEL_COMPLETE/BAMBOO", false), bambooScore);
+		AddScoreAnimation(LocalizationManager.GetTermTranslation("LEVEL_COMPLETE/TIME", false), timeScore);
+		AddScoreAnimation(LocalizationManager.GetTermTranslation("LEVEL_COMPLETE/SLASH", false), slashScore);
 		// The combo step is only added when it scores; AddScoreAnimation also drops negative
 		// scores, so steps can be fewer than four.
-		if (combo > 0) {
-			AddScoreAnimation(string.Format(LocalizationManager.GetTermTranslation("LEVEL_COMPLETE/X_COMBO", false), levelStats.maxCombo), combo);
+		if (comboScore > 0) {
+			AddScoreAnimation(string.Format(LocalizationManager.GetTermTranslation("LEVEL_COMPLETE/X_COMBO", false), levelStats.maxCombo), comboScore);
 		}
 
 		GameObject[] array = this.stars;
@@ -196,7 +194,7 @@ public class CNLevelCompletePopupContent : PopupContent
 		AnalyticsManager.LevelCompleted(this.levelSetName, currentLevelMode, this.level, this.totalScore);
 		this.share.SetActive(false);
 		this.btnShare.gameObject.SetActive(false);
-		this.ShowResultDetails(obj, cash, time, combo);
+		this.ShowResultDetails(slashScore, bambooScore, timeScore, comboScore);
 	}
 
 	private void ShowResultDetails (int slashScore, int percentScore, int timeScore, int comboScore) 
@@ -420,15 +418,15 @@ public class CNLevelCompletePopupContent : PopupContent
 	/// </summary>
 	private void PlayStarIdleAnimation(int starIndex, float startDelay, float endDelay)
 	{
-		Transform transform = this.starBgs[starIndex].transform;
-		Vector3 localScale = transform.localScale;
-		Tweener a = HOTween.To(transform, 0.3f, new TweenParms().Prop("localScale", localScale * 1.03f).Ease(EaseType.EaseInOutSine));
-		Tweener b = HOTween.To(transform, 0.3f, new TweenParms().Prop("localScale", localScale).Ease(EaseType.EaseInOutSine));
+		Transform starBg = this.starBgs[starIndex].transform;
+		Vector3 localScale = starBg.localScale;
+		Tweener grow = HOTween.To(starBg, 0.3f, new TweenParms().Prop("localScale", localScale * 1.03f).Ease(EaseType.EaseInOutSine));
+		Tweener shrink = HOTween.To(starBg, 0.3f, new TweenParms().Prop("localScale", localScale).Ease(EaseType.EaseInOutSine));
 		Sequence sequence = new Sequence(new SequenceParms());
 		sequence.AppendInterval(startDelay);
-		sequence.Append(a);
+		sequence.Append(grow);
 		sequence.AppendInterval(0.2f);
-		sequence.Append(b);
+		sequence.Append(shrink);
 		sequence.AppendInterval(endDelay);
 		sequence.loops = -1;
 		sequence.loopType = LoopType.Restart;
@@ -518,17 +516,17 @@ public class CNLevelCompletePopupContent : PopupContent
 		{
 			for (int i = 0; i < this.totalStar; i++)
 			{
-				Transform transform = this.stars[i].transform;
-				Transform transform2 = this.starBgs[i].transform;
-				SpriteRenderer component = this.stars[i].GetComponent<SpriteRenderer>();
-				HOTween.Kill(transform);
-				HOTween.Kill(component);
-				transform.parent = transform2.transform;
-				transform.localPosition = Vector3.zero;
-				transform.localScale = Vector3.one;
-				transform.localRotation = Quaternion.identity;
-				component.color = Color.white;
-				transform.gameObject.SetActive(true);
+				Transform star = this.stars[i].transform;
+				Transform starBg = this.starBgs[i].transform;
+				SpriteRenderer starRenderer = this.stars[i].GetComponent<SpriteRenderer>();
+				HOTween.Kill(star);
+				HOTween.Kill(starRenderer);
+				star.parent = starBg.transform;
+				star.localPosition = Vector3.zero;
+				star.localScale = Vector3.one;
+				star.localRotation = Quaternion.identity;
+				starRenderer.color = Color.white;
+				star.gameObject.SetActive(true);
 			}
 
 			// Index 0 and the idle value -1 play no sound here.

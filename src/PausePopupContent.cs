@@ -49,26 +49,26 @@ public class PausePopupContent : PopupContent
 		bool flag = button == null;
 		if (!flag)
 		{
-			string text = button.buttonName;
-			if (text == "Restart")
+			string buttonName = button.buttonName;
+			if (buttonName == "Restart")
 			{
 				this.RestartLevel();
 			}
-			else if (text == "Resume")
+			else if (buttonName == "Resume")
 			{
 				this.popup.Close(true, true);
 				this.LogEvent("Resume");
 			}
-			else if (text == "End Game")
+			else if (buttonName == "End Game")
 			{
 				this.EndGame();
 			}
-			else if (text == "Sound")
+			else if (buttonName == "Sound")
 			{
 				// Each press flips the stored setting. Pressing twice logs nothing on exit.
 				this.dataManager.isSoundEnabled = !this.dataManager.isSoundEnabled;
 			}
-			else if (text == "Music")
+			else if (buttonName == "Music")
 			{
 				this.dataManager.isMusicEnabled = !this.dataManager.isMusicEnabled;
 			}
@@ -110,7 +110,7 @@ public class PausePopupContent : PopupContent
 	/// </summary>
 	private void RestartLevel()
 	{
-		bool flag = true;
+		bool canRestart = true;
 		bool flag2 = !this.gameController.isTutorialEnabled;
 		if (flag2)
 		{
@@ -120,7 +120,7 @@ public class PausePopupContent : PopupContent
 			bool flag3 = energyItem.count == 0;
 			if (flag3)
 			{
-				flag = false;
+				canRestart = false;
 			}
 			else
 			{
@@ -128,7 +128,7 @@ public class PausePopupContent : PopupContent
 				AnalyticsManager.LoseResource(AnalyticsManager.ResourceCurrency.Energy, miraTo.Config.levelExitEnergyLose, AnalyticsManager.ResourceItemType.Continuity, "RestartGame");
 			}
 		}
-		bool flag4 = flag;
+		bool flag4 = canRestart;
 		if (flag4)
 		{
 			this.gameController.Reset();
