@@ -145,7 +145,7 @@ public class AssetManager : MonoBehaviour
 	/// </summary>
 	private void CacheGameObject(GameObject gameObject)
 	{
-		GameObject tempObject = Instantiate(gameObject) as GameObject;
+		GameObject tempObject = Instantiate(gameObject);
 		Destroy(tempObject);
 	}
 	
@@ -174,7 +174,7 @@ public class AssetManager : MonoBehaviour
 		foreach (MaterialAsset item in materials) {
 			if (item.name == name) {
 				// Returns a new copy on every call, so the caller owns it and must destroy it.
-				return Instantiate(item.obj) as Material;
+				return Instantiate(item.obj);
 			}
 		}
 		return null;

@@ -49,7 +49,7 @@ public class BambooBar : SliceBar
 		_targetPercentage = percentage;
 		
 		//add ribbon glow
-		var glow = Instantiate(ribbonGlowPrefab) as GameObject;
+		var glow = Instantiate(ribbonGlowPrefab);
 		var trans = glow.transform;
 		trans.parent = ribbon;
 		trans.localPosition = new Vector3(0, 0, -0.01f);
@@ -109,7 +109,7 @@ public class BambooBar : SliceBar
 	{
 		if (ribbonPrefab == null) return null;
 		
-		var ribbonGod = Instantiate(ribbonPrefab) as GameObject;
+		var ribbonGod = Instantiate(ribbonPrefab);
 		ribbonGod.name = "Ribbon";
 		var trans = ribbonGod.transform;
 		trans.parent = transform;

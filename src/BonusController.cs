@@ -187,7 +187,7 @@ public class BonusController : MonoBehaviour
 			return null;
 		}
 
-		var obj = Instantiate(prefab) as GameObject;
+		var obj = Instantiate(prefab);
 		obj.transform.parent = this.bonusContainer;
 		obj.name = "Bonus - " + type;
 

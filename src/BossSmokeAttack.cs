@@ -84,7 +84,7 @@ public class BossSmokeAttack : MonoBehaviour {
 
     private void OnAnimationDidFinish()
     {
-        GameObject instance = GameObject.Instantiate(this.smokePrefab) as GameObject;
+        GameObject instance = GameObject.Instantiate(this.smokePrefab);
         instance.transform.position = this.transform.position;
 
         BossSmokeBomb smokeBomb = instance.GetComponent<BossSmokeBomb>();

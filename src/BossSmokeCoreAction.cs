@@ -66,7 +66,7 @@ public class BossSmokeCoreAction
         Vector3 endPos = shape.transform.localToWorldMatrix.MultiplyPoint3x4(miraTo.Math.GetRandomPointInPolygon(triangles, vertices));
 
         // Throw it from the boss
-        BossSmokeAttack attack = (UnityEngine.Object.Instantiate(this.attackPrefab) as GameObject).GetComponent<BossSmokeAttack>();
+        BossSmokeAttack attack = UnityEngine.Object.Instantiate(this.attackPrefab).GetComponent<BossSmokeAttack>();
         attack.Init(this.boss.transform.position, endPos, this.smokeDuration, this.smokeScale, 0f, this.gameController, this.OnSmokeDidFinish);
 
         if (this.OnAttackStart != null)

@@ -118,17 +118,17 @@ public class BoundaryShape : DynamicShape
 		{
             mainTexture = Resources.Load<Texture>("Textures/" + shapeSettings.textureName);
 
-			var realTopMaterial = Instantiate(topMaterial) as Material;
+			var realTopMaterial = Instantiate(topMaterial);
 			realTopMaterial.mainTexture = mainTexture;
 
-			mats[0] = Instantiate(topMaterial) as Material;
+			mats[0] = Instantiate(topMaterial);
 			mats[1] = anAssetManager.GetMaterial(shapeSettings.insideMaterialName + materialQuality);
 			mats[2] = realTopMaterial;
 		}
 		else
 		{
             var material = anAssetManager.GetMaterial(shapeSettings.menuMaterialName + materialQuality);
-			mats[0] = mats[1] = mats[2] = Instantiate(material) as Material;
+			mats[0] = mats[1] = mats[2] = Instantiate(material);
 		}
 
         Init(shapePoints, mats, meshSettings);
@@ -172,12 +172,12 @@ public class BoundaryShape : DynamicShape
 			{
 				isLineCapInit = true;
 
-				var capMaterial = Instantiate(anAssetManager.GetMaterial("Shape Path Cap")) as Material;
+				var capMaterial = Instantiate(anAssetManager.GetMaterial("Shape Path Cap"));
 				capMaterial.SetColor("_Color", shapeSettings.decalColor);
 				VectorLine.SetEndCap("ShapePathEndCap", EndCap.Mirror, capMaterial, new Texture2D[] { anAssetManager.GetTexture2D("Shape Path Cap") });
 			}
 
-			var pathMaterial = Instantiate(anAssetManager.GetMaterial("Shape Path")) as Material;
+			var pathMaterial = Instantiate(anAssetManager.GetMaterial("Shape Path"));
 			pathMaterial.SetColor("_Color", shapeSettings.decalColor);
 			// The paths, borders and decals are baked into mats[0] only. mats[2] keeps the plain
 			// texture.
@@ -610,7 +610,7 @@ public class BoundaryShape : DynamicShape
     
 	private DecorativeObject AddDecorative(GameObject prefab, Vector2 position, Quaternion rotation)
 	{
-		var go = Instantiate(prefab) as GameObject;
+		var go = Instantiate(prefab);
 		var decorative = go.GetComponent<DecorativeObject>();
 		AddDecorative(decorative, position, rotation);
 		return decorative;
@@ -668,7 +668,7 @@ public class BoundaryShape : DynamicShape
 
     private Decal AddDecal(GameObject prefab, Vector2 position)
     {
-        var go = Instantiate(prefab) as GameObject;
+        var go = Instantiate(prefab);
         var decal = go.GetComponent<Decal>();
         AddDecal(decal, position);
         return decal;

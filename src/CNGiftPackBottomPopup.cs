@@ -72,7 +72,7 @@ public class CNGiftPackBottomPopup : BottomPopup
     {
         // A fresh label copy is created on every call and parented under the placeholder at its
         // local origin.
-        CNCoinandRmbLabel labelBtn = (CNCoinandRmbLabel)UnityEngine.Object.Instantiate(this.buttonLabel);
+        CNCoinandRmbLabel labelBtn = UnityEngine.Object.Instantiate(this.buttonLabel);
         labelBtn.name = "Btn Label";
         labelBtn.transform.parent = this.buttonLabelPlaceholder;
         labelBtn.transform.localPosition = new Vector3(0f, 0f, 0f);

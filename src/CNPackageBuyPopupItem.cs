@@ -90,7 +90,7 @@ public class CNPackageBuyPopupItem : MonoBehaviour
 	private GameObject CreatePopupChildView(Transform childViewAnchor, GameObject objectChildView, string objName)
 	{
 		//instantiate childView with objectChildView
-		GameObject childView = UnityEngine.Object.Instantiate(objectChildView) as GameObject;
+		GameObject childView = UnityEngine.Object.Instantiate(objectChildView);
 		childView.name = objName;
 		// Reparenting keeps world position, so local position is reset to zero to sit exactly on
 		// the anchor.

@@ -155,7 +155,7 @@ public class DoomStar : Star
 	private void StartExplodeAnim ()
 	{
 		GameObject originalExplosion = _gameController.assetManager.GetGameObject("Doom Star Explosion");
-		GameObject explosion = (GameObject) GameObject.Instantiate(originalExplosion);
+		GameObject explosion = GameObject.Instantiate(originalExplosion);
 		Transform explosionTransform = explosion.transform;
 		
 		explosionTransform.parent = _boundaryShape.fxContainer;

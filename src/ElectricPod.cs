@@ -109,7 +109,7 @@ public class ElectricPod : MoveableObject
 		if (this._isElectricityEnabled)
 		{
 			// Init electricity
-			this._electricity = ((GameObject)Instantiate(electricityPrefab)).GetComponent<PodElectricity>();
+			this._electricity = Instantiate(electricityPrefab).GetComponent<PodElectricity>();
 			this._electricity.Init(this, transform.parent, transform.localPosition.z - MAX_DELTA);
 		}
 

@@ -187,7 +187,7 @@ public class GameController : MonoBehaviour
         else
         {
             bossLifeBar.Init(gameBoard.size.x);
-            boss = (Instantiate(assetManager.GetBossPrefab(levelData.boss.type)) as GameObject).GetComponent<Boss>();
+            boss = Instantiate(assetManager.GetBossPrefab(levelData.boss.type)).GetComponent<Boss>();
             boss.transform.parent = bossContainer;
             boss.transform.localPosition = Vector3.zero;
             boss.Init(levelData.boss, this, bossLifeBar);
@@ -264,7 +264,7 @@ public class GameController : MonoBehaviour
                     rotationSpeed = settings.flatIronObstacleRotationSpeed;
                 }
 
-                Obstacle obstacle = (Instantiate(assetManager.GetObstaclePrefab(data.type)) as GameObject).GetComponent<Obstacle>();
+                Obstacle obstacle = Instantiate(assetManager.GetObstaclePrefab(data.type)).GetComponent<Obstacle>();
                 obstacle.Init(this, boundaryShape, boundaryShape.obstacleContainer, data.points.ToArray(), data.position, data.angle, data.rotateType, data.pathData, speed, rotationSpeed);
                 SetFireMode(obstacle, data.settings);
                 obstacles.Add(obstacle);
@@ -291,7 +291,7 @@ public class GameController : MonoBehaviour
         {
             foreach (LevelElectricPodData data in levelData.electricPods)
             {
-                ElectricPod pod = (Instantiate(assetManager.GetGameObject("Electric Pod")) as GameObject).GetComponent<ElectricPod>();
+                ElectricPod pod = Instantiate(assetManager.GetGameObject("Electric Pod")).GetComponent<ElectricPod>();
                 pod.Init(data.id, data.color, this, boundaryShape, boundaryShape.obstacleContainer, data.position, data.pathData);
                 electricPods.Add(pod);
             }
@@ -421,7 +421,7 @@ public class GameController : MonoBehaviour
 
     public Star AddStar(StarType type, Vector2 position, float velocityAngle, PathData pathData, bool changing, float scale)
     {
-        Star star = (Instantiate(assetManager.GetStarPrefab(type)) as GameObject).GetComponent<Star>();
+        Star star = Instantiate(assetManager.GetStarPrefab(type)).GetComponent<Star>();
         star.Init(this, boundaryShape, boundaryShape.starContainer, position, velocityAngle, pathData, changing, scale);
         star.speedFactor = isPaused ? 0f : _gameSpeed;
         stars.Add(star);
@@ -441,7 +441,7 @@ public class GameController : MonoBehaviour
     /// </summary>
     public IronEdge AddIronEdge(int pointIndex)
     {
-        IronEdge edge = (Instantiate(assetManager.GetGameObject("Iron Edge")) as GameObject).GetComponent<IronEdge>();
+        IronEdge edge = Instantiate(assetManager.GetGameObject("Iron Edge")).GetComponent<IronEdge>();
         edge.Init(this, boundaryShape, boundaryShape.ironEdgeContainer, pointIndex);
 
         ShapePoint[] shapePoints = boundaryShape.shapePoints;
@@ -957,7 +957,7 @@ public class GameController : MonoBehaviour
         EventManager.LevelComplete();
         EventManager.LevelEnd();
 
-        LevelCompleteAnimation animation = (Instantiate(assetManager.GetGameObject("Level Complete Animation")) as GameObject).GetComponent<LevelCompleteAnimation>();
+        LevelCompleteAnimation animation = Instantiate(assetManager.GetGameObject("Level Complete Animation")).GetComponent<LevelCompleteAnimation>();
         animation.Play(0.5f, this);
 
         // The energy reward goes by the level's stars, reckoned as the level complete popup does.
@@ -1203,7 +1203,7 @@ public class GameController : MonoBehaviour
     public void OnDragonBreathPowerUpUsed()
     {
         Direction direction = Random.value < 0.5f ? Direction.LeftSide : Direction.Forward;
-        DragonBreathWind wind = (Instantiate(assetManager.GetGameObject("Dragon Breath Wind")) as GameObject).GetComponent<DragonBreathWind>();
+        DragonBreathWind wind = Instantiate(assetManager.GetGameObject("Dragon Breath Wind")).GetComponent<DragonBreathWind>();
         wind.Init(direction);
         EventManager.DragonBreathPowerUpUsed(direction);
     }

@@ -56,7 +56,7 @@ public class HardCoinBuyPopupContent : CoinBuyPopupContent
             // listed.
             if (hardCoinItem.amount >= neededCoin)
             {
-                GameObject itemObject = (GameObject)Instantiate(listItemPrefab);
+                GameObject itemObject = Instantiate(listItemPrefab);
                 itemObject.transform.parent = transform;
                 // Each shown pack sits spacing lower than the last. For example, the third uses
                 // 2.18 - 2 * 1.29 = -0.4.

@@ -15,7 +15,7 @@ public class KTManager : MonoBehaviour{
         get{
             if (instance==null)
             {
-                GameObject go = (GameObject)GameObject.Instantiate(Resources.Load<GameObject>(PREFAB_PATH));
+                GameObject go = GameObject.Instantiate(Resources.Load<GameObject>(PREFAB_PATH));
                 instance = go.GetComponent<KTManager>();
                 instance.Init();
             }

@@ -169,7 +169,7 @@ public class LevelStartPopupContent : PopupContent {
 			}
 		} else if (settings.gameMode == GameMode.Boss) {
 			// boss mode requirements
-			GameObject obj = (GameObject)Instantiate(reqTextPrefab);
+			GameObject obj = Instantiate(reqTextPrefab);
 			obj.transform.parent = reqContainer;
 			obj.transform.localPosition = Vector3.zero;
 			
@@ -179,7 +179,7 @@ public class LevelStartPopupContent : PopupContent {
 	}
 	
 	LevelStartReqItem AddRequirementItem (Sprite sprite, string text) {
-		GameObject obj = (GameObject)Instantiate(reqItemPrefab);
+		GameObject obj = Instantiate(reqItemPrefab);
 		obj.transform.parent = reqContainer;
 		LevelStartReqItem item = obj.GetComponent<LevelStartReqItem>();
 		item.Init(sprite, text);
@@ -270,7 +270,7 @@ public class LevelStartPopupContent : PopupContent {
 		
 		// add background
 		for (int i=0; i<count; i++) {
-			GameObject obj = (GameObject)Instantiate(boosterBtnBgPrefab);
+			GameObject obj = Instantiate(boosterBtnBgPrefab);
 			obj.transform.parent = boosterContainer;
 			Vector3 btnPos = preBoosterButtons[i].transform.localPosition;
 			btnPos.z = -0.1f;
@@ -279,7 +279,7 @@ public class LevelStartPopupContent : PopupContent {
 	}
 	
 	PreBoosterButton AddPreBoosterButton (BoosterType type) {
-		GameObject obj = (GameObject)Instantiate(boosterBtnPrefab);
+		GameObject obj = Instantiate(boosterBtnPrefab);
 		obj.transform.parent = boosterContainer;
 		obj.transform.localPosition = new Vector3(0, -0.8f, -0.1f);
 		

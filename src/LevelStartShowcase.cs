@@ -39,7 +39,7 @@ public class LevelStartShowcase : MonoBehaviour {
 							continue;
 						}
 						
-						GameObject obsObj = (GameObject)Instantiate(prefab);
+						GameObject obsObj = Instantiate(prefab);
 						Obstacle obs = obsObj.GetComponent<Obstacle>();
 						// The first argument is null because no game controller is needed in the
 						// preview.
@@ -56,7 +56,7 @@ public class LevelStartShowcase : MonoBehaviour {
 				if (points[i].type == ShapePointType.Iron) {
 					// create an iron edge
 					GameObject prefab = assetManager.GetGameObject("Iron Edge");
-					GameObject edgeObj = (GameObject)Instantiate(prefab);
+					GameObject edgeObj = Instantiate(prefab);
 					IronEdge edge = edgeObj.GetComponent<IronEdge>();
 					edge.Init(null, shape, shape.ironEdgeContainer, i);
 				}

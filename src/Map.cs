@@ -126,7 +126,7 @@ public class Map : MonoBehaviour
 
         for (var i = 0; i < count; i++)
         {
-            GameObject pieceObject = GameObject.Instantiate(piecePrefab) as GameObject;
+            GameObject pieceObject = GameObject.Instantiate(piecePrefab);
             pieceObject.name = "Piece " + (i + 1);
             Transform pieceTransform = pieceObject.transform;
             pieceTransform.parent = pieceContainer;
@@ -881,7 +881,7 @@ public class Map : MonoBehaviour
             {
                 if (endCloud == null)
                 {
-                    endCloud = ((GameObject)Instantiate(_assetManager.GetGameObject("Map End Cloud"))).transform;
+                    endCloud = Instantiate(_assetManager.GetGameObject("Map End Cloud")).transform;
                     endCloud.parent = mainContainer;
                 }
                 // The cloud moves endCloudSpeedFactor times faster than the scroll, relative to

@@ -60,7 +60,7 @@ public class MapChest : MonoBehaviour
 
         if (current)
         {
-            currentPointAnim = (GameObject) Instantiate(_map.assetManager.GetGameObject("Map Point Current"));
+            currentPointAnim = Instantiate(_map.assetManager.GetGameObject("Map Point Current"));
             currentPointAnim.transform.parent = transform;
             currentPointAnim.transform.localPosition = new Vector3(0, -0.17f, 0.1f);
         }

@@ -547,7 +547,7 @@ public class MapMenu : MonoBehaviour
 		// Marked as shown before the tutorial object appears, so an interrupted tutorial does not
 		// run again.
 		dataManager.isNinjaLevelsTutorialShowed = true;
-		ninjaModeTutorial = ((GameObject)Instantiate(assetManager.GetGameObject("Tutorial Ninja Mode"))).GetComponent<TutorialMapNinjaMode>();
+		ninjaModeTutorial = Instantiate(assetManager.GetGameObject("Tutorial Ninja Mode")).GetComponent<TutorialMapNinjaMode>();
 		ninjaModeTutorial.Init(levelModeButtonCtrl.GetButton(Level.mainLevelSetName, LevelMode.Ninja).transform.position, Camera.main);
 		AnalyticsManager.LogEvent("Tutorial:NinjaMode:Start");
 	}
@@ -592,7 +592,7 @@ public class MapMenu : MonoBehaviour
 	{
 		yield return new WaitForSeconds(delay);
 		
-		firstLevelTutorial = ((GameObject)Instantiate(assetManager.GetGameObject("Tutorial First Level"))).GetComponent<TutorialMapFirstLevel>();
+		firstLevelTutorial = Instantiate(assetManager.GetGameObject("Tutorial First Level")).GetComponent<TutorialMapFirstLevel>();
 		firstLevelTutorial.Init(mainMap.points[0].transform.position, Camera.main);
 		AnalyticsManager.LogEvent("Tutorial:NinjaMode:Start");
 	}
@@ -824,7 +824,7 @@ public class MapMenu : MonoBehaviour
 		isCollectedEnergyAnimPlaying = true;
 		yield return new WaitForSeconds(delay);
 		
-		CollectedEnergyUse collectdEnergyUse = ((GameObject)Instantiate(assetManager.GetGameObject("Collected Energy Use"))).GetComponent<CollectedEnergyUse>();
+		CollectedEnergyUse collectdEnergyUse = Instantiate(assetManager.GetGameObject("Collected Energy Use")).GetComponent<CollectedEnergyUse>();
 
 		Vector3 startPosition = dashboard.energyCell.transform.position;
 		// The effect starts 1.25 units below the energy cell and flies to its icon.

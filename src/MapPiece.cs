@@ -176,7 +176,7 @@ public class MapPiece : MonoBehaviour
 
     private void SetBg()
     {
-        container = (GameObject) Instantiate(prefab);
+        container = Instantiate(prefab);
         
         container.transform.parent = transform;
         container.transform.localPosition = Vector3.zero;

@@ -126,7 +126,7 @@ public class MapPoint : Button
     public void Unlock()
     {
         // Show unlock animation
-        GameObject go = (GameObject) Instantiate(_map.assetManager.GetGameObject("Map Point Unlock"));
+        GameObject go = Instantiate(_map.assetManager.GetGameObject("Map Point Unlock"));
         Vector3 pos = transform.position;
         pos.y += 0.2f;
         pos.z -= 0.25f;
@@ -169,7 +169,7 @@ public class MapPoint : Button
 
         if (current)
         {
-            currentPointAnim = (GameObject) Instantiate(_map.assetManager.GetGameObject("Map Point Current"));
+            currentPointAnim = Instantiate(_map.assetManager.GetGameObject("Map Point Current"));
             currentPointAnim.transform.parent = transform;
             currentPointAnim.transform.localPosition = new Vector3(0, -0.17f, 0.1f);
         }

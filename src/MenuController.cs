@@ -96,7 +96,7 @@ public class MenuController : MonoBehaviour
         // Reuses the existing menu so repeated calls do not create duplicates.
         if (mainMenu == null)
         {
-            GameObject go = Instantiate(mainMenuPrefab) as GameObject;
+            GameObject go = Instantiate(mainMenuPrefab);
             mainMenu = go.GetComponent<CNMainMenu>();
             go.transform.localPosition = Vector3.zero;
             mainMenu.Init(this);

@@ -277,7 +277,7 @@ public class Popup : MonoBehaviour
 		{
 			// The prefab is instantiated before the old content is removed, so a prefab without
 			// PopupContent leaves the current content in place.
-			GameObject newContentObj = (GameObject)GameObject.Instantiate(contentPrefab);
+			GameObject newContentObj = GameObject.Instantiate(contentPrefab);
 			PopupContent newContent = newContentObj.GetComponent<PopupContent>();
 			if (newContent != null)
 			{

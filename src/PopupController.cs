@@ -41,7 +41,7 @@ public class PopupController : MonoBehaviour
         if (popup != null)
         {
             // Types with no prefab case here yield a null prefab.
-            GameObject obj = (GameObject)Instantiate(GetPopupPrefab(popup.type));
+            GameObject obj = Instantiate(GetPopupPrefab(popup.type));
             obj.name = "Popup - " + name;
             Popup p = obj.GetComponent<Popup>();
             p.controller = this;
@@ -114,7 +114,7 @@ public class PopupController : MonoBehaviour
 
     public CNGiftPackBottomPopup CreateGiftPackBottomPopup(PackName pName)
     {
-        GameObject obj = (GameObject)Instantiate(giftPackBottomPopupPrefab);
+        GameObject obj = Instantiate(giftPackBottomPopupPrefab);
         CNGiftPackBottomPopup popup = obj.GetComponent<CNGiftPackBottomPopup>();
         popup.Init(pName);
         return popup;
@@ -123,7 +123,7 @@ public class PopupController : MonoBehaviour
     // Create a popup with the same type as the given and destory.
     public void CachePopup(PopupType type)
     {
-        GameObject obj = (GameObject)Instantiate(GetPopupPrefab(type));
+        GameObject obj = Instantiate(GetPopupPrefab(type));
         Destroy(obj);
     }
 

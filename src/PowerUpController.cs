@@ -366,7 +366,7 @@ public class PowerUpController : MonoBehaviour
 			int index = 0;
 			
 			foreach(IronEdge edge in ironEdges) {
-					GameObject point = (GameObject)Instantiate(pointPrefab);
+					GameObject point = Instantiate(pointPrefab);
 					point.transform.position = edge.GetShapeWorldCenterPoint();
 					point.transform.parent = edge.transform;
 					
@@ -379,7 +379,7 @@ public class PowerUpController : MonoBehaviour
 			
 			foreach(Obstacle obstacle in obstacles) {
 					if (obstacle.type == ObstacleType.Iron || obstacle.type == ObstacleType.FlatIron) {
-							GameObject point = (GameObject)Instantiate(pointPrefab);
+							GameObject point = Instantiate(pointPrefab);
 							point.transform.position = obstacle.GetShapeWorldCenterPoint();
 							point.transform.parent = obstacle.transform;
 					
@@ -612,7 +612,7 @@ public class PowerUpController : MonoBehaviour
 		/// </summary>
 		PowerUpShowController CreatePowerUpShowController() {
 				if (_powerUpShowCtrl == null) {
-						GameObject powerUpShowObj = (GameObject)Instantiate(powerupShowPrefab, Vector3.zero, Quaternion.identity);
+						GameObject powerUpShowObj = Instantiate(powerupShowPrefab, Vector3.zero, Quaternion.identity);
 						_powerUpShowCtrl = powerUpShowObj.GetComponent<PowerUpShowController>();
 						_powerUpShowCtrl.controller = this;
 						gameController.OnPowerUpShowStart();
@@ -639,7 +639,7 @@ public class PowerUpController : MonoBehaviour
 											// player has ever used a shield.
 											if (shieldUseCount == 0) {
 													GameObject shieldInfoPrefab = assetManager.GetGameObject("Shield Counter Info");
-													ShieldCounterInfo shieldInfo = ((GameObject)Instantiate(shieldInfoPrefab)).GetComponent<ShieldCounterInfo>();
+													ShieldCounterInfo shieldInfo = Instantiate(shieldInfoPrefab).GetComponent<ShieldCounterInfo>();
 													shieldInfo.Init(gameController, counter);
 													float delay = 0.2f;
 													shieldInfo.Show(delay);
@@ -656,7 +656,7 @@ public class PowerUpController : MonoBehaviour
 							
 							if (willShowPowerSlashInfo) {
 								GameObject powerSlashInfoPrefab = assetManager.GetGameObject("Power Slash Info");
-								PowerSlashInfo powerSlashInfo = ((GameObject)Instantiate(powerSlashInfoPrefab)).GetComponent<PowerSlashInfo>();
+								PowerSlashInfo powerSlashInfo = Instantiate(powerSlashInfoPrefab).GetComponent<PowerSlashInfo>();
 								powerSlashInfo.Init(gameController);
       					float delay = 0.2f;
 								powerSlashInfo.Show(delay);
@@ -679,7 +679,7 @@ public class PowerUpController : MonoBehaviour
 		}
 		
 		PowerUpHudTimer AddTimer(string name, float duration, Sprite iconSprite, string onTimerEndMethod, string onTimerInterruptedMethod, bool liveWholeLevel, bool afterPowerUpShowAnim) {
-			GameObject timerObject = (GameObject)(Instantiate(timerPrefab));
+			GameObject timerObject = Instantiate(timerPrefab);
 			PowerUpHudTimer powerUpTimer = timerObject.GetComponent<PowerUpHudTimer>();
 			
 			powerUpTimer.Init(name, duration, iconSprite, this, onTimerEndMethod, onTimerInterruptedMethod, afterPowerUpShowAnim);
@@ -732,7 +732,7 @@ public class PowerUpController : MonoBehaviour
 		}
 
 		PowerUpHudCounter AddCounter(string name, int index, int count, Sprite icon, bool liveWholeLevel, bool afterPowerUpShowAnim) {
-			GameObject counterObject = (GameObject)(Instantiate(counterPrefab));
+			GameObject counterObject = Instantiate(counterPrefab);
 			PowerUpHudCounter powerUpCounter = counterObject.GetComponent<PowerUpHudCounter>();
 
 			powerUpCounter.Init(name, count, icon, this, afterPowerUpShowAnim);

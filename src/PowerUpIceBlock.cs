@@ -183,7 +183,7 @@ public class PowerUpIceBlock : StarAddOn
 		// empty.
 		for (int i = 0; i < 15; i++)
 		{
-			GameObject fragment = Instantiate(explodePieces[i%explodePiecesLength]) as GameObject;
+			GameObject fragment = Instantiate(explodePieces[i%explodePiecesLength]);
 			Transform fragTransfrom = fragment.transform;
 			// Each fragment is offset randomly within half the block's mean x/y size from the
 			// centre.
@@ -208,7 +208,7 @@ public class PowerUpIceBlock : StarAddOn
 			rigidbody.AddTorque(new Vector3(Random.Range(0f, 15f), Random.Range(0f, 15f), Random.Range(0f, 15f)), ForceMode.Impulse);
 		}
 
-		GameObject explodeSmoke = Instantiate(explodeSmokePrefab) as GameObject;
+		GameObject explodeSmoke = Instantiate(explodeSmokePrefab);
 		Transform explodeTransfrom = explodeSmoke.transform;
 		explodeTransfrom.position = iceInitPosition;
 		star.soundManager.Play(soundExplode);

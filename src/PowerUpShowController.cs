@@ -37,7 +37,7 @@ public class PowerUpShowController : MonoBehaviour
 	}
 	
 	void PlayAnimation (PowerUpShowItem animationItem, float delay = 0f, bool removeFromList = true) {
-		GameObject animObject = (GameObject)Instantiate(animationItem.prefab, Vector3.zero, Quaternion.identity);
+		GameObject animObject = Instantiate(animationItem.prefab, Vector3.zero, Quaternion.identity);
 
 		PowerUpShowAnimation animation = animObject.GetComponent<PowerUpShowAnimation>();
 		animation.boosterType = animationItem.type;

@@ -33,7 +33,7 @@ public class SlashCounter : MonoBehaviour
 		counterCopy.gameObject.SetActive(false);
 
 		var assetManager = (AssetManager)FindObjectOfType(typeof(AssetManager));
-		var warningGO = (GameObject)Instantiate(assetManager.GetGameObject("Slash Count Warning"));
+		var warningGO = Instantiate(assetManager.GetGameObject("Slash Count Warning"));
 		screenWarning = warningGO.GetComponent<SlashCountWarning>();
 	}
 
@@ -83,7 +83,7 @@ public class SlashCounter : MonoBehaviour
 		_slashCountAnim = slashCount;
 		slashCount = count;
 		
-		var glow = (GameObject)Instantiate(glowPrefab);
+		var glow = Instantiate(glowPrefab);
 		glow.transform.parent = container.transform;		
 		if (!bossUI) 
 		{

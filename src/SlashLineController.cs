@@ -110,7 +110,7 @@ public class SlashLineController : MonoBehaviour
 		}
 		
 		// A SlashType other than the four handled leaves rayPrefab null.
-		var go = (GameObject)Instantiate(rayPrefab);
+		var go = Instantiate(rayPrefab);
 		go.name = "Slash Fx - " + type;
 		go.transform.parent = rootFxContainer;
 		

@@ -58,7 +58,7 @@ public class SoftCoinBuyPopupContent : CoinBuyPopupContent
                 continue;
             }
 
-            GameObject listItem = (GameObject)Instantiate (listItemPrefab);
+            GameObject listItem = Instantiate (listItemPrefab);
             listItem.transform.parent = transform;
             // Visible items stack downward 1.29 apart from y = 2.18, using the visible count
             // rather than the array index so skipped packs leave no gap.

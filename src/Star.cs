@@ -233,7 +233,7 @@ public class Star : MoveableObject {
 
 	public virtual void Explode() {
 		GameObject explosionObject = _gameController.assetManager.GetGameObject("Star Explosion");
-		GameObject exp = Object.Instantiate(explosionObject) as GameObject;
+		GameObject exp = Object.Instantiate(explosionObject);
 		//--------
 		
 		Transform expTransform = exp.transform;
@@ -264,7 +264,7 @@ public class Star : MoveableObject {
 
 		_coreStatus = StarStatus.Freezed;
 
-		GameObject iceBlockObject = Object.Instantiate(_gameController.assetManager.GetGameObject("Ice Block")) as GameObject;
+		GameObject iceBlockObject = Object.Instantiate(_gameController.assetManager.GetGameObject("Ice Block"));
 		PowerUpIceBlock block = iceBlockObject.GetComponent<PowerUpIceBlock>();
 		// The ice block is sized and offset by the current scale.
 		block.Init(this, duration, _iceBlockOffset * _scale, _iceBlockSize * _scale);

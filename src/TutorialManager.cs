@@ -599,7 +599,7 @@ public class TutorialManager : MonoBehaviour {
 			return null;
 		}
 
-		GameObject gameObj = Instantiate(prefabObj) as GameObject;
+		GameObject gameObj = Instantiate(prefabObj);
 		gameObj.transform.position = Vector3.zero;
 		return gameObj.GetComponent<TutorialAsset>();
 	}
@@ -621,7 +621,7 @@ public class TutorialManager : MonoBehaviour {
 		GameObject obj = null;
 		// obj is always null, so this always returns null.
 		if(obj) {
-			TutorialAsset asset =  (Instantiate(obj) as GameObject).GetComponent<TutorialAsset>();
+			TutorialAsset asset =  Instantiate(obj).GetComponent<TutorialAsset>();
 			asset.SetCallback(gameObject, "OnPackShotAnimDidFinish");
 			asset.Show ();
 
@@ -652,14 +652,14 @@ public class TutorialManager : MonoBehaviour {
 	#region Mask & Hand & Lable
 	void InitMask(Vector2 point, float circleSize, string sortingLayerName = null, float alpha = 0.65f) { 
 		if (mask == null) {
-			mask = (Instantiate (maskPrefab) as GameObject).GetComponent<TutorialMask> ();
+			mask = Instantiate (maskPrefab).GetComponent<TutorialMask> ();
 		}
 		mask.Init (GameController.cameraOrthographic, alpha, point, circleSize, sortingLayerName);
 	}
 
 	void InitHand(string sortingLayerName = null) {
 		if(hand == null) {
-			hand = (Instantiate(handPrefab) as GameObject).GetComponent<TutorialHand>();
+			hand = Instantiate(handPrefab).GetComponent<TutorialHand>();
 		}
 		hand.Init(sortingLayerName);
 	}
@@ -670,7 +670,7 @@ public class TutorialManager : MonoBehaviour {
 			this.lable.InDestroy ();
 		}
 		if (!string.IsNullOrEmpty (textID)) {
-			this.lable = (UnityEngine.Object.Instantiate (this.lablePrefab) as UnityEngine.GameObject).GetComponent<CNTutorialLable> ();
+			this.lable = UnityEngine.Object.Instantiate (this.lablePrefab).GetComponent<CNTutorialLable> ();
 			this.lable.Init (point, textID, sortingLayerName);
 		}
 	}

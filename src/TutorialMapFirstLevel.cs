@@ -21,7 +21,7 @@ public class TutorialMapFirstLevel : MonoBehaviour
     {
         if (hand == null)
         {
-            hand = (Instantiate(handPrefab) as GameObject).GetComponent<TutorialHand>();
+            hand = Instantiate(handPrefab).GetComponent<TutorialHand>();
             hand.Init(miraTo.Config.sortingLayerNameGUI);
             Transform handContainerTransform = hand.transform;
             handContainerTransform.parent = transform;
@@ -31,7 +31,7 @@ public class TutorialMapFirstLevel : MonoBehaviour
 
         if (mask == null)
         {
-            mask = (Instantiate(maskPrefab) as GameObject).GetComponent<TutorialMask>();
+            mask = Instantiate(maskPrefab).GetComponent<TutorialMask>();
             Transform maskTransform = mask.transform;
             maskTransform.parent = transform;
             maskTransform.localPosition = Vector3.zero;
@@ -42,7 +42,7 @@ public class TutorialMapFirstLevel : MonoBehaviour
 
         if (lable == null)
         {
-            lable = (Instantiate(lablePrefab) as GameObject).GetComponent<CNTutorialLable>();
+            lable = Instantiate(lablePrefab).GetComponent<CNTutorialLable>();
             Transform lableTransform = lable.transform;
             lableTransform.parent = transform;
             lableTransform.localPosition = Vector3.zero;

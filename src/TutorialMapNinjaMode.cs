@@ -20,7 +20,7 @@ public class TutorialMapNinjaMode : MonoBehaviour
 
         if (hand == null)
         {
-            hand = (Instantiate(handPrefab) as GameObject).GetComponent<TutorialHand>();
+            hand = Instantiate(handPrefab).GetComponent<TutorialHand>();
             hand.Init(miraTo.Config.sortingLayerNameGUI);
             Transform handContainerTransform = hand.transform;
             handContainerTransform.parent = transform;
@@ -30,7 +30,7 @@ public class TutorialMapNinjaMode : MonoBehaviour
 
         if (mask == null)
         {
-            mask = (Instantiate(maskPrefab) as GameObject).GetComponent<TutorialMask>();
+            mask = Instantiate(maskPrefab).GetComponent<TutorialMask>();
             Transform maskTransform = mask.transform;
             maskTransform.parent = transform;
             maskTransform.localPosition = Vector3.zero;
