@@ -303,7 +303,7 @@ public class BoosterButton : GameBoardButton
 
     private void OnUnlockAnimColorAnimDidFinish(TweenEvent e)
     {
-        Destroy((GameObject)((object[])e.parms)[0]);
+        Destroy((GameObject)e.parms[0]);
     }
 
     private void OnUnlockAnimDidFinish()

@@ -384,7 +384,7 @@ public class CNLevelCompletePopupContent : PopupContent
 	}
 	private void OnScoreStarRotationAnimUpdate(TweenEvent data)
 	{
-		((Transform)((object[])data.parms)[0]).localRotation = Quaternion.Euler(0f, 0f, this.starAnimRotation);
+		((Transform)data.parms[0]).localRotation = Quaternion.Euler(0f, 0f, this.starAnimRotation);
 	}
 	/// <summary>
 	/// Reparents the landed star under its background so the idle pulse moves it too. The last star
@@ -392,7 +392,7 @@ public class CNLevelCompletePopupContent : PopupContent
 	/// </summary>
 	private void OnScoreStarAnimDidFinish(TweenEvent data)
 	{
-		int index = (int)((object[])data.parms)[0];
+		int index = (int)data.parms[0];
 		this.starParticles[index].gameObject.SetActive(true);
 		this.starParticles[index].Emit((this.qualityLevel == QualityManager.QualityLevel.High) ? 150 : 50);
 		this.stars[index].transform.parent = this.starBgs[index].transform;

@@ -282,9 +282,9 @@ public class EnergyButton : GameBoardButton
     {
         // The index order of e.parms must match the arguments given to OnComplete: the bar, then
         // the "last" flag.
-        GameObject bar = (GameObject)((object[])e.parms)[0];
+        GameObject bar = (GameObject)e.parms[0];
         bar.SetActive(false);
-        if ((bool) ((object[])e.parms)[1])
+        if ((bool) e.parms[1])
         {
             OnEnergyAnimDidFinish();
         }
@@ -325,9 +325,9 @@ public class EnergyButton : GameBoardButton
 
     private void OnMinorFillAnimStart(TweenEvent e)
     {
-        GameObject bar = (GameObject)((object[])e.parms)[0];
+        GameObject bar = (GameObject)e.parms[0];
         bar.SetActive(true);
-        Material barMat = (Material)((object[])e.parms)[1];
+        Material barMat = (Material)e.parms[1];
         Color newBarColor = barColor;
         newBarColor.a = 0;
         barMat.color = newBarColor;

@@ -387,14 +387,14 @@ public class LevelCompletePopupContent : PopupContent {
 	
 	private void OnScoreStarRotationAnimUpdate(TweenEvent data) {
 		
-		Transform t = (Transform) ((object[]) data.parms)[0];
+		Transform t = (Transform) data.parms[0];
 		t.localRotation = Quaternion.Euler(0f, 0f, starAnimRotation);
 		
 	} // OnScoreStarRotationAnimUpdate
 	
 	private void OnScoreStarAnimDidFinish(TweenEvent data) {
 		
-		int index = (int) ((object[]) data.parms)[0];
+		int index = (int) data.parms[0];
 		starParticles[index].gameObject.SetActive(true);
 		//increase the amount of particles for high quality device
         starParticles[index].Emit((qualityLevel == QualityManager.QualityLevel.High) ? 150 : 50);

@@ -645,9 +645,9 @@ public class Map : MonoBehaviour
 
         // The completion parameters are unpacked in the order they were packed in
         // LocateTheLevelPoint: unlock flag, point, popup flag.
-        bool isNewLevelUnlocked = (bool)((object[])data.parms)[0];
-        MapPoint point = (MapPoint)((object[])data.parms)[1];
-        bool openLevelPopup = (bool)((object[])data.parms)[2];
+        bool isNewLevelUnlocked = (bool)data.parms[0];
+        MapPoint point = (MapPoint)data.parms[1];
+        bool openLevelPopup = (bool)data.parms[2];
 
         if (isNewLevelUnlocked)
         {
@@ -805,8 +805,8 @@ public class Map : MonoBehaviour
         }
 
         // The order matches the array built in LocateTheRoadblock: popup flag, then roadblock id.
-        bool openPopup = (bool)((object[])data.parms)[0];
-        string roadblockId = (string)((object[])data.parms)[1];
+        bool openPopup = (bool)data.parms[0];
+        string roadblockId = (string)data.parms[1];
         if (openPopup)
         {
             StartCoroutine(ShowRoadblockPopup(roadblockId, 0.25f));

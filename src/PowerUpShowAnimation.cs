@@ -88,7 +88,7 @@ public class PowerUpShowAnimation : MonoBehaviour {
 		// The controller is told even when the icon is about to be killed, so queued animations
 		// still start.
 		controller.OnPowerUpShowAnimAppearAnimDidFinish(this);
-		if (!willKill) GotoThePlace((bool)((object[])e.parms)[0]);
+		if (!willKill) GotoThePlace((bool)e.parms[0]);
 		else KillAnimation();
 	}
 

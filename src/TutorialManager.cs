@@ -388,7 +388,7 @@ public class TutorialManager : MonoBehaviour {
 
 		// The action is passed through the tween parameters because the current action may change
 		// before the 1.25 s delay ends.
-		TutorialBonusAction action = (TutorialBonusAction)((object[])e.parms)[0];
+		TutorialBonusAction action = (TutorialBonusAction)e.parms[0];
 
 		// Converts the bonus position from the perspective game camera to the orthographic GUI
 		// camera so the hand lines up with it on screen.
