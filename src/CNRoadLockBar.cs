@@ -16,7 +16,7 @@ public class CNRoadLockBar : MonoBehaviour {
 		Vector3 temp = fillBar.transform.localScale;
 		// Fill is clamped to full at or above the need; a need of zero gives infinity or NaN
 		// before the clamp.
-		temp.x = Mathf.Min((float)starCount / (float)needStars,1.0f);
+		temp.x = Mathf.Min((float)starCount / needStars,1.0f);
 		fillBar.transform.localScale = temp;
 	}
 }

@@ -88,7 +88,7 @@ public class FireObstacleAnimationOld : MonoBehaviour {
 		for (var i = 0; i < count; i++) {
 			// Colour is graded across the particles emitted in one frame, from the first colour
 			// toward the second.
-			var lifeRatio = (float)i / (float)count;
+			var lifeRatio = (float)i / count;
 			var p = new ParticleSystem.Particle();
 			p.position = Math.GetRandomPointInPolygon(shapeTriangles, shapeVertices);
 			p.velocity = Vector3.zero;
@@ -103,7 +103,7 @@ public class FireObstacleAnimationOld : MonoBehaviour {
 	
 	void EmitSmallParticle(int count) {
 		for (var i = 0; i < count; i++) {
-			var lifeRatio = (float)i / (float)count;
+			var lifeRatio = (float)i / count;
 			var p = new ParticleSystem.Particle();
 			var r = shapeTransform.localToWorldMatrix;
 			// Small particles map the local-space point back to world space; big ones use it

@@ -64,7 +64,7 @@ public class GiftPackSettings : BasePropSettings
 	{
 		// Gives a ratio, not a percentage: cost 60 with fakeCost 120 gives 0.5. A fakeCost of zero
 		// yields infinity or NaN rather than an exception, because the division is done in float.
-		get{ return (float)cost / (float)fakeCost;}
+		get{ return (float)cost / fakeCost;}
 	}
 
     /// <summary>

@@ -105,7 +105,7 @@ public class ObstacleElectricity : MonoBehaviour {
 		for (int i = 0; i < count; ++i) {
 			// Colour fades from the first to the second colour across the burst; i/count stays
 			// below 1.
-			float lerp = (float)i / (float)count;
+			float lerp = (float)i / count;
 
 			sparkle.Emit(
 				miraTo.Math.GetRandomPointInPolygon(shapeTriangles, shapeVertices), 
@@ -122,7 +122,7 @@ public class ObstacleElectricity : MonoBehaviour {
 
 	void EmitGlow (int count) {
 		for (int i = 0; i < count; ++i) {
-			float lerp = (float)i / (float)count;
+			float lerp = (float)i / count;
 
 			glow.Emit(
 				miraTo.Math.GetRandomPointInPolygon(shapeTriangles, shapeVertices), 

@@ -71,7 +71,7 @@ public class PowerSlashParticle : MonoBehaviour {
 			ps1.Emit(new ParticleSystem.Particle() {
 				color = Color.Lerp(flameColor1, flameColor2, Random.Range(0f, 1f)),
 				startLifetime = 0.5f,
-				position = Vector3.Lerp(point1, point2, (float)i / (float)count),
+				position = Vector3.Lerp(point1, point2, (float)i / count),
 				rotation = Random.Range(0f, 360f),
 				size = Random.Range(0.9f, 1.2f),
 				lifetime = 0.5f,
@@ -82,7 +82,7 @@ public class PowerSlashParticle : MonoBehaviour {
 		count = Mathf.Max(2, (int)(distance * 3f));
 		for (int i = 0; i < count; ++i) {
 			ps2.Emit(
-				Vector3.Lerp(point1, point2, (float)i / (float)count), 
+				Vector3.Lerp(point1, point2, (float)i / count), 
 				Vector3.zero,
 				Random.Range(0.8f ,1f), 
 				0.8f, 

@@ -148,7 +148,7 @@ public class PowerUpController : MonoBehaviour
 					// max of 4 and 2 prior uses, t = 0.5, so the timer runs 4s. Once the use count
 					// passes the max, or the max is zero, it stays at 3s, and the max-zero check
 					// keeps the division from hitting zero.
-					duration = Mathf.Lerp(buddhaExtendedDuration, buddhaDuration, (float)buddhaUseCount / (float)extendedBuddhaDurationMaxUseCount);
+					duration = Mathf.Lerp(buddhaExtendedDuration, buddhaDuration, (float)buddhaUseCount / extendedBuddhaDurationMaxUseCount);
 			}
 			
 			AddTimer(buddhaTimerName,

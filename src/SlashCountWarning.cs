@@ -49,7 +49,7 @@ public class SlashCountWarning : MonoBehaviour {
 		float size = GameController.cameraOrthographic.orthographicSize;
 		// Half width in world units = aspect × orthographic size; e.g. size 5 at 1920×1080 gives
 		// about 8.89.
-		float xRatio = (float)Screen.width / (float)Screen.height;
+		float xRatio = (float)Screen.width / Screen.height;
 		
 		float width = xRatio * size;
 		
