@@ -62,7 +62,7 @@ public class Button : MonoBehaviour {
 	protected SoundManager soundManager {
 		get {
 			if (_soundManager == null) {
-				_soundManager = (SoundManager)SoundManager.Instance;
+				_soundManager = SoundManager.Instance;
 			}
 			return _soundManager;
 		}
@@ -243,7 +243,7 @@ public class Button : MonoBehaviour {
 		// Only a touch that starts on this object presses it; its finger is remembered for the
 		// rest.
 		if (_isActive && !isDisabled && gesture.GetCurrentPickedObject() == gameObject) {
-			buttonFingerIndex = (int)gesture.fingerIndex;
+			buttonFingerIndex = gesture.fingerIndex;
 			_buttonState = ButtonState.Down;
 			OnButtonDown();
 			RaiseEvent(MessageName.On_ButtonDown);

@@ -317,7 +317,7 @@ public class CNLevelCompletePopupContent : PopupContent
 	private IEnumerator PlayScoreStarAnimation()
 	{
 		this.isStarAnimPlaying = true;
-		float totalScoreAnimTime = (float)this.scoreAnimSteps.Count * 0.7f;
+		float totalScoreAnimTime = this.scoreAnimSteps.Count * 0.7f;
 		float delay = totalScoreAnimTime - 1.75f;
 		delay = 0;
 		if (delay > 0f)

@@ -27,7 +27,7 @@ public class CNLevelFailedPopupContent : PopupContent
 		// The level key always ends in zero stars, since quitting earns none.
 		dicParam.Add("level" , "L_" + controller.level.ToString() + "_S_" + 0);
 		// Any mode other than Panda reports under the Master event names.
-		if((int)controller.levelMode == (int)LevelMode.Casual)
+		if(controller.levelMode == LevelMode.Casual)
 		{
 			Yodo1SDK_iOS.EventFinishLevel("Panda_Level_" + controller.level.ToString() + "_starts" + 0);
 			Yodo1SDK.CustomEvent("Panda_Level_Completed" , null , Yodo1JSON.Serialize(dicParam));

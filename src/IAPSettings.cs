@@ -44,7 +44,7 @@ public class IAPSettings {
 	
 	public static void AddSettings(BasePropSettings settings)
 	{
-		IAPSettings iAP=new IAPSettings(settings as BasePropSettings);
+		IAPSettings iAP=new IAPSettings(settings);
 		UpgradeSettingDic(iAP);
 	}
 	

@@ -118,7 +118,7 @@ public class ItemBuyInfoPopupContent : PopupContent
                 popup.Close(true, true);
                 if (OnDragContent != null)
                 {
-                    OnDragContent((Popup)popup);
+                    OnDragContent(popup);
                 }
             }
         }
@@ -145,7 +145,7 @@ public class ItemBuyInfoPopupContent : PopupContent
         base.OnExitScreen();
         if (OnDragContent != null)
         {
-            OnDragContent((Popup)popup);
+            OnDragContent(popup);
         }
     }
 }

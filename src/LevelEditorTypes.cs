@@ -1076,7 +1076,7 @@ public class LevelObstacleData : LevelObjectData {
 		Quaternion zrotation = Quaternion.AngleAxis(-angle, Vector3.forward);
 		// The inverse rotation turns the world point back into a local point. For example, at
 		// angle 90, world offset (0,1) becomes local (1,0).
-		points[index] = zrotation * (newPoint - (Vector2)_position);
+		points[index] = zrotation * (newPoint - _position);
 	}
 
 	private void _SetDrawPoints(Vector3[] drawPoints) {

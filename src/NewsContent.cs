@@ -88,7 +88,7 @@ public class NewsContent : PopupContent
 			Texture2D texture = new Texture2D(1, 1);
 			texture.LoadImage(bytes);
 			// Pivot is the centre, which is what UpdateStage's half-height maths assumes.
-			Sprite sprite = Sprite.Create(texture, new Rect(0f, 0f, (float)texture.width, (float)texture.height), new Vector2(0.5f, 0.5f));
+			Sprite sprite = Sprite.Create(texture, new Rect(0f, 0f, texture.width, texture.height), new Vector2(0.5f, 0.5f));
 			sprite.name = "From cache";
 			onSuccess(sprite);
 		}

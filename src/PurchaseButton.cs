@@ -396,7 +396,7 @@ SetPrice(InGameItemCost)
             if (iconPtosIndex && !isCentered)
             {
                 float ino_offset = -0.4f;
-                leftCoinIconX = leftCoinIconX - (float)textLabelWidth/2 + ino_offset;
+                leftCoinIconX = leftCoinIconX - textLabelWidth/2 + ino_offset;
             }
 
             float finalCoinIconX = isCentered ? centralCoinIconX : leftCoinIconX;
@@ -413,7 +413,7 @@ SetPrice(InGameItemCost)
                 float textLabelWidth2 = buttonWidth - _contentLeftMargin - _contentRightMargin - groupWidth - _textPriceSpace;
 
                 Transform textTransform = textLabel.transform;
-                textTransform.localPosition = new Vector3(leftMargin + textLabelWidth2 / 2 - (float)_textPriceSpace / 2, defaultTextLabelY, -0.1f);
+                textTransform.localPosition = new Vector3(leftMargin + textLabelWidth2 / 2 - _textPriceSpace / 2, defaultTextLabelY, -0.1f);
 
                 if (textLabel.textContainer != null) {
                     // Label width is set to the leftover space so long text stays left of the
