@@ -45,8 +45,7 @@ public class NewsContent : PopupContent
 	{
 		float y = 2.75f;
 		Sprite sprite = this.spriteRenderer.sprite;
-		bool flag = sprite != null;
-		if (flag)
+		if (sprite != null)
 		{
 			float num = (float)sprite.texture.height / 200f;
 			Vector3 localPosition2 = this.spriteRenderer.transform.localPosition;
@@ -81,8 +80,7 @@ public class NewsContent : PopupContent
 		{
 			bytes = null;
 		}
-		bool flag = bytes != null;
-		if (flag)
+		if (bytes != null)
 		{
 			// The 1x1 size is replaced by LoadImage with the decoded image's real size.
 			Texture2D texture = new Texture2D(1, 1);
@@ -124,8 +122,7 @@ public class NewsContent : PopupContent
 
 	private void GoUrl(string url)
 	{
-		bool flag = string.IsNullOrEmpty(url);
-		if (!flag)
+		if (!string.IsNullOrEmpty(url))
 		{
 			this.LogEvent("ClickURL");
 		}

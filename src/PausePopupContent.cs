@@ -46,8 +46,7 @@ public class PausePopupContent : PopupContent
 
 	private void On_ButtonUp(Button button)
 	{
-		bool flag = button == null;
-		if (!flag)
+		if (button != null)
 		{
 			string text = button.buttonName;
 			if (text == "Restart")
@@ -91,14 +90,12 @@ public class PausePopupContent : PopupContent
 	{
 		base.OnExitScreen();
 		bool isSoundEnabled = this.dataManager.isSoundEnabled;
-		bool flag = this.firstSoundSet != isSoundEnabled;
-		if (flag)
+		if (this.firstSoundSet != isSoundEnabled)
 		{
 			this.LogEvent("Sound:" + Ixtefen.Utils.ConvertToString(isSoundEnabled));
 		}
 		bool isMusicEnabled = this.dataManager.isMusicEnabled;
-		bool flag2 = this.firstMusicSet != isMusicEnabled;
-		if (flag2)
+		if (this.firstMusicSet != isMusicEnabled)
 		{
 			this.LogEvent("Music:" + Ixtefen.Utils.ConvertToString(isMusicEnabled));
 		}
@@ -111,14 +108,12 @@ public class PausePopupContent : PopupContent
 	private void RestartLevel()
 	{
 		bool flag = true;
-		bool flag2 = !this.gameController.isTutorialEnabled;
-		if (flag2)
+		if (!this.gameController.isTutorialEnabled)
 		{
 			InGameItem energyItem = this.dataManager.energyItem;
 			// Only a count of exactly zero blocks a restart. A count below levelExitEnergyLose is
 			// still passed through as count minus the cost.
-			bool flag3 = energyItem.count == 0;
-			if (flag3)
+			if (energyItem.count == 0)
 			{
 				flag = false;
 			}
@@ -154,8 +149,7 @@ public class PausePopupContent : PopupContent
 	/// </summary>
 	private void EndGame()
 	{
-		bool flag = !this.gameController.isTutorialEnabled;
-		if (flag)
+		if (!this.gameController.isTutorialEnabled)
 		{
 			Popup popup = PopupManager.CreateQuitLevelPopup(this.gameController);
 			base.popup.SetNextPopup(popup);

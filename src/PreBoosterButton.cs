@@ -56,13 +56,11 @@ public class PreBoosterButton : Button
 	/// </summary>
 	public void SetBoosterType(BoosterType type)
 	{
-		bool flag = this._boosterType != type;
-		if (flag)
+		if (this._boosterType != type)
 		{
 			this._boosterType = type;
 			this.icon.sprite = BoosterSpriteItem.GetSprite(this.sprites, type);
-			bool flag2 = type != BoosterType.None;
-			if (flag2)
+			if (type != BoosterType.None)
 			{
 				// Booster icons are drawn at 0.5 scale, while the None sprite uses 0.93.
 				this.icon.transform.localScale = new Vector3(0.5f, 0.5f, 1f);
@@ -73,8 +71,7 @@ public class PreBoosterButton : Button
 			}
 			this.badge.Reset();
 		}
-		bool flag3 = type == BoosterType.None;
-		if (flag3)
+		if (type == BoosterType.None)
 		{
 			this.badge.Hide();
 		}
@@ -85,13 +82,11 @@ public class PreBoosterButton : Button
 	/// </summary>
 	public void SetBoosterType(PreBoosterType type)
 	{
-		bool flag = this._preBoosterType != type;
-		if (flag)
+		if (this._preBoosterType != type)
 		{
 			this._preBoosterType = type;
 			this.icon.sprite = PreBoosterSpriteItem.GetSprite(this.preSprites, type);
-			bool flag2 = type != PreBoosterType.None;
-			if (flag2)
+			if (type != PreBoosterType.None)
 			{
 				this.icon.transform.localScale = new Vector3(0.5f, 0.5f, 1f);
 			}
@@ -101,8 +96,7 @@ public class PreBoosterButton : Button
 			}
 			this.badge.Reset();
 		}
-		bool flag3 = type == PreBoosterType.None;
-		if (flag3)
+		if (type == PreBoosterType.None)
 		{
 			this.badge.Hide();
 		}
@@ -119,8 +113,7 @@ public class PreBoosterButton : Button
 	/// </summary>
 	public void SetCount(int count)
 	{
-		bool flag = count == this._count;
-		if (!flag)
+		if (count != this._count)
 		{
 			this._count = count;
 			this.badge.number = count;

@@ -28,13 +28,11 @@ public class RewardSlashRay : MonoBehaviour
 		this.scale.x = Mathf.Max(this.minScale.x, num * this.scaleFacor.x);
 		this.scale.y = Mathf.Max(this.minScale.y, num * this.scaleFacor.y);
 		// A maxScale component of 0 or less means no upper limit on that axis.
-		bool flag = this.maxScale.x > 0f;
-		if (flag)
+		if (this.maxScale.x > 0f)
 		{
 			this.scale.x = Mathf.Min(this.scale.x, this.maxScale.x);
 		}
-		bool flag2 = this.maxScale.y > 0f;
-		if (flag2)
+		if (this.maxScale.y > 0f)
 		{
 			this.scale.y = Mathf.Min(this.scale.y, this.maxScale.y);
 		}
