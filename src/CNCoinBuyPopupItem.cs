@@ -137,7 +137,6 @@ public class CNCoinBuyPopupItem : MonoBehaviour
         }
 
         currencyIcon.gameObject.SetActive(argPriceStr != notAvailableString);
-        Vector3 C_L_offest = currencyIcon.transform.localPosition;
         Vector3 L_C_offest = priceLabel.transform.localPosition;
         float labelWidth = Ixtefen.Utils.GetTextWidth(priceLabel, true);
         priceLabel.text = argPriceStr;

@@ -196,7 +196,6 @@ public class CNCoinBuyPopupItemAndroid : MonoBehaviour {
 		}
 		
 		currencyIcon.gameObject.SetActive(argPriceStr != notAvailableString);
-		Vector3 curPos = currencyIcon.transform.localPosition;
 		
 		Vector3 priceBroadPos = priceBroad.transform.localPosition;
 		// The width is measured before the new text is set, so the currency icon is placed against
@@ -220,7 +219,6 @@ public class CNCoinBuyPopupItemAndroid : MonoBehaviour {
 		countLabel.text = argCountStr;
 		// An empty count hides the currency icon, but the icon is still moved.
 		countCurrencyIcon.gameObject.SetActive(argCountStr != string.Empty);
-		Vector3 curPos = countCurrencyIcon.transform.localPosition;
 		Vector3 countLabelPos = countLabel.transform.localPosition;
 		float width = Ixtefen.Utils.GetTextWidth(countLabel);
 		float offsetX = 0.09f;

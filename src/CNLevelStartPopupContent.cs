@@ -213,7 +213,6 @@ public class CNLevelStartPopupContent : PopupContent
     // 应该有 3 个 button
     void SetPreBoosters(LevelData levelData)
     {
-        LevelSettings _levelSettings = levelData.settings;
         // 看看能携带几个
         int activeCount = 0;
 
@@ -337,8 +336,7 @@ public class CNLevelStartPopupContent : PopupContent
             // 添加 tag
             GameObject tagGB = Instantiate(tagPrefab);
             tagGB.transform.parent = boosterContainer;
-            Vector3 tagPos1 = preBoosterButtons[i].transform.localPosition;
-            // This sets y on tagPos, not tagPos1, so the tag takes the button's x and the
+            // This sets y on tagPos, so the tag takes the button's x and the
             // background's z of -0.1.
             tagPos.y = -1.9f;
             tagGB.transform.localPosition = tagPos;

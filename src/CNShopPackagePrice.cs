@@ -117,7 +117,6 @@ public class CNShopPackagePrice : MonoBehaviour
     {
         Vector3 newPosition = Vector3.zero;
         Vector3 labelPosition = label.transform.localPosition;
-        Vector3 spritePosition = sprite.transform.localPosition;
         float labelWidth = Ixtefen.Utils.GetTextWidth(label, true);
 
         newPosition.x = labelPosition.x - (labelWidth / 2) + offest.x;
@@ -134,7 +133,6 @@ public class CNShopPackagePrice : MonoBehaviour
     private void LabelSetPositionWithSprite(TextMeshPro label, SpriteRenderer sprite, Vector3 offest)
     {
         Vector3 newPosition = Vector3.zero;
-        Vector3 labelPosition = label.transform.localPosition;
         Vector3 spritePosition = sprite.transform.localPosition;
         float labelWidth = Ixtefen.Utils.GetTextWidth(label, true);
 

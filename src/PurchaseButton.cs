@@ -374,7 +374,6 @@ SetPrice(InGameItemCost)
             // units.
             float buttonWidth = bg.bounds.size.x / transform.localScale.x;
             float leftMargin = -buttonWidth / 2 + _contentLeftMargin;
-            float rightMargin = buttonWidth / 2 - _contentRightMargin;
 
             // Space left for the text label once margins, the coin/price group and the gap are
             // removed, e.g. 2.3 - 0 - 0 - 1.03 - 0.025 = 1.245.
