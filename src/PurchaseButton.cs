@@ -402,22 +402,19 @@ SetPrice(InGameItemCost)
             Vector3 coinIconPosition = new Vector3(finalCoinIconX, defaultIconY, -0.1f);
             coinIcon.transform.localPosition = coinIconPosition;
 
-            float priceIconOffset = -0f;
             // The price label is centered on its own width, so its x is offset by half the text
             // width from the coin.
-            priceLabel.transform.localPosition = new Vector3(coinIconPosition.x + 0.21f + priceTextWidth / 2 + _priceCoinSpace + priceIconOffset,
+            priceLabel.transform.localPosition = new Vector3(coinIconPosition.x + 0.21f + priceTextWidth / 2 + _priceCoinSpace,
                 defaultPriceLabelY, -0.1f);
 
             if (textVisible) {
-                float textLabelWidth2 = buttonWidth - _contentLeftMargin - _contentRightMargin - groupWidth - _textPriceSpace;
-
                 Transform textTransform = textLabel.transform;
-                textTransform.localPosition = new Vector3(leftMargin + textLabelWidth2 / 2 - _textPriceSpace / 2, defaultTextLabelY, -0.1f);
+                textTransform.localPosition = new Vector3(leftMargin + totalContentWidth / 2 - _textPriceSpace / 2, defaultTextLabelY, -0.1f);
 
                 if (textLabel.textContainer != null) {
                     // Label width is set to the leftover space so long text stays left of the
                     // price group.
-                    textLabel.textContainer.width = textLabelWidth2;
+                    textLabel.textContainer.width = totalContentWidth;
                 }
             }
         } else {
