@@ -288,8 +288,7 @@ public class BoosterController : MonoBehaviour {
     }
 
     private bool ShieldBoosterButtonPressed() {
-        bool ret = powerUpController.AddShieldPowerUp(false);
-        return ret;
+        return powerUpController.AddShieldPowerUp(false);
     }
 
     private bool BombBoosterButtonPressed() {

@@ -186,8 +186,7 @@ public class CNUIShowHelper
                 // On Android the start pack is active only when a carrier button would be offered
                 // for its cost.
                 int cost = CNShopDataManager.Instance.GetPackageItemWithName(PackName.StartPack).packageCost;
-                bool isStartPackActive = IsSubChannelPurchaseContainsCarriers(cost);
-                return isStartPackActive;
+                return IsSubChannelPurchaseContainsCarriers(cost);
             }
         }
     }

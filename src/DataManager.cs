@@ -3655,8 +3655,7 @@ public class DataManager
     {
         get
         {
-            string result = PlayerPrefs.GetString(currentPlayerIdStoreKey, UserData.guestPlayerName);
-            return result;
+            return PlayerPrefs.GetString(currentPlayerIdStoreKey, UserData.guestPlayerName);
         }
         set
         {

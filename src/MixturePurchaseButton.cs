@@ -48,8 +48,7 @@ public class MixturePurchaseButton : MonoBehaviour
     }
 
     AndroidPayMode GetButtonMode() {
-        var payMode = AndroidChannelSettings.GetPayMode(string.Empty);
-        return payMode;
+        return AndroidChannelSettings.GetPayMode(string.Empty);
     }
 
     void On_ButtonUp(Button button)

@@ -159,8 +159,7 @@ public class RewardManager
 
     private RewardData GetRawRewardData(string rewardId)
     {
-        RewardData rd = FindRawRewardData(rewardId);
-        return rd;
+        return FindRawRewardData(rewardId);
     }
 
     private LevelRewardData GetRawLevelRewardData(int level, string levelSetName, LevelMode levelMode)
