@@ -161,11 +161,9 @@ public class CNLevelCompletePopupContent : PopupContent
 			AddScoreAnimation(string.Format(LocalizationManager.GetTermTranslation("LEVEL_COMPLETE/X_COMBO", false), levelStats.maxCombo), combo);
 		}
 
-		GameObject[] array = this.stars;
-		for (int i = 0; i < array.Length; i++)
+		foreach (GameObject star in this.stars)
 		{
-			GameObject gameObject = array[i];
-			gameObject.SetActive(false);
+			star.SetActive(false);
 		}
 		this.totalScore = 0;
 		this.scoreLabel.text = string.Empty;
@@ -523,7 +521,7 @@ public class CNLevelCompletePopupContent : PopupContent
 				SpriteRenderer component = this.stars[i].GetComponent<SpriteRenderer>();
 				HOTween.Kill(transform);
 				HOTween.Kill(component);
-				transform.parent = transform2.transform;
+				transform.parent = transform2;
 				transform.localPosition = Vector3.zero;
 				transform.localScale = Vector3.one;
 				transform.localRotation = Quaternion.identity;
