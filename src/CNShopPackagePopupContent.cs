@@ -186,8 +186,7 @@ public class CNShopPackagePopupContent : PopupContent
             return;
         }
 
-        string IDCNString = string.Empty;
-        IDCNString = "ANDROID";
+        string IDCNString = "ANDROID";
         if (itemData.packageCoinType == CoinType.Currency)
         {
             // Check isshow or not? 
