@@ -48,7 +48,7 @@ public class GameBackground : MonoBehaviour
     {
         // Only x changes; y and z keep the values set by Init. For example, ratio 1 gives x =
         // -0.2, and ratio -0.5 gives 0.1.
-        pos.x = -0.2f * ratio;
+        pos.x = -MAX_PAN_POSITION * ratio;
         transform.position = pos;
     }
 
