@@ -572,7 +572,7 @@ public class BaseObstacle : MoveableObject {
 
         StopBlink(0.2f);
 
-        EventManager.FadeToBlack(0.4f,_collideRadius,0.15f);
+        EventManager.FadeToBlack(0.4f,0.1f,0.15f);
         _shape.InitShatterToolkit();
         StartCoroutine(PlayThunderboltAnimation(0.25f));
     }
@@ -610,7 +610,7 @@ public class BaseObstacle : MoveableObject {
         yield return StartCoroutine(Utils.WaitForSecondsIgnoreTimeScale(delay));
 
         //Flash on the screen
-        EventManager.FadeToWhite(_collideRadius, _collideRadius);
+        EventManager.FadeToWhite(0.1f, 0.1f);
         ShowSmokeAnim();
 
         int shatterCount = 3;
