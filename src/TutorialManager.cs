@@ -883,14 +883,14 @@ public class TutorialManager : MonoBehaviour {
 				break;
 			}
 		}
-		if (currentTutorialName == "BonusTouch") {
+		if (currentTutorialName == Tutorial.TUTORIAL_BONUS_TOUCH) {
 			switch (_actionIndex) {
 			case 1:
 				Yodo1SDK.CustomEvent ("Tutorial_Buddha", null, null);
 				break;
 			}
 		}
-		if (currentTutorialName == "IceBonus") {
+		if (currentTutorialName == Tutorial.TUTORIAL_ICE_BONUS) {
 		
 			switch (_actionIndex) {
 			case 0:
@@ -921,7 +921,7 @@ public class TutorialManager : MonoBehaviour {
 				break;
 			}
 		}
-		if (currentTutorialName == "ThunderboltBooster") {
+		if (currentTutorialName == Tutorial.TUTORIAL_THUNDERBOLT_BOOSTER) {
 		
 			switch (_actionIndex) {
 			case 1:
@@ -935,7 +935,7 @@ public class TutorialManager : MonoBehaviour {
 				break;
 			}
 		}
-		if (currentTutorialName == "PowerSlashBooster") {
+		if (currentTutorialName == Tutorial.TUTORIAL_POWER_SLASH_BOOSTER) {
 			switch (_actionIndex) {
 			case 3:
 				Yodo1SDK.CustomEvent ("Tutorial_Step1PowerSlash", null, null);
@@ -948,7 +948,7 @@ public class TutorialManager : MonoBehaviour {
 		if (currentTutorialName == "NinjaMode") {
 			Yodo1SDK.CustomEvent ("Tutorial_Master_Slashtips", null, null);
 		}
-		if (currentTutorialName == "DragonBreathBooster") {
+		if (currentTutorialName == Tutorial.TUTORIAL_DRAGON_BREATH_BOOSTER) {
 			Yodo1SDK.CustomEvent ("Tutorial_Step1Dragonrbeath", null, null);
 		}
 	}
