@@ -47,7 +47,7 @@ public class TutorialMapFirstLevel : MonoBehaviour
             lableTransform.parent = transform;
             lableTransform.localPosition = Vector3.zero;
         }
-        lable.Init(Vector2.zero, "TUTORIAL/GUIDE_START", "GUI");
+        lable.Init(Vector2.zero, "TUTORIAL/GUIDE_START", miraTo.Config.sortingLayerNameGUI);
 
         Yodo1SDK.CustomEvent("Tutorial_Choose_Level1");
         // Unsubscribes itself on the first level load, so the start event is sent once per Init.
