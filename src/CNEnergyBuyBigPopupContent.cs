@@ -214,7 +214,7 @@ public class CNEnergyBuyBigPopupContent : EnergyBuyBasePopupContent
 
                 // Stores the video start time as GMT seconds in PlayerPrefs so the cooldown
                 // outlasts a restart; it is saved before UpdateAll so the button shows SOON.
-                PlayerPrefs.SetString("VideoADEngery", Ixtefen.Utils.GetGMTInSeconds().ToString());
+                PlayerPrefs.SetString(DataManager.videoADEngery, Ixtefen.Utils.GetGMTInSeconds().ToString());
                 StartVideoADEngeryTimer(Ixtefen.Utils.GetGMTInSeconds());
 
                 UpdateAll();

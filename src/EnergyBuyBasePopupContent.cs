@@ -139,7 +139,7 @@ public class EnergyBuyBasePopupContent : PopupContent
 
     protected void StartVideoADEngeryTimer(long startTime)
     {
-        string timerName = "VideoADEngery";
+        string timerName = DataManager.videoADEngery;
         Timer t = MainTimer.Instance.GetTimer(timerName);
         if (t == null)
         {
@@ -517,7 +517,7 @@ public class EnergyBuyBasePopupContent : PopupContent
         if (!Yodo1SDK.IsVideoAdsEnabled) 
             return false;
 
-        energyVideoTimer =  MainTimer.Instance.GetTimer("VideoADEngery");
+        energyVideoTimer =  MainTimer.Instance.GetTimer(DataManager.videoADEngery);
         if (energyVideoTimer != null)
         {
             print("IsAvailableEnergyRefillVideo");
@@ -654,7 +654,7 @@ public class EnergyBuyBasePopupContent : PopupContent
             UpdateTimer();
         }
 
-        if (timer.name == "VideoADEngery") 
+        if (timer.name == DataManager.videoADEngery) 
         {
             print("It's High Noon");
         }

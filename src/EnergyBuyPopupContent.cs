@@ -396,7 +396,7 @@ public class EnergyBuyPopupContent : EnergyBuyBasePopupContent {
 				this.ShowEnergyRefillVideo();
 				// The video start time is saved in seconds so the video cooldown timer can be
 				// restored later.
-				PlayerPrefs.SetString ("VideoADEngery",
+				PlayerPrefs.SetString (DataManager.videoADEngery,
 							Ixtefen.Utils.GetGMTInSeconds().ToString());
 				StartVideoADEngeryTimer(Ixtefen.Utils.GetGMTInSeconds());
 				UpdateAll();

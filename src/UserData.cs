@@ -400,14 +400,14 @@ public class UserData
     /// </summary>
     private void UpdateVideoADEngeryTimer()
     {
-        var value = PlayerPrefs.GetString("VideoADEngery");
+        var value = PlayerPrefs.GetString(DataManager.videoADEngery);
         long lastUpdateTime = 0;
         if(!string.IsNullOrEmpty(value))
         {
             lastUpdateTime = long.Parse(value);
         }
 
-        var key = "VideoADEngery";
+        var key = DataManager.videoADEngery;
         Timer timer = mainTimer.GetTimer(key);
         if(timer == null)
         {
