@@ -159,11 +159,9 @@ public class CNLevelCompletePopupContent : PopupContent
 			AddScoreAnimation(string.Format(LocalizationManager.GetTermTranslation("LEVEL_COMPLETE/X_COMBO", false), levelStats.maxCombo), comboScore);
 		}
 
-		GameObject[] array = this.stars;
-		for (int i = 0; i < array.Length; i++)
+		foreach (GameObject star in this.stars)
 		{
-			GameObject gameObject = array[i];
-			gameObject.SetActive(false);
+			star.SetActive(false);
 		}
 		this.totalScore = 0;
 		this.scoreLabel.text = string.Empty;
@@ -315,7 +313,7 @@ public class CNLevelCompletePopupContent : PopupContent
 	private IEnumerator PlayScoreStarAnimation()
 	{
 		this.isStarAnimPlaying = true;
-		float totalScoreAnimTime = (float)this.scoreAnimSteps.Count * 0.7f;
+		float totalScoreAnimTime = this.scoreAnimSteps.Count * 0.7f;
 		float delay = totalScoreAnimTime - 1.75f;
 		delay = 0;
 		if (delay > 0f)
@@ -382,7 +380,7 @@ public class CNLevelCompletePopupContent : PopupContent
 	}
 	private void OnScoreStarRotationAnimUpdate(TweenEvent data)
 	{
-		((Transform)((object[])data.parms)[0]).localRotation = Quaternion.Euler(0f, 0f, this.starAnimRotation);
+		((Transform)data.parms[0]).localRotation = Quaternion.Euler(0f, 0f, this.starAnimRotation);
 	}
 	/// <summary>
 	/// Reparents the landed star under its background so the idle pulse moves it too. The last star
@@ -390,7 +388,7 @@ public class CNLevelCompletePopupContent : PopupContent
 	/// </summary>
 	private void OnScoreStarAnimDidFinish(TweenEvent data)
 	{
-		int index = (int)((object[])data.parms)[0];
+		int index = (int)data.parms[0];
 		this.starParticles[index].gameObject.SetActive(true);
 		this.starParticles[index].Emit((this.qualityLevel == QualityManager.QualityLevel.High) ? 150 : 50);
 		this.stars[index].transform.parent = this.starBgs[index].transform;
@@ -521,7 +519,7 @@ public class CNLevelCompletePopupContent : PopupContent
 				SpriteRenderer starRenderer = this.stars[i].GetComponent<SpriteRenderer>();
 				HOTween.Kill(star);
 				HOTween.Kill(starRenderer);
-				star.parent = starBg.transform;
+				star.parent = starBg;
 				star.localPosition = Vector3.zero;
 				star.localScale = Vector3.one;
 				star.localRotation = Quaternion.identity;

@@ -186,8 +186,7 @@ public class CNShopPackagePopupContent : PopupContent
             return;
         }
 
-        string platform = string.Empty;
-        platform = "ANDROID";
+        string platform = "ANDROID";
         if (itemData.packageCoinType == CoinType.Currency)
         {
             // Check isshow or not? 

@@ -45,10 +45,9 @@ public class NewsContent : PopupContent
 	{
 		float y = 2.75f;
 		Sprite sprite = this.spriteRenderer.sprite;
-		bool flag = sprite != null;
-		if (flag)
+		if (sprite != null)
 		{
-			float halfHeight = (float)sprite.texture.height / 200f;
+			float halfHeight = sprite.texture.height / 200f;
 			Vector3 spritePosition = this.spriteRenderer.transform.localPosition;
 			y -= halfHeight;
 			spritePosition.y = y;
@@ -81,14 +80,13 @@ public class NewsContent : PopupContent
 		{
 			bytes = null;
 		}
-		bool flag = bytes != null;
-		if (flag)
+		if (bytes != null)
 		{
 			// The 1x1 size is replaced by LoadImage with the decoded image's real size.
 			Texture2D texture = new Texture2D(1, 1);
 			texture.LoadImage(bytes);
 			// Pivot is the centre, which is what UpdateStage's half-height maths assumes.
-			Sprite sprite = Sprite.Create(texture, new Rect(0f, 0f, (float)texture.width, (float)texture.height), new Vector2(0.5f, 0.5f));
+			Sprite sprite = Sprite.Create(texture, new Rect(0f, 0f, texture.width, texture.height), new Vector2(0.5f, 0.5f));
 			sprite.name = "From cache";
 			onSuccess(sprite);
 		}
@@ -124,8 +122,7 @@ public class NewsContent : PopupContent
 
 	private void GoUrl(string url)
 	{
-		bool flag = string.IsNullOrEmpty(url);
-		if (!flag)
+		if (!string.IsNullOrEmpty(url))
 		{
 			this.LogEvent("ClickURL");
 		}

@@ -374,7 +374,6 @@ SetPrice(InGameItemCost)
             // units.
             float buttonWidth = bg.bounds.size.x / transform.localScale.x;
             float leftMargin = -buttonWidth / 2 + _contentLeftMargin;
-            float rightMargin = buttonWidth / 2 - _contentRightMargin;
 
             // Space left for the text label once margins, the coin/price group and the gap are
             // removed, e.g. 2.3 - 0 - 0 - 1.03 - 0.025 = 1.245.
@@ -396,29 +395,26 @@ SetPrice(InGameItemCost)
             if (iconPtosIndex && !isCentered)
             {
                 float ino_offset = -0.4f;
-                leftCoinIconX = leftCoinIconX - (float)textLabelWidth/2 + ino_offset;
+                leftCoinIconX = leftCoinIconX - textLabelWidth/2 + ino_offset;
             }
 
             float finalCoinIconX = isCentered ? centralCoinIconX : leftCoinIconX;
             Vector3 coinIconPosition = new Vector3(finalCoinIconX, defaultIconY, -0.1f);
             coinIcon.transform.localPosition = coinIconPosition;
 
-            float priceIconOffset = -0f;
             // The price label is centered on its own width, so its x is offset by half the text
             // width from the coin.
-            priceLabel.transform.localPosition = new Vector3(coinIconPosition.x + 0.21f + priceTextWidth / 2 + _priceCoinSpace + priceIconOffset,
+            priceLabel.transform.localPosition = new Vector3(coinIconPosition.x + 0.21f + priceTextWidth / 2 + _priceCoinSpace,
                 defaultPriceLabelY, -0.1f);
 
             if (textVisible) {
-                float textLabelWidth2 = buttonWidth - _contentLeftMargin - _contentRightMargin - groupWidth - _textPriceSpace;
-
                 Transform textTransform = textLabel.transform;
-                textTransform.localPosition = new Vector3(leftMargin + textLabelWidth2 / 2 - (float)_textPriceSpace / 2, defaultTextLabelY, -0.1f);
+                textTransform.localPosition = new Vector3(leftMargin + totalContentWidth / 2 - _textPriceSpace / 2, defaultTextLabelY, -0.1f);
 
                 if (textLabel.textContainer != null) {
                     // Label width is set to the leftover space so long text stays left of the
                     // price group.
-                    textLabel.textContainer.width = textLabelWidth2;
+                    textLabel.textContainer.width = totalContentWidth;
                 }
             }
         } else {

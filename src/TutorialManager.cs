@@ -388,7 +388,7 @@ public class TutorialManager : MonoBehaviour {
 
 		// The action is passed through the tween parameters because the current action may change
 		// before the 1.25 s delay ends.
-		TutorialBonusAction action = (TutorialBonusAction)((object[])e.parms)[0];
+		TutorialBonusAction action = (TutorialBonusAction)e.parms[0];
 
 		// Converts the bonus position from the perspective game camera to the orthographic GUI
 		// camera so the hand lines up with it on screen.
@@ -599,7 +599,7 @@ public class TutorialManager : MonoBehaviour {
 			return null;
 		}
 
-		GameObject gameObj = Instantiate(prefabObj) as GameObject;
+		GameObject gameObj = Instantiate(prefabObj);
 		gameObj.transform.position = Vector3.zero;
 		return gameObj.GetComponent<TutorialAsset>();
 	}
@@ -621,7 +621,7 @@ public class TutorialManager : MonoBehaviour {
 		GameObject obj = null;
 		// obj is always null, so this always returns null.
 		if(obj) {
-			TutorialAsset asset =  (Instantiate(obj) as GameObject).GetComponent<TutorialAsset>();
+			TutorialAsset asset =  Instantiate(obj).GetComponent<TutorialAsset>();
 			asset.SetCallback(gameObject, "OnPackShotAnimDidFinish");
 			asset.Show ();
 
@@ -652,14 +652,14 @@ public class TutorialManager : MonoBehaviour {
 	#region Mask & Hand & Lable
 	void InitMask(Vector2 point, float circleSize, string sortingLayerName = null, float alpha = 0.65f) { 
 		if (mask == null) {
-			mask = (Instantiate (maskPrefab) as GameObject).GetComponent<TutorialMask> ();
+			mask = Instantiate (maskPrefab).GetComponent<TutorialMask> ();
 		}
 		mask.Init (GameController.cameraOrthographic, alpha, point, circleSize, sortingLayerName);
 	}
 
 	void InitHand(string sortingLayerName = null) {
 		if(hand == null) {
-			hand = (Instantiate(handPrefab) as GameObject).GetComponent<TutorialHand>();
+			hand = Instantiate(handPrefab).GetComponent<TutorialHand>();
 		}
 		hand.Init(sortingLayerName);
 	}
@@ -670,7 +670,7 @@ public class TutorialManager : MonoBehaviour {
 			this.lable.InDestroy ();
 		}
 		if (!string.IsNullOrEmpty (textID)) {
-			this.lable = (UnityEngine.Object.Instantiate (this.lablePrefab) as UnityEngine.GameObject).GetComponent<CNTutorialLable> ();
+			this.lable = UnityEngine.Object.Instantiate (this.lablePrefab).GetComponent<CNTutorialLable> ();
 			this.lable.Init (point, textID, sortingLayerName);
 		}
 	}
@@ -883,14 +883,14 @@ public class TutorialManager : MonoBehaviour {
 				break;
 			}
 		}
-		if (currentTutorialName == "BonusTouch") {
+		if (currentTutorialName == Tutorial.TUTORIAL_BONUS_TOUCH) {
 			switch (_actionIndex) {
 			case 1:
 				Yodo1SDK.CustomEvent ("Tutorial_Buddha", null, null);
 				break;
 			}
 		}
-		if (currentTutorialName == "IceBonus") {
+		if (currentTutorialName == Tutorial.TUTORIAL_ICE_BONUS) {
 		
 			switch (_actionIndex) {
 			case 0:
@@ -921,7 +921,7 @@ public class TutorialManager : MonoBehaviour {
 				break;
 			}
 		}
-		if (currentTutorialName == "ThunderboltBooster") {
+		if (currentTutorialName == Tutorial.TUTORIAL_THUNDERBOLT_BOOSTER) {
 		
 			switch (_actionIndex) {
 			case 1:
@@ -935,7 +935,7 @@ public class TutorialManager : MonoBehaviour {
 				break;
 			}
 		}
-		if (currentTutorialName == "PowerSlashBooster") {
+		if (currentTutorialName == Tutorial.TUTORIAL_POWER_SLASH_BOOSTER) {
 			switch (_actionIndex) {
 			case 3:
 				Yodo1SDK.CustomEvent ("Tutorial_Step1PowerSlash", null, null);
@@ -948,7 +948,7 @@ public class TutorialManager : MonoBehaviour {
 		if (currentTutorialName == "NinjaMode") {
 			Yodo1SDK.CustomEvent ("Tutorial_Master_Slashtips", null, null);
 		}
-		if (currentTutorialName == "DragonBreathBooster") {
+		if (currentTutorialName == Tutorial.TUTORIAL_DRAGON_BREATH_BOOSTER) {
 			Yodo1SDK.CustomEvent ("Tutorial_Step1Dragonrbeath", null, null);
 		}
 	}

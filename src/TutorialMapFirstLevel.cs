@@ -21,7 +21,7 @@ public class TutorialMapFirstLevel : MonoBehaviour
     {
         if (hand == null)
         {
-            hand = (Instantiate(handPrefab) as GameObject).GetComponent<TutorialHand>();
+            hand = Instantiate(handPrefab).GetComponent<TutorialHand>();
             hand.Init(miraTo.Config.sortingLayerNameGUI);
             Transform handContainerTransform = hand.transform;
             handContainerTransform.parent = transform;
@@ -31,7 +31,7 @@ public class TutorialMapFirstLevel : MonoBehaviour
 
         if (mask == null)
         {
-            mask = (Instantiate(maskPrefab) as GameObject).GetComponent<TutorialMask>();
+            mask = Instantiate(maskPrefab).GetComponent<TutorialMask>();
             Transform maskTransform = mask.transform;
             maskTransform.parent = transform;
             maskTransform.localPosition = Vector3.zero;
@@ -42,12 +42,12 @@ public class TutorialMapFirstLevel : MonoBehaviour
 
         if (lable == null)
         {
-            lable = (Instantiate(lablePrefab) as GameObject).GetComponent<CNTutorialLable>();
+            lable = Instantiate(lablePrefab).GetComponent<CNTutorialLable>();
             Transform lableTransform = lable.transform;
             lableTransform.parent = transform;
             lableTransform.localPosition = Vector3.zero;
         }
-        lable.Init(Vector2.zero, "TUTORIAL/GUIDE_START", "GUI");
+        lable.Init(Vector2.zero, "TUTORIAL/GUIDE_START", miraTo.Config.sortingLayerNameGUI);
 
         Yodo1SDK.CustomEvent("Tutorial_Choose_Level1");
         // Unsubscribes itself on the first level load, so the start event is sent once per Init.
