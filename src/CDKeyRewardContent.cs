@@ -48,13 +48,11 @@ public class CDKeyRewardContent : PopupContent {
             yArray[0] = rect.y;
             yArray[1] = rect.height;
         }
-        // A row of two uses two slots at a third and two thirds of the width; one or three items
-        // use the centre, left and right slots.
-        {
-            xArray[0] = (rect.width + rect.x) / 2;
-            xArray[1] = rect.x;
-            xArray[2] = rect.width;
-        }
+        // Rows use the centre, left and right slots; a last row of two uses two slots at a third
+        // and two thirds of the width.
+        xArray[0] = (rect.width + rect.x) / 2;
+        xArray[1] = rect.x;
+        xArray[2] = rect.width;
         if ((listSize % 3) == 2)
         {
             // Example: rect.x 0 and width 300 puts the two icons at x 100 and x 200.
