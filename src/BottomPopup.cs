@@ -72,13 +72,13 @@ public class BottomPopup : MonoBehaviour
         // Stored for OnExitScreen, which runs after the tween finishes.
         destroyWhenClosed = destroy;
 
+        ChangeButtonStatus(false);
+
+        Vector3 targetPos = defaultDisappearPos;
+        targetPos.z = transform.localPosition.z;
+
         if (withAnimation)
         {
-            ChangeButtonStatus(false);
-
-            Vector3 targetPos = defaultDisappearPos;
-            targetPos.z = transform.localPosition.z;
-
             HOTween.To(transform, 0.25f, new TweenParms().Delay(delay)
                                                          .Prop("localPosition", targetPos)
                                                          .Ease(EaseType.EaseInSine)
@@ -87,9 +87,6 @@ public class BottomPopup : MonoBehaviour
         }
         else
         {
-            ChangeButtonStatus(false);
-            Vector3 targetPos = defaultDisappearPos;
-            targetPos.z = transform.localPosition.z;
             transform.localPosition = targetPos;
             OnExitScreen();
         }

@@ -419,16 +419,14 @@ public class Popup : MonoBehaviour
 
 		if (type != PopupType.Transparent)
 		{
+			Vector3 popupPos = defaultPopupDisappearPos;
+			popupPos.z = popupContainer.localPosition.z;
 			if (withAnimation)
 			{
-				Vector3 popupPos = defaultPopupDisappearPos;
-				popupPos.z = popupContainer.localPosition.z;
 				HOTween.To(popupContainer, 0.5f, new TweenParms().Prop("localPosition", popupPos).Ease(EaseType.EaseInBack).OnComplete(OnExitScreen));
 			}
 			else
 			{
-				Vector3 popupPos = defaultPopupDisappearPos;
-				popupPos.z = popupContainer.localPosition.z;
 				popupContainer.localPosition = popupPos;
 				OnExitScreen();
 			}
