@@ -138,8 +138,8 @@ public class CNCoinBuyPopupItem : MonoBehaviour
 
         currencyIcon.gameObject.SetActive(argPriceStr != notAvailableString);
         Vector3 labelPosition = priceLabel.transform.localPosition;
-        float labelWidth = Ixtefen.Utils.GetTextWidth(priceLabel, true);
         priceLabel.text = argPriceStr;
+        float labelWidth = Ixtefen.Utils.GetTextWidth(priceLabel, true);
         float offsetX = -0.08f;
         float offsetY = 0.01f;
         float offsetZ = 0f;

@@ -198,10 +198,8 @@ public class CNCoinBuyPopupItemAndroid : MonoBehaviour {
 		currencyIcon.gameObject.SetActive(argPriceStr != notAvailableString);
 		
 		Vector3 priceBroadPos = priceBroad.transform.localPosition;
-		// The width is measured before the new text is set, so the currency icon is placed against
-		// the previous price string.
-		float width = Ixtefen.Utils.GetTextWidth(priceBroad);
 		priceBroad.text = argPriceStr;
+		float width = Ixtefen.Utils.GetTextWidth(priceBroad);
 		
 		float offsetX = -0.08f;
 		float offsetY = 0.01f;
