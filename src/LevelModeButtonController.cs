@@ -74,6 +74,7 @@ public class LevelModeButtonController : MonoBehaviour
 			return;
 		
 		_buttons.Remove(cachedButton);
+		Destroy(cachedButton.gameObject);
 		
 		// The remaining tabs are renumbered from zero so the gap closes.
 		int i = 0;
