@@ -435,7 +435,7 @@ public class TutorialManager : MonoBehaviour {
 		float circleSize = action.circleSize;
 		float angle = action.angle;
 		// Converts the angle plus 180 degrees to radians; angle 0 gives π, so the arrow point
-		// moves down by circleSize × 0.5.
+		// moves down by circleSize × 0.5; the offset turns with the hand, so 90 moves it right.
 		float existAngleRadian = (angle + 180f) * (Mathf.PI / 180.0f);
 		if (action.isMaskEnabled) {
 			InitMask(point, circleSize, action.sortingLayerName, 0.5f);
@@ -445,7 +445,7 @@ public class TutorialManager : MonoBehaviour {
 		InitHand(action.sortingLayerName);
 		Vector2 arrowPoint = point;
 		arrowPoint.y += Mathf.Cos (existAngleRadian) * circleSize * 0.5f;
-		arrowPoint.y += Mathf.Sin (existAngleRadian) * circleSize * 0.5f;
+		arrowPoint.x -= Mathf.Sin (existAngleRadian) * circleSize * 0.5f;
 		if (angle != 0) {
 			this.hand.transform.localRotation = Quaternion.Euler (0f, 0f, angle);
 		}
