@@ -212,8 +212,8 @@ public class UserData
         EventManager.OnInGameItemChanged += OnInGameItemChanged;
         EventManager.OnGameSettingsChanged += OnGameSettingsChanged;
 
-        // Load returns false for a missing or empty file and for XML that fails to parse, so both
-        // cases start a new save.
+        // Load returns false for a missing or empty file and for XML that fails to parse in both
+        // the main file and its backup, so these cases start a new save.
         var isLoaded = Load(playerId);
         if (!isLoaded)
         {
@@ -2528,14 +2528,14 @@ public class UserData
         xmlDoc = new XmlDocument();
         try
         {
-            // A parse failure is logged and treated like a missing file, so the constructor then
-            // builds a new save in its place.
+            // On a parse failure the main file is put aside and the load tried again, which
+            // then reads the backup.
             xmlDoc.LoadXml(xmlFileData);
         }
         catch (System.Exception e)
         {
             Debug.LogError("User Data XML Parse Error: " + e);
-            return false;
+            return UserDataIO.RenameFile(GetFilename(playerId), GetFilename(playerId) + "_XML_Error") && Load(playerId);
         }
         rootNode = xmlDoc.DocumentElement;
         // Sections are read in file order, and unknown element names are ignored. Sections that

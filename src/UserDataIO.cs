@@ -196,13 +196,14 @@ public static class UserDataIO
             {
                 System.Xml.XmlDocument doc = new System.Xml.XmlDocument ();
                 doc.XmlResolver = null;
-                // Data that does not parse as XML is never written to the backup; the early return
-                // leaves the old backup under the temp name.
+                // Data that does not parse as XML is never written to the backup; the old backup
+                // is put back from the temp name.
                 doc.LoadXml (data);
             }
             catch (System.Exception e)
             {
                 Debug.LogError (">>>BackupFile XML parse Error: " + e.Message);
+                Ixtefen.FileUtils.RenameFile (tmpFilename, backupFilename, true);
                 return;
             }
 

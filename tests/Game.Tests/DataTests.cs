@@ -37,22 +37,30 @@ public class DataTests
 	}
 
 	/// <summary>
-	/// A save whose checksum holds but that does not decrypt (here cut short) is renamed aside and
-	/// the backup written with the last save is loaded instead.
+	/// A save whose checksum holds but that does not decrypt (here cut short), or that decrypts to
+	/// XML cut short, is renamed aside and the backup written with the last save is loaded instead.
 	/// </summary>
-	[Fact]
-	public void SaveThatDoesNotDecryptIsMovedAsideAndTheBackupLoads()
+	[Theory]
+	[InlineData(false, "_Cyrpto_Error")]
+	[InlineData(true, "_XML_Error")]
+	public void SaveThatDoesNotLoadIsMovedAsideAndTheBackupLoads(bool decrypts, string putAside)
 	{
 		string dir = TestSetup.NewDevice();
 		TestSetup.StartGame().softCoin = 77;
 		string save = Path.Combine(dir, "UserData_guest");
 		byte[] bytes = File.ReadAllBytes(save);
-		System.Array.Resize(ref bytes, bytes.Length - 1);
+		if (decrypts)
+		{
+			string xml = Crypto.Decrypt(bytes, UserDData.GP12());
+			bytes = Crypto.Encrypt(xml.Substring(0, xml.Length / 2), UserDData.GP11());
+		}
+		else
+			System.Array.Resize(ref bytes, bytes.Length - 1);
 		File.WriteAllBytes(save, bytes);
 		Keychain.SaveChecksum(Keychain.CreateChecksumForString(Encoding.ASCII.GetString(bytes)), "UserData_guest_CheckSum");
 
 		Assert.Equal(77, TestSetup.StartGame().softCoin);
-		Assert.True(File.Exists(save + "_Cyrpto_Error"));
+		Assert.True(File.Exists(save + putAside));
 	}
 
 	/// <summary>
