@@ -78,6 +78,7 @@ public static class AchievementManager
 	{
 		if (currentAchievementData != null) {
 			currentAchievementData.LevelCompleted(level, gameController);
+			Save();
 		}
 	}
 	
@@ -85,6 +86,7 @@ public static class AchievementManager
 	{
 		if (currentAchievementData != null) {
 			currentAchievementData.LevelFailed(level, gameController);
+			Save();
 		}
 	}
 	

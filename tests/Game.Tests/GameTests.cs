@@ -102,9 +102,16 @@ public class GameTests
 	public void ASlashThroughAStarLosesTheLevel()
 	{
 		GameController game = Play(1);
+		// A signed-in player's achievement progress is saved when the level ends.
+		AchievementData player = new AchievementData("p1");
+		Set(typeof(AchievementManager), "currentAchievementData", player);
+		((System.Collections.IDictionary)Get(typeof(AchievementManager), "achievementDataByPlayerId"))["p1"] = player;
 		Swipe(true, game.stars[0].position.y);
 		Assert.Equal(1, game.levelStats.levelFailByCollideCount);
 		Assert.True(Opened("Save Me") || Opened("Level Failed"));
+		if (Opened("Save Me"))
+			Tap("Close");
+		Assert.True(System.IO.File.Exists(Application.persistentDataPath + "/Achievements"));
 	}
 
 	[Fact]

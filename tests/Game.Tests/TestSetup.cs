@@ -60,6 +60,7 @@ static class TestSetup
 		Set(typeof(OnlineParams), "instance", null);
 		Set(typeof(SceneManager), "sceneArguments", null);
 		((System.Collections.IDictionary)Get(typeof(AchievementManager), "achievementDataByPlayerId")).Clear();
+		Set(typeof(AchievementManager), "currentAchievementData", null);
 		foreach (Type events in new[] { typeof(EventManager), typeof(GSEventManager) })
 			foreach (FieldInfo f in events.GetFields(Hidden))
 				if (typeof(Delegate).IsAssignableFrom(f.FieldType)) f.SetValue(null, null);
