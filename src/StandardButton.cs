@@ -329,12 +329,9 @@ public class StandardButton : Button
 		UpdateIconAndTextPosition();
 	}
 
-	/// <summary>
-	/// Bypasses _text, so a price is not kept in the text property, and UpdateFontWidth and the
-	/// icon layout still read the old _text. With _text empty, both skip the text layout.
-	/// </summary>
 	public void SetPrice(string priceStr)
 	{
+		_text = priceStr;
 		priceStr.SetPriceString(label);
 		UpdateFontWidth();
 		UpdateIconAndTextPosition();
